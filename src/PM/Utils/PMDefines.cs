@@ -1,0 +1,12 @@
+namespace PM.Utils
+{
+	/// <summary>
+	/// Names of feature switches that other code checks by these exact strings.
+	/// </summary>
+	public class PMDefines 
+	{
+		public const string PM_USE_ON_GUI = "PM_USE_ON_GUI";
+		public const string NO_CROSSPROMO = "NO_CROSSPROMO";
+		public const string NO_INTERACTIVE_ICONS = "NO_INTERACTIVE_ICONS";
+	}
+}

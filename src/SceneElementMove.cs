@@ -1,0 +1,63 @@
+using UnityEngine;
+
+public class SceneElementMove : SceneElementBase
+{
+    public int sctivateOnStepNo;
+
+    public Vector3 moveVelocity;
+    Transform trans;
+    bool move;
+
+
+    void Start()
+    {
+        trans = transform;
+        move = false;
+
+        if (GameTimer.Instance == null) Invoke ("Handle", 1f);
+        else Handle ();
+    }
+
+    public override void DisableOnInvisible()
+    {
+        gameObject.SetActive(false);
+    }
+    public override void Handle()
+    {
+        unhandled = false;
+        SceneElementsEventsController.Instance.AddElement(this);
+    }
+    public override void Unhandle()
+    {
+        unhandled = true;
+    }
+
+    public override void HandleOnStep(int stepNo)
+    {
+        if (unhandled)
+        {
+            return;
+        }
+
+        // Uses <= so a step missed during registration still starts the movement.
+        if (sctivateOnStepNo <= stepNo)
+        {
+            StartAnim();
+            
+            Unhandle();
+        }
+    }
+
+    void StartAnim()
+    {
+        move = true;
+    }
+
+    void Update()
+    {
+        if (move)
+        {
+            trans.Translate(moveVelocity * Time.deltaTime);   
+        }
+    }
+}
