@@ -72,14 +72,14 @@ public class AnimationDataPMGUI
 
 	public enum ScaleType
 	{
-		LocalScale,
+		LocalScale, ExplicitScale = LocalScale,
 		CurrentScale,
 		RelativeScale
 	}
 
 	public enum RotationType
 	{
-		LocalRotation,
+		LocalRotation, ExplicitRotation = LocalRotation,
 		CurrentRotation
 	}
 

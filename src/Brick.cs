@@ -2049,6 +2049,7 @@ public class Brick : MonoBehaviour
         barrier,
         jump,
         teleport,
-        stopAndWait
+        stopAndWait,
+        crossroad = normal, none = normal, Zigzag = normal // other names of the ordinary tile
     }
 }

@@ -1,8 +1,6 @@
 using PM.Utils;
 using UnityEngine;
-public delegate void AdAction();
 public delegate void AdActionInt(int something);
-public delegate void AdActionString(string something);
 
 /// <summary>
 /// Forwards banner, interstitial and rewarded-video calls to the shared AndroidAdMobProvider. Until

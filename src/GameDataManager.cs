@@ -340,7 +340,7 @@ public class GameDataManager : MonoBehaviour {
     /// <summary>
     /// val is the default returned when the key is absent.
     /// </summary>
-    public static int PlayerPrefsGetInt(string key, int val) {
+    public static int PlayerPrefsGetInt(string key, int val = 0) {
         return ObscuredPrefs.GetInt(key, val);
     }
 

@@ -138,7 +138,7 @@ public class HardModeManager : MonoBehaviour
             }
             else
             {
-                meshRenderers[i].sharedMaterial = changedLevelMaterials[i];
+                meshRenderers[i].sharedMaterial = changedLevelMaterials[index];
             }
         }
 

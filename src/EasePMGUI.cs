@@ -1,0 +1,5 @@
+// The easing curve of a PMGUI tween (EquationsPMGUI.ChangeVector).
+public enum EasePMGUI
+{
+	EaseOutExpo
+}

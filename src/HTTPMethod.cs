@@ -1,0 +1,6 @@
+// The HTTP method of a FacebookProvider graph request.
+public enum HTTPMethod
+{
+    GET,
+    POST
+}

@@ -1,0 +1,5 @@
+// A provider whose ad on screen can be closed from code.
+public interface IKillShowedAd
+{
+    void KillShowedAd();
+}

@@ -1,0 +1,5 @@
+// The time span a leaderboard is shown for (PluginManager.ShowLeaderboard).
+public enum LeaderboardTimeScope
+{
+    all
+}

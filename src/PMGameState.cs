@@ -1,0 +1,7 @@
+// Where the player is, as the game tells the plugin manager (PluginManager.SetGameState).
+public enum PMGameState
+{
+    gameplay,
+    main_menu,
+    store
+}

@@ -1,0 +1,13 @@
+// The nine anchor points of ScreenPlacementExtension.
+public enum ScreenPosition
+{
+    UpperLeft,
+    UpperMiddle,
+    UpperRight,
+    Left,
+    Middle,
+    Right,
+    LowerLeft,
+    LowerMiddle,
+    LowerRight
+}

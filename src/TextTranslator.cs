@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// Keeps the Text beside it in the chosen language: the translated key followed by a suffix that is not
+// translated (e.g. " x 12"), rewritten whenever the language changes.
+[RequireComponent(typeof(Text))]
+public class TextTranslator : MonoBehaviour {
+
+    public string key;
+    public string suffix = string.Empty;
+
+    Text text;
+
+    void Awake() {
+        text = GetComponent<Text>();
+        Translator.LanguageChanged += HandleLanguageChanged;
+        if (!string.IsNullOrEmpty(key)) {
+            UpdateText();
+        }
+    }
+
+    void OnDestroy() {
+        Translator.LanguageChanged -= HandleLanguageChanged;
+    }
+
+    void HandleLanguageChanged(string language) {
+        UpdateText();
+    }
+
+    public void SetKey(string newKey, string newSuffix) {
+        key = newKey;
+        suffix = newSuffix;
+        UpdateText();
+    }
+
+    void UpdateText() {
+        if (text == null) {
+            text = GetComponent<Text>();
+        }
+        text.text = Translator.GetValidatedString(key) + suffix;
+    }
+}
