@@ -4,29 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class AdFinishedEventArgs : EventArgs
-{
-    /// <summary>
-    /// Gets a value indicating whether the call to action (CTA) button was clicked.
-    /// </summary>
-    public bool WasCallToActionClicked { get; set; }
-
-    /// <summary>
-    /// Gets a value indicating whether the ad was fully watched from beginning to end.
-    /// </summary>
-    public bool IsCompletedView { get; set; }
-
-    /// <summary>
-    /// Gets the number of seconds that the player viewed the ad.
-    /// </summary>
-    public double TimeWatched { get; set; }
-
-    /// <summary>
-    /// Gets the total duration of the ad in seconds.
-    /// </summary>
-    public double TotalDuration { get; set; }
-}
-
 /// <summary>
 /// Holds the ad order read from a sequence string and hands ads out round-robin. Call
 /// LoadAdSequence before anything but Count, which returns 0 until then.

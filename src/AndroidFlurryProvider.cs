@@ -72,7 +72,7 @@ public class AndroidFlurryProvider : MonoBehaviour, IProvider, IAdsProvider, IVi
         if (PM.Utils.PMLogger.DEBUG)
             PM.Utils.PMLogger.Log("[PM] [FL] START FLURRY INITIALIZE " + ids[0]);
         videoSpace = ids[0];
-        FlurryAndroidManager.spaceDidReceiveAdEvent += delegate (string s) {
+        FlurryAndroidManager.spaceDidDismissEvent += delegate (string s) {
             if (PM.Utils.PMLogger.DEBUG)
                 PM.Utils.PMLogger.Log("[PM] [FL] spaceDidDismissEvent " + s);
             if (showVideo && s == videoSpace)

@@ -3,6 +3,7 @@ using UnityEngine;
 using System;
 using System.Linq;
 using PM;
+using BRANODEX;
 
 public class ExponeaManager : MonoBehaviour
 {

@@ -90,7 +90,7 @@ public class GameOverBoard : MonoBehaviour
 		}
 		this.gameoverProgressTxt.text = num + "%";
 		this.gameoverProgressImage.fillAmount = (float)num / 100f;
-		int intPerLevelPrefs = GameDataManager.Instance.GetIntPerLevelPrefs(GameDataManager.PrefsType.progress, LevelManager.Instance.currentLevelInfo.prefsSuffix, 0);
+		int intPerLevelPrefs = GameplayProgressController.Instance.previousBestProgress;
 		// Below 1 percent, no best-score line is shown.
 		if (num < 1)
 		{

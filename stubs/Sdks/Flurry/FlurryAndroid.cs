@@ -1,6 +1,6 @@
 // Stand-in for Prime31's Flurry plugin for Android (analytics and ads): FlurryAndroid, FlurryAndroidManager's
 // events and FlurryAdPlacement. Events are logged as analytics lines; an ad space has an ad once fetched, and a
-// displayed ad plays for a second, then completes.
+// displayed ad plays for a second, then completes and is dismissed.
 using System;
 using System.Collections.Generic;
 using StandIns;
@@ -14,6 +14,7 @@ public enum FlurryAdPlacement
 public class FlurryAndroidManager : Prime31.AbstractManager
 {
     public static event Action<string> spaceDidReceiveAdEvent;
+    public static event Action<string> spaceDidDismissEvent;
     public static event Action<string> spaceDidFailToReceiveAdEvent;
     public static event Action<string> onRenderFailedEvent;
     public static event Action<string> onApplicationExitEvent;
@@ -27,6 +28,7 @@ public class FlurryAndroidManager : Prime31.AbstractManager
         switch (name)
         {
             case "received": handler = spaceDidReceiveAdEvent; break;
+            case "dismissed": handler = spaceDidDismissEvent; break;
             case "failed": handler = spaceDidFailToReceiveAdEvent; break;
             case "completed": handler = onVideoCompletedEvent; break;
             case "available": handler = adAvailableForSpaceEvent; break;
@@ -85,7 +87,11 @@ public static class FlurryAndroid
             StandInRunner.After(0f, () => FlurryAndroidManager.Raise("failed", adSpace));
             return;
         }
-        Action show = () => StandInRunner.ShowAd("flurry", "video", adSpace, null, () => FlurryAndroidManager.Raise("completed", adSpace));
+        Action show = () => StandInRunner.ShowAd("flurry", "video", adSpace, null, () =>
+        {
+            FlurryAndroidManager.Raise("completed", adSpace);
+            FlurryAndroidManager.Raise("dismissed", adSpace);
+        });
         if (fetched.Remove(adSpace))
             show();
         else

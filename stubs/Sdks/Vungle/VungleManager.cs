@@ -1,5 +1,5 @@
 // Stand-in for the Vungle Unity SDK's VungleManager: the MonoBehaviour the SDK's native side talks to.
-// (The Vungle class is not here: its finish event carries AdFinishedEventArgs, which src/AdSequenceReader.cs declares.)
+// (The Vungle class is Vungle.cs beside it; AdFinishedEventArgs was moved here out of src/AdSequenceReader.cs.)
 using UnityEngine;
 
 public class VungleManager : MonoBehaviour

@@ -69,6 +69,8 @@ namespace UnityEngine
             if (playing) position = 0;
             playing = true;
         }
+        public void Pause() { playing = false; }
+        public void UnPause() { if (m_clip != null && isActiveAndEnabled) playing = true; }
         public void Stop()
         {
             playing = false;

@@ -79,7 +79,7 @@ namespace UnityEngine
             foreach (var g in before)
             {
                 bool now = g.activeInHierarchy;
-                if (now == was[g]) continue;
+                if (now == was[g] || (now && deferred != null)) continue;
                 if (now) g.AwakeAndEnableComponents();
                 else g.DisableComponents();
             }
@@ -121,6 +121,18 @@ namespace UnityEngine
             m_active = true;
         }
 
+        // While a scene is built every object is made first; then each wakes in creation order, as a
+        // loaded scene does, so an Awake finds every object of its scene.
+        static List<GameObject> deferred;
+        internal static bool deferring => deferred != null;
+        internal static void BeginDeferredActivation() { deferred = new List<GameObject>(all); }
+        internal static void EndDeferredActivation()
+        {
+            var made = all.FindAll(g => !deferred.Contains(g));
+            deferred = null;
+            foreach (var g in made) if (!g.destroyed && g.activeInHierarchy) g.AwakeAndEnableComponents();
+        }
+
         internal void MarkDontDestroy()
         {
             var l = new List<GameObject>();
@@ -139,7 +151,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
             components.Add(c);
-            if (activeInHierarchy) c.ActivateComponent();
+            if (activeInHierarchy && deferred == null) c.ActivateComponent();
             return c;
         }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

@@ -131,7 +131,8 @@ namespace UnityEngine
             if (parent != null) rt.SetParent(parent, worldStays && !pos.HasValue ? true : false);
             if (pos.HasValue) { rt.position = pos.Value; rt.rotation = rot.Value; }
             foreach (var go in gos) go.Register();
-            foreach (var go in gos) if (go.activeInHierarchy) go.AwakeAndEnableComponents();
+            if (!GameObject.deferring)
+                foreach (var go in gos) if (go.activeInHierarchy) go.AwakeAndEnableComponents();
             if (original is GameObject) return root;
             return (Object)map[original];
         }

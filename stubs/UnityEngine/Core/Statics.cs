@@ -224,6 +224,7 @@ namespace UnityEngine
     public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
     public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     public sealed class ExecuteInEditMode : Attribute { }
+    public sealed class SelectionBaseAttribute : Attribute { }
     public sealed class DisallowMultipleComponent : Attribute { }
     public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }

@@ -70,7 +70,7 @@ namespace UnityEngine
             }
             if (p != null && p.gameObject.dontDestroyOnLoad) gameObject.MarkDontDestroy();
             bool nowActive = gameObject.activeInHierarchy;
-            if (wasActive != nowActive)
+            if (wasActive != nowActive && !(nowActive && GameObject.deferring))
             {
                 var l = new List<GameObject>();
                 gameObject.CollectHierarchy(l);

@@ -158,6 +158,10 @@ namespace UnityEngine
             distance = tmin < 0 ? 0 : tmin;
             return true;
         }
+        public static bool operator ==(Bounds a, Bounds b) => a.m_center == b.m_center && a.m_extents == b.m_extents;
+        public static bool operator !=(Bounds a, Bounds b) => !(a == b);
+        public override bool Equals(object o) => o is Bounds b && this == b;
+        public override int GetHashCode() => HashCode.Combine(m_center, m_extents);
         public override string ToString() => "Center: " + m_center + ", Extents: " + m_extents;
     }
 

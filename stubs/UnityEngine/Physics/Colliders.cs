@@ -29,11 +29,13 @@ namespace UnityEngine
             }
         }
 
-        internal bool Usable => !destroyed && enabled && gameObject != null && gameObject.activeInHierarchy;
+        internal bool Usable => !destroyed && enabled && gameObject != null && !gameObject.isAsset && gameObject.activeInHierarchy;
 
+        // A collider is in the physics world from its creation, before its scene's objects wake.
+        public Collider() { ActivateComponent(); }
         internal override void ActivateComponent()
         {
-            if (!listed) { listed = true; all.Add(this); }
+            if (!listed && !destroyed) { listed = true; all.Add(this); }
         }
         internal override void DestroyComponent(bool wasActive)
         {
@@ -41,7 +43,7 @@ namespace UnityEngine
             listed = false;
             base.DestroyComponent(wasActive);
         }
-        internal override void AfterClone(Object original) { listed = false; }
+        internal override void AfterClone(Object original) { listed = false; ActivateComponent(); }
 
         // The shape in the world: a sphere, or else an oriented box.
         internal virtual bool IsSphere(out Vector3 c, out float r) { c = Vector3.zero; r = 0; return false; }

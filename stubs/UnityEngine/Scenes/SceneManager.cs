@@ -178,8 +178,10 @@ namespace UnityEngine.SceneManagement
             loaded.Add(r);
             string previous = EngineLoop.activeSceneName;
             EngineLoop.activeSceneName = name;
+            GameObject.BeginDeferredActivation();
             try { build(); }
             catch (Exception e) { Debug.LogError("Building scene " + name + " failed: " + e); }
+            GameObject.EndDeferredActivation();
             if (mode == LoadSceneMode.Additive) EngineLoop.activeSceneName = previous;
         }
 

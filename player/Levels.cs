@@ -1,0 +1,222 @@
+// The level scenes: one small real level per level ID, laid out in code as its scene file would hold it and
+// baked by the game's own level code (SceneLookManager.InitLevelInEditor: raycast neighbours, depths, links).
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+
+public static class Levels
+{
+    // A path from the first brick, heading +z; each letter lays the next brick one cell (5 units) on:
+    // o plain, r/l turn right/left first (the brick before becomes a turn: tap there), j a jump brick (tap on the
+    // brick before), w stop-and-wait (the ball waits 2 steps), t a teleport (tap on it; the next brick lies
+    // off the path), c a palette change, g the finish.
+    static readonly string[] Names = { "Ocean", "Island", "Castle", "Desert", "Lava", "Winter", "Cave" };
+    static readonly string[] Paths = {
+        "ooorooolooojoowootooocoolooog",
+        "oooloooroojoooootoorooowocooog",
+        "ooorooojoolooowooootoocoooroog",
+        "oooloojooorootoooowoolocoooog",
+        "ooorootooojoooloowoocooroooog",
+        "oooroooloootoojooowcooolooog",
+        "oooloooojooorooowootoocoooloog",
+    };
+    static readonly Color[] Tints = {
+        new Color(0.2f, 0.5f, 0.9f), new Color(0.3f, 0.8f, 0.4f), new Color(0.6f, 0.6f, 0.7f), new Color(0.9f, 0.8f, 0.4f),
+        new Color(0.9f, 0.3f, 0.1f), new Color(0.8f, 0.9f, 1f), new Color(0.4f, 0.3f, 0.3f) };
+
+    public static LevelInfo[] Infos = MakeInfos();
+    public static LevelColorsDescription[] Colors = MakeColors();
+
+    const float Cell = 5f;
+
+    public static void Register()
+    {
+        for (int id = 0; id < Names.Length; id++)
+        {
+            int level = id;
+            SceneManager.RegisterScene(Names[id], () => Build(level));
+        }
+    }
+
+    static LevelInfo[] MakeInfos()
+    {
+        var infos = new LevelInfo[Names.Length];
+        for (int id = 0; id < infos.Length; id++)
+        {
+            string p = Paths[id];
+            int taps = 0;
+            for (int i = 0; i < p.Length; i++)
+                if (p[i] == 't' || (i + 1 < p.Length && (p[i + 1] == 'r' || p[i + 1] == 'l' || p[i + 1] == 'j'))) taps++;
+            infos[id] = new LevelInfo
+            {
+                levelName = Names[id], indexOnList = id, prefsSuffix = "_" + Names[id].ToLower(),
+                pathLength = p.Length, maxCombo = taps, perfectMarkerYOffset = 0.6f,
+            };
+        }
+        return infos;
+    }
+
+    static LevelColorsDescription[] MakeColors()
+    {
+        var colors = new LevelColorsDescription[Names.Length];
+        for (int id = 0; id < colors.Length; id++) colors[id] = Palette(Names[id], Tints[id]);
+        return colors;
+    }
+
+    static LevelColorsDescription Palette(string name, Color tint)
+    {
+        var d = new LevelColorsDescription();
+        d.descriptionForDeveloperOnly = name;
+        d.defaultColor = Color.Lerp(tint, Color.white, 0.6f);
+        d.enabledColor = Color.white;
+        d.disabledColor = Color.Lerp(tint, Color.black, 0.3f);
+        d.levelSceneElementMainColor = tint;
+        d.bgColors = new[] { tint, Color.Lerp(tint, Color.white, 0.2f), Color.Lerp(tint, Color.white, 0.4f), Color.Lerp(tint, Color.black, 0.2f), Color.Lerp(tint, Color.black, 0.4f) };
+        d.gradientBg0 = Color.Lerp(tint, Color.white, 0.3f);
+        d.gradientBg1 = Color.Lerp(tint, Color.black, 0.5f);
+        d.guiColor = Color.white;
+        return d;
+    }
+
+    // The scene: bricks along the path, the editor's input tab for the teleports, a background, a few scene
+    // elements; then the bake the editor would have saved into the scene.
+    static void Build(int id)
+    {
+        string path = Paths[id];
+        var root = new GameObject("Level" + Names[id]);
+        var bricksParent = new GameObject("Bricks").transform;
+        bricksParent.SetParent(root.transform, false);
+
+        var bricks = new List<Brick>();
+        var depths = new List<int>();
+        Vector3 cell = Vector3.zero, heading = Vector3.forward;
+        Brick first = MakeBrick(bricksParent, cell, 0);
+        first.firstBrick = true;
+        bricks.Add(first);
+        Brick pendingLink = null;
+        bool afterTeleport = false;
+        for (int i = 0; i < path.Length; i++)
+        {
+            char c = path[i];
+            if (c == 'r') heading = new Vector3(heading.z, 0, -heading.x);
+            if (c == 'l') heading = new Vector3(-heading.z, 0, heading.x);
+            // The teleport's target lies three cells aside and two on, out of reach of its rays.
+            cell += afterTeleport ? heading * 2 + new Vector3(heading.z, 0, -heading.x) * 3 : heading;
+            Brick b = MakeBrick(bricksParent, cell, bricks.Count);
+            if (pendingLink != null)
+            {
+                pendingLink.teleportNextBrick = b;
+                b.teleportPrevBrick = pendingLink;
+                pendingLink = null;
+            }
+            afterTeleport = c == 't';
+            if (c == 'j') b.myBehaviourType = Brick.BehaviourType.jump;
+            if (c == 'w') { b.myBehaviourType = Brick.BehaviourType.stopAndWait; b.waitForSteps = 2; }
+            if (c == 't') b.myBehaviourType = Brick.BehaviourType.teleport;
+            if (c == 'w' || c == 't') pendingLink = b;
+            if (c == 'c')
+            {
+                b.changeColorsOnThisBrick = true;
+                SetField(b, "levelColorsDescription", Palette(Names[id] + " 2", Tints[(id + 3) % Tints.Length]));
+            }
+            if (c == 'g') { b.gameOverBrick = true; b.stopCameraBrick = true; }
+            bricks.Add(b);
+        }
+
+        WriteInputTab(Names[id], path);
+        var editorScene = root.AddComponent<EditorSceneController>();
+        editorScene.inputFileName = Names[id] + "Input";
+
+        MakeBackground(root.transform, id);
+        MakeSceneElement(root.transform, "Tower", bricks[6].transform.position + new Vector3(-12, 2, 0), 4);
+        MakeSceneElement(root.transform, "Rock", bricks[14].transform.position + new Vector3(12, 1, 0), 12);
+
+        SceneLookManager.InitLevelInEditor();
+    }
+
+    // Brick prefab as the editor lays it: the tile under a type parent, the obstacle, the barrier, the gap to
+    // jump, the jump placeholder and the coin; a box collider on the layer the bake's rays look at.
+    static Brick MakeBrick(Transform parent, Vector3 cell, int index)
+    {
+        var go = new GameObject("Brick" + index);
+        go.transform.SetParent(parent, false);
+        go.transform.position = cell * Cell;
+        go.layer = LayerMask.NameToLayer("BricksForLevelInit");
+        var box = go.AddComponent<BoxCollider>();
+        box.size = new Vector3(Cell, 1f, Cell);
+
+        var typeParent = UIKit.Obj("Type", go.transform).transform;
+        var tile = UIKit.Obj("Tile", typeParent, typeof(MeshFilter), typeof(MeshRenderer));
+        tile.transform.localScale = new Vector3(Cell, 1f, Cell);
+        var obstacle = UIKit.Obj("Obstacle", go.transform, typeof(MeshFilter), typeof(MeshRenderer));
+        var barrier = UIKit.Obj("Barrier", go.transform, typeof(MeshRenderer)).AddComponent<BrickBarrier>();
+        var toJumpOver = UIKit.Obj("ToJumpOver", go.transform, typeof(MeshRenderer)).AddComponent<BrickToJumpOver>();
+        var placeholder = UIKit.Obj("JumpPlaceholder", go.transform, typeof(MeshRenderer));
+        var coin = UIKit.Obj("Coin", go.transform, typeof(MeshRenderer));
+        coin.SetActive(false);
+
+        var b = go.AddComponent<Brick>();
+        b.trans = go.transform;
+        b.typeObjectParent = typeParent;
+        b.typeObject = new[] { tile };
+        b.obstacleRenderer = obstacle.GetComponent<MeshRenderer>();
+        b.barrier = barrier;
+        b.toJumpOver = toJumpOver;
+        b.jumpPlaceholder = placeholder;
+        b.myCoin = coin;
+        b.OnBall = new UnityEvent();
+        b.scallingCurve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.3f, 1.1f), new Keyframe(1, 1));
+        b.scallingYCurve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1));
+        b.scallingCurveOnBeat = new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.3f, 1.2f), new Keyframe(1, 1));
+        return b;
+    }
+
+    // The editor's tap tab (Brick.CheckInputTabForThisBrick): '1' at the depth of each teleport to tap.
+    static void WriteInputTab(string level, string path)
+    {
+        var tab = new char[path.Length + 2];
+        for (int i = 0; i < tab.Length; i++) tab[i] = '0';
+        for (int i = 0; i < path.Length; i++) if (path[i] == 't') tab[i + 1] = '1';
+        string dir = Path.Combine(Application.dataPath, "Resources");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, level + "Input.txt"), new string(tab));
+    }
+
+    // Background blocks in zones under a BgControler (SceneLookManager.SetBgColors colours them per zone).
+    static void MakeBackground(Transform parent, int id)
+    {
+        var bg = UIKit.Obj("Bg", parent).transform;
+        for (int z = 0; z < 5; z++)
+        {
+            var zone = UIKit.Obj("Zone" + z, bg).transform;
+            for (int k = 0; k < 2; k++)
+            {
+                var block = UIKit.Obj("Block" + k, zone, typeof(MeshFilter), typeof(MeshRenderer));
+                block.transform.position = new Vector3(-30 + 15 * k, -20 - 5 * z, 20 * z);
+                block.GetComponent<MeshRenderer>().material = UIKit.Material("Bg" + z, Tints[id]);
+            }
+        }
+        bg.gameObject.AddComponent<BgControler>();
+    }
+
+    static void MakeSceneElement(Transform parent, string name, Vector3 position, int step)
+    {
+        var go = UIKit.Obj(name, parent, typeof(MeshFilter), typeof(MeshRenderer));
+        go.transform.position = position;
+        go.GetComponent<MeshRenderer>().material = UIKit.Material(name, Color.white);
+        var e = go.AddComponent<SceneElement>();
+        e.sctivateOnStepNo = step;
+        e.deactivateAfterSteps = 10;
+        e.deltaShowPos = new Vector3(0, -10, 0);
+        e.deltaHidePos = new Vector3(0, -10, 0);
+    }
+
+    // A private serialized field, set as the scene file would set it.
+    static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+}
