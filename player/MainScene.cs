@@ -4,7 +4,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static class MainScene
@@ -173,14 +172,12 @@ public static class MainScene
         c.camera3DPreview.speed = 4f;
     }
 
-    static Button settingsButton, achievementsButton;
-
     // The menu on the level select, each bound to the GameManager handler the scene binds.
     static void BuildMenuButtons()
     {
         var panel = levelSelectPanel;
         var game = gameManager;
-        settingsButton = UIKit.Button("Settings", panel, game.ShowSettings, "SETTINGS");
+        UIKit.Button("Settings", panel, game.ShowSettings, "SETTINGS");
         var shop = UIKit.Button("Shop", panel, game.ShowShop, "SHOP");
         var badge = UIKit.Image("Badge", shop.transform);
         levelSelect.shopNotificationTxt = UIKit.Text("Count", badge.transform);
@@ -188,8 +185,7 @@ public static class MainScene
         UIKit.Button("Energy", panel, () => game.ShowEnergyPanel(false), "BALLS");
         UIKit.Button("DiamondShop", panel, game.ShowDiamondShop, "DIAMONDS");
         UIKit.Button("Leaderboard", panel, game.ShowLeaderboards, "LEADERBOARD");
-        achievementsButton = UIKit.Button("Achievements", panel, game.GpgsButtonDown, "ACHIEVEMENTS");
-        game.gpgsButton = achievementsButton.gameObject;
+        UIKit.Button("Achievements", panel, game.GpgsButtonDown, "ACHIEVEMENTS");
         game.darkModeButtonTxt = UIKit.Button("DarkMode", panel, game.ChangeDarkMode, "DarkMode: OFF").GetComponentInChildren<Text>();
         game.darkModeMaterialButtonTxt = UIKit.Button("DarkMaterial", panel, game.ChangeDarkModeMaterial, "Change Material: OFF").GetComponentInChildren<Text>();
         game.darkModeMaterial = UIKit.Material("DarkMode", new Color(0.15f, 0.15f, 0.15f));
@@ -325,7 +321,6 @@ public static class MainScene
         var loading = UIKit.Rect("LoadingInfo", plane.transform);
         fade.loadingFillImage = UIKit.Image("Fill", loading);
         fade.rotateTrans = new Transform[] { UIKit.Image("Spinner", loading).transform };
-        fade.rotateSpeed = new[] { 90f };
         fade.rotationAt100Percent = new[] { -360f };
         fade.loadingProgressTxt = UIKit.Text("LoadingProgress", loading);
     }
@@ -385,18 +380,12 @@ public static class MainScene
     {
         var b = boardManager;
         b.boards = boards.Select(g => g.GetComponent<BoardAnim>()).ToArray();
-        b.showOver = new bool[boards.Length];
         b.gameOverBoard = gameOverBoard;
         if (b.shop == null) b.shop = MetaParts.Shop;
 
         var game = gameManager;
         if (game.rateMeController == null) game.rateMeController = MetaParts.RateMe;
         if (game.shopTutorialController == null) game.shopTutorialController = MetaParts.ShopTutorial;
-        if (b.shop != null && b.shop.scrollers != null && b.shop.scrollers.Length > 1)
-        {
-            game.shopBallsScroller = b.shop.scrollers[0];
-            game.shopHatsScroller = b.shop.scrollers[1];
-        }
         var colors = game.GetComponent<GameColorManager>();
         if (colors.levelsDefaultColors.Length == 0) colors.levelsDefaultColors = Levels.Colors;
         var missions = game.GetComponent<MissionsManager>();
@@ -432,12 +421,11 @@ public static class MainScene
         anim.guiImageAnims = anim.guiImageAnims.Concat(new[] { fade }).ToArray();
     }
 
-    // A slide that deactivates the element while hidden; a button on it stays pressable whenever it is shown.
+    // A slide that deactivates the element while hidden; a button on it is pressable only once fully shown.
     static GuiRectAnim Slide(Transform t, bool hiddenAtStart)
     {
         var anim = t.gameObject.AddComponent<GuiRectAnim>();
         anim.disableObjectOnHide = true;
-        anim.dontChangeButton = true;
         anim.hideImmediatelyAtAwake = hiddenAtStart;
         anim.speed = 4f;
         return anim;

@@ -65,7 +65,7 @@ public static class MetaParts
         shopGo.transform.localPosition = new Vector3(0, -100, 0);
         Shop = shopGo.AddComponent<Shop>();
         Shop.cameraTrans = cameraGo.transform;
-        Shop.cameraHidePos = new Vector3(0, -100, -30);
+        Shop.cameraHidePos = new Vector3(0, -100, -18);
         Shop.scrollers = new[] { Scroller("BallsScroller", shopGo.transform, camera, BallsCount, "Ball"), Scroller("HatsScroller", shopGo.transform, camera, HatsCount, "Hat") };
 
         var previewParent = UIKit.Obj("PreviewParent", shopGo.transform);
@@ -103,9 +103,9 @@ public static class MetaParts
         UIKit.Button("Right", panel, Shop.ScrollRightButton, ">");
         Shop.objectName = UIKit.Text("ObjectName", panel);
         Shop.objectPrice = UIKit.Text("ObjectPrice", panel);
-        Shop.buttonUnlock = Anim(UIKit.Button("Unlock", panel, Shop.ButtonUnlock, "UNLOCK").transform);
-        Shop.buttonEquip = Anim(UIKit.Button("Equip", panel, Shop.ButtonEquip, "EQUIP").transform);
-        Shop.buttonUnequip = Anim(UIKit.Button("Unequip", panel, Shop.ButtonUnequipHat, "UNEQUIP").transform);
+        Shop.buttonUnlock = Anim(UIKit.Button("Unlock", panel, Shop.ButtonUnlock, "UNLOCK").transform, true);
+        Shop.buttonEquip = Anim(UIKit.Button("Equip", panel, Shop.ButtonEquip, "EQUIP").transform, true);
+        Shop.buttonUnequip = Anim(UIKit.Button("Unequip", panel, Shop.ButtonUnequipHat, "UNEQUIP").transform, true);
         Shop.invisibleUnlockButton = UIKit.Button("UnlockPreview", panel, Shop.ButtonUnlock).gameObject;
         DiamondsCounter(panel);
         BackButton(panel);
@@ -169,9 +169,9 @@ public static class MetaParts
         Missions.missionsTime = UIKit.Text("MissionsTime", panel);
         Missions.missionsTimeAnim = Anim(Missions.missionsTime.transform);
         Missions.toNewMissionsTime = UIKit.Text("NewMissionsTime", panel);
-        Missions.toNewMissionsTimeAnim = Anim(Missions.toNewMissionsTime.transform);
+        Missions.toNewMissionsTimeAnim = Anim(Missions.toNewMissionsTime.transform, true);
         Missions.chestDiamondsTxt = UIKit.Text("ChestDiamonds", panel);
-        Missions.openChestAnims = new[] { Anim(UIKit.Button("OpenChest", panel, Missions.StartOpenChestAnim, "OPEN CHEST").transform) };
+        Missions.openChestAnims = new[] { Anim(UIKit.Button("OpenChest", panel, Missions.StartOpenChestAnim, "OPEN CHEST").transform, true) };
         Missions.openChestParticlesTransform = UIKit.Rect("ChestParticles", panel);
         DiamondsCounter(panel);
         BackButton(panel);
@@ -187,8 +187,7 @@ public static class MetaParts
 
         var notification = UIKit.Image("MissionNotification", MainScene.Board(BoardManager.Board.gameplay).transform);
         MissionFrame(notification.gameObject, false);
-        Missions.gameplayMissionNotificationAnim = Anim(notification.transform);
-        Missions.gameplayMissionNotificationAnim.hideImmediatelyAtAwake = true;
+        Missions.gameplayMissionNotificationAnim = Anim(notification.transform, true);
     }
 
     static void MissionFrame(GameObject go, bool withButtons)
@@ -289,6 +288,8 @@ public static class MetaParts
     static void BuildLanguages()
     {
         var languages = UIKit.Obj("LanguageManager", null).AddComponent<LanguageManager>();
+        // The list opens over the settings, which stay shown (Settings relabels its buttons on a language change).
+        MainScene.Board(BoardManager.Board.languages).GetComponent<BoardAnim>().dontHideOther = true;
         var panel = Panel(BoardManager.Board.languages);
         languages.buttonsParent = UIKit.Rect("LanguageButtons", panel);
         string[] names = { "Arabic", "Chinese Simplified", "Chinese Traditional", "Danish", "Dutch", "English", "Finnish", "French",
@@ -340,13 +341,15 @@ public static class MetaParts
         return panel;
     }
 
-    // A slide that deactivates the element while hidden; a button on it stays pressable whenever it is shown.
-    static GuiRectAnim Anim(Transform t)
+    // A slide (a fifteenth of a second) that deactivates the element while hidden; a button on it stays pressable
+    // whenever it is shown.
+    static GuiRectAnim Anim(Transform t, bool hiddenAtStart = false)
     {
         var anim = t.gameObject.AddComponent<GuiRectAnim>();
         anim.disableObjectOnHide = true;
         anim.dontChangeButton = true;
-        anim.speed = 4f;
+        anim.hideImmediatelyAtAwake = hiddenAtStart;
+        anim.speed = 15f;
         return anim;
     }
 

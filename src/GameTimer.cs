@@ -46,11 +46,12 @@ public class GameTimer : MonoBehaviour {
 
     void Awake() {
         enabled = false;
-        LevelManager.Instance.OnLevelLoadIsDone += HandleLevelLoadIsDone;
         LevelManager.Instance.OnLevelUnload += Stop;
     }
 
+    // Subscribed after every Awake, so SceneLookManager has laid out the level's bricks first.
     void Start() {
+        LevelManager.Instance.OnLevelLoadIsDone += HandleLevelLoadIsDone;
         GameManager.Instance.OnGameStart += HandleGameStart;
         GameManager.Instance.OnGameOver += Stop;
     }

@@ -206,6 +206,33 @@ namespace UnityEngine
             }
         }
 
+        static void DropDeadHandlers()
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (asm == typeof(Object).Assembly || asm.IsDynamic) continue;
+                bool usesEngine = false;
+                foreach (var r in asm.GetReferencedAssemblies()) if (r.Name == typeof(Object).Assembly.GetName().Name) usesEngine = true;
+                if (!usesEngine) continue;
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, t => t != null); }
+                foreach (var t in types)
+                {
+                    if (t.ContainsGenericParameters) continue;
+                    foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                    {
+                        if (f.IsInitOnly || f.IsLiteral || !typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                        var d = f.GetValue(null) as Delegate;
+                        if (d == null) continue;
+                        Delegate kept = null;
+                        foreach (var h in d.GetInvocationList())
+                            if (!(h.Target is Object o && o.destroyed)) kept = Delegate.Combine(kept, h);
+                        f.SetValue(null, kept);
+                    }
+                }
+            }
+        }
+
         static void Finish(Coroutine c) { c.done = true; coroutines.Remove(c); }
 
         static bool Ready(Coroutine c, bool endOfFrame)
@@ -230,10 +257,12 @@ namespace UnityEngine
             }
         }
 
-        // Clears every object, script, coroutine and timer (a new run in the same process).
+        // Clears every object, script, coroutine and timer (a new run in the same process). Static delegates
+        // drop the handlers of destroyed objects, as a new process would not have them.
         public static void Reset()
         {
             foreach (var go in GameObject.all.ToArray()) if (go.transform.parent == null) go.DestroyNow();
+            DropDeadHandlers();
             GameObject.all.Clear();
             MonoBehaviour.live.Clear();
             coroutines.Clear(); invokes.Clear(); timers.Clear(); destroyQueue.Clear();
