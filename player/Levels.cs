@@ -38,6 +38,8 @@ public static class Levels
         {
             int level = id;
             SceneManager.RegisterScene(Names[id], () => Build(level));
+            // The level's music (GameTimer loads it by name): long enough for the path and its waits.
+            Resources.Register("Audio/Music/" + Names[id], AudioClip.Create(Names[id], 60 * 44100, 2, 44100, false));
         }
     }
 

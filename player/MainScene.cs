@@ -228,6 +228,8 @@ public static class MainScene
         var pause = UIKit.Button("Pause", board.transform, gameManager.SetPauseButton, "II");
         Place(pause.transform, 440, 860);
         gameManager.pauseButton = new[] { Slide(pause.transform, true) };
+        // It leaves with the board too (a won level hides the results' pause button no other way).
+        anim.guiRectAnims = anim.guiRectAnims.Concat(gameManager.pauseButton).ToArray();
 
         // The start button: a loaded level starts at once instead of after the start delay.
         var start = UIKit.Button("Start", board.transform, gameManager.StartLevelGameplay);
@@ -372,7 +374,11 @@ public static class MainScene
         Button restore = MetaParts.Settings != null && MetaParts.Settings.restoreButton != null ? MetaParts.Settings.restoreButton.GetComponent<Button>() : null;
         binding.restorePurchaseButtonTxt = restore != null ? restore.GetComponentInChildren<Text>() : UIKit.Text("RestorePurchases", Board(BoardManager.Board.settings).transform);
 
-        UIKit.Obj("PluginManager", null).AddComponent<PluginManager>();
+        var pluginManager = UIKit.Obj("PluginManager", null).AddComponent<PluginManager>();
+        // The tester GUI and the FPS counter ride on the plugin manager; the tester GUI opens by a drag through
+        // the corners top left, top right, bottom right, bottom left while the remote PM_TESTER_GUI_ON is TRUE.
+        UIKit.Add<PMTesterGUI>("PMTesterGUI", pluginManager.transform).Sequence = "TL;TR;BR;BL;";
+        UIKit.Add<PMFPS>("PMFPS", pluginManager.transform);
     }
 
     // Links between the parts, made once every part is built.

@@ -334,7 +334,7 @@ public static class MetaParts
     {
         var board = MainScene.Board(b);
         var panel = UIKit.Rect("Panel", board.transform);
-        panel.sizeDelta = new Vector2(1080, 1920);
+        panel.sizeDelta = new Vector2(Screen.width, Screen.height);
         var anim = Anim(panel);
         var boardAnim = board.GetComponent<BoardAnim>();
         boardAnim.guiRectAnims = (boardAnim.guiRectAnims ?? new GuiRectAnim[0]).Concat(new[] { anim }).ToArray();

@@ -30,14 +30,26 @@ public static class Player
         return 0;
     }
 
+    // The maker's servers (stubs/Server), started once a process on the port of the local settings' xmlUrl.
+    public static MakerServer Server;
+
     // Starts a fresh run: the data folder, the scenes and prefabs, the main scene and its first second.
     public static void Start(string dataFolder)
     {
         EngineLoop.Reset();
+        if (Server == null) StartServer();
         Application.Configure(dataFolder, "1.0", "com.standin.ballhop", "Ball Hop");
         Scenes.Register();
         SceneManager.LoadScene(LevelManager.mainSceneName);
         Frames(1f);
+    }
+
+    static void StartServer()
+    {
+        string settings = Resources.Load<TextAsset>("PluginManager/LocalSettings").text;
+        Server = new MakerServer(new Uri(System.Xml.Linq.XElement.Parse(settings).Element("xmlUrl").Value.Trim()).Port);
+        try { Server.Start(); }
+        catch (Exception e) { System.Console.WriteLine("(the stand-in server did not start: " + e.Message + ")"); }
     }
 
     public static void Frames(float seconds)
@@ -56,6 +68,7 @@ public static class Player
         {
             case "wait": Frames(float.Parse(arg, CultureInfo.InvariantCulture)); break;
             case "tap": Tap(arg); break;
+            case "swipe": Swipe(arg); break;
             case "click": Click(arg); break;
             case "type":
                 if (!DeviceDialogs.Type(arg) && !GUIInput.Type(arg)) System.Console.WriteLine("(no prompt is open)");
@@ -91,6 +104,20 @@ public static class Player
         Input.SetMouse(p, true);
         EngineLoop.Frame();
         Input.SetMouse(p, false);
+        Frames(0.1f);
+    }
+
+    // Presses at the first point, drags to the second over a sixth of a second and releases there.
+    static void Swipe(string arg)
+    {
+        float[] v = arg.Split(' ').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+        Vector3 from = new Vector3(v[0], v[1], 0), to = new Vector3(v[2], v[3], 0);
+        for (int i = 0; i <= 10; i++)
+        {
+            Input.SetMouse(Vector3.Lerp(from, to, i / 10f), true);
+            EngineLoop.Frame();
+        }
+        Input.SetMouse(to, false);
         Frames(0.1f);
     }
 

@@ -483,6 +483,7 @@ public class AmazonIAPProvider : MonoBehaviour
         {
             PMLogger.Log("RestoreInapp NOT NEEDED ON KINDLE");
         }
+        RestoreSuccessfull();
     }
 
     private bool TryGetInapp(string key, out string inapp)

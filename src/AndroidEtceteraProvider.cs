@@ -148,9 +148,8 @@ public class AndroidEtceteraProvider : MonoBehaviour
 			Debug.Log("[PM] Try To Show UpdatePopup");
 			OnFalseBackFromBackground();
 			PlayerPrefs.SetInt("updatePopupCounter", 1);
-			// The description fills the prompt field; the buttons "Wait" and "Update Now" must
-			// match the labels checked in OnPopupClick.
-			EtceteraAndroid.showAlertPrompt("What's new in " + actualVersion, string.Empty, string.Empty, updateDescription, "Wait", "Update Now");
+			// The buttons "Wait" and "Update Now" must match the labels checked in OnPopupClick.
+			EtceteraAndroid.showAlert("What's new in " + actualVersion, updateDescription, "Wait", "Update Now");
 		}
 	}
 

@@ -71,6 +71,7 @@ public class AndroidFlurryProvider : MonoBehaviour, IProvider, IAdsProvider, IVi
         // FlurryAnalytics instance init
         if (PM.Utils.PMLogger.DEBUG)
             PM.Utils.PMLogger.Log("[PM] [FL] START FLURRY INITIALIZE " + ids[0]);
+        InitNormal(parent, ids);
         videoSpace = ids[0];
         FlurryAndroidManager.spaceDidDismissEvent += delegate (string s) {
             if (PM.Utils.PMLogger.DEBUG)

@@ -115,6 +115,8 @@ public class AndroidMdotMProvider : MonoBehaviour, IProvider , IAdsProvider , IB
 		// is reported after the show call.
 		MdotMAndroid.showInterstitialAd();
 		OnInterstitialCachedSuccessfulEvent("MdotM");
+		// The plugin reports no close, so the ad is over for the manager once shown.
+		OnEndOfAd();
 	}
 	
 	private void AdClicked(){

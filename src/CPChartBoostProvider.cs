@@ -29,6 +29,8 @@ public class CPChartBoostProvider : MonoBehaviour, IProvider, IVideoAds
 		// This may find nothing. Caching and showing then do nothing until SetCBProvider supplies
 		// one.
 		cbProvider = (ChartBoostProvider)FindObjectOfType(typeof(ChartBoostProvider));
+		if(cbProvider!=null)
+			Relay();
 
 	}
 
@@ -44,6 +46,14 @@ public class CPChartBoostProvider : MonoBehaviour, IProvider, IVideoAds
 
 	public void SetCBProvider(ChartBoostProvider cb){
 		cbProvider = cb;
+		Relay();
+	}
+
+	// Chartboost shows what this provider asks for, so its video results are this provider's results.
+	void Relay(){
+		cbProvider.VideoWatchedWithSuccessEvent += amount => { if(VideoWatchedWithSuccessEvent!=null) VideoWatchedWithSuccessEvent(amount); };
+		cbProvider.FailWhileWathchingVideoEvent += () => { if(FailWhileWathchingVideoEvent!=null) FailWhileWathchingVideoEvent(); };
+		cbProvider.VideoWatchingCaneceledEvent += () => { if(VideoWatchingCaneceledEvent!=null) VideoWatchingCaneceledEvent(); };
 	}
 
 	#region IVideoAds Implementation

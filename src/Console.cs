@@ -237,10 +237,11 @@ public class Console : MonoBehaviour
                 int limit;
                 // A missing or non-numeric parameter leaves messagesToDisplay unchanged. The
                 // position array is reallocated either way, one slot longer than
-                // messagesToDisplay; labelText keeps its size here.
+                // messagesToDisplay; a new limit is bounded and labelText resized to it.
                 if (int.TryParse(PluginManager.GetLocalParameter("DEBUG_LIMIT"), out limit))
                 {
                     messagesToDisplay = limit;
+                    AdjustNumberOfMessagesToDisplay();
                 }
                 linePositionInScroll = new float[messagesToDisplay + 1];
             }
@@ -278,8 +279,18 @@ public class Console : MonoBehaviour
 
     void ShowConsole()
     {
-        // Only writes a log line. FinishSendLogProcess calls it after each mail attempt.
-        Debug.Log("CAN'T SHOW CONSOLE! OnGUI disabled!!! Add define: PM_USE_ON_GUI");
+        // FinishSendLogProcess calls it after each mail attempt.
+        show = true;
+    }
+
+    void OnGUI()
+    {
+        if (!PM.Utils.PMLogger.DEBUG) return;
+        if (!stylesPrepared) PrepareStyles();
+        if (show)
+            windowRect = GUI.Window(windowId, windowRect, ConsoleWindow, stringConsoleTitle, windowStyle);
+        else if (GUI.Button(rectDebug, stringDebug, buttonStyle))
+            ShowConsole();
     }
 
     /// <summary>

@@ -32,13 +32,28 @@ public class DFPProvider : MonoBehaviour, IProvider, IAdsProvider, IBannerProvid
 		if (AndroidAdMobProvider.Instance != null)
 		{
 			admob = AndroidAdMobProvider.Instance;
+			RelayAdMob();
 		}
 		else
 			AndroidAdMobProvider.AndroidAdMobReadyEvent += () =>
 			{
 				this.admob = AndroidAdMobProvider.Instance;
+				RelayAdMob();
 			};
 		if (PMLogger.DEBUG) PMLogger.Log("STOP DFP(AdX) INITIALIZE");
+	}
+
+	// AdMob shows what this provider asks for, so AdMob's results are this provider's results.
+	private void RelayAdMob()
+	{
+		admob.VideoWatchedWithSuccessEvent += amount => { if (VideoWatchedWithSuccessEvent != null) VideoWatchedWithSuccessEvent(amount); };
+		admob.FailWhileWathchingVideoEvent += () => { if (FailWhileWathchingVideoEvent != null) FailWhileWathchingVideoEvent(); };
+		admob.VideoWatchingCaneceledEvent += () => { if (VideoWatchingCaneceledEvent != null) VideoWatchingCaneceledEvent(); };
+		admob.EndOfAdEvent += OnEndOfAd;
+		admob.AdFailEvent += OnAdFail;
+		admob.BannerHideEvent += OnBannerHide;
+		admob.BannerIsNotShownEvent += OnBannerNotShown;
+		admob.ClickOnBannerEvent += tag => OnClickOnBanner();
 	}
 
 	public bool IsProviderEnable

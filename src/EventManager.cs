@@ -56,54 +56,67 @@ public class EventManager : MonoBehaviour
         {
             return;
         }
+        FlurryAndroid.logEvent(eventString);
     }
     
     public static void TrackGAEvent(GAEventType type)
     {
+        IOSGameAnalyticsProvider.LogEvent(new string[] { type.ToString() });
     }
 
     public static void TrackGAEvent(GAEventType type, string levelName)
     {
+        IOSGameAnalyticsProvider.LogEvent(new string[] { type.ToString(), levelName });
     }
     
     public static void TrackGAEvent(GAEventType type, bool val)
     {
+        IOSGameAnalyticsProvider.LogEvent(new string[] { type.ToString(), val.ToString() });
     }
 
     public static void TrackGAEvent(GAEventType type, int val)
     {
+        IOSGameAnalyticsProvider.LogEventWithValue(new string[] { type.ToString() }, val);
     }
 
     public static void TrackGAEvent(GAEventType type, string levelName, int progress, int crowns)
     {
+        IOSGameAnalyticsProvider.LogEvent(new string[] { type.ToString(), levelName, progress.ToString(), crowns.ToString() });
     }
 
     public static void TrackGAEvent(GAEventType type, string levelName, bool finished)
     {
+        IOSGameAnalyticsProvider.LogEvent(new string[] { type.ToString(), levelName, finished.ToString() });
     }
 
     public static void TrackGAEvent(GAEventType type, string levelName, int val)
     {
+        IOSGameAnalyticsProvider.LogEventWithValue(new string[] { type.ToString(), levelName }, val);
     }
 
     public static void TrackGAEvent(GAEventType type, MissionsManager.MissionType missionType, int missionValue, int levelID)
     {
+        IOSGameAnalyticsProvider.LogEvent(new string[] { type.ToString(), missionType.ToString(), missionValue.ToString(), levelID.ToString() });
     }
 
     public static void LogProgressionEvent(GAProgressionStatus status, int levelID)
     {
+        IOSGameAnalyticsProvider.LogProgressionEvent(status, "level", levelID.ToString(), string.Empty);
     }
 
     public static void LogProgressionMissionEvent(MissionsManager.MissionType missionType, GAProgressionStatus status)
     {
+        IOSGameAnalyticsProvider.LogProgressionEvent(status, "mission", missionType.ToString(), string.Empty);
     }
 
     public static void LogProgressionLevelUpEvent()
     {
+        IOSGameAnalyticsProvider.LogProgressionEvent(GAProgressionStatus.Complete, "level_up", string.Empty, string.Empty);
     }
 
     public static void LogResourcessEvent(GACurrencyDef currency, GAResourceFlowType flowType, ResourceItemType itemType, ResourceItemID itemID, int amunt)
     {
+        IOSGameAnalyticsProvider.LogResourcessEvent(flowType, currency.ToString(), amunt, itemType.ToString(), itemID.ToString());
     }
 
     public static void LogBusinessEvent()

@@ -45,15 +45,16 @@ public class GameTimer : MonoBehaviour {
     int addedSteps;
 
     void Awake() {
-        enabled = false;
         LevelManager.Instance.OnLevelUnload += Stop;
     }
 
-    // Subscribed after every Awake, so SceneLookManager has laid out the level's bricks first.
+    // Subscribed after every Awake, so SceneLookManager has laid out the level's bricks first. Disabled
+    // here, not in Awake: a behaviour disabled before its first frame never gets Start.
     void Start() {
         LevelManager.Instance.OnLevelLoadIsDone += HandleLevelLoadIsDone;
         GameManager.Instance.OnGameStart += HandleGameStart;
         GameManager.Instance.OnGameOver += Stop;
+        enabled = false;
     }
 
     void HandleLevelLoadIsDone(int levelID) {

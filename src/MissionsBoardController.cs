@@ -628,8 +628,8 @@ public class MissionsBoardController : MonoBehaviour
     }
 
     /// <summary>
-    /// Frames jump to the left and slide in. The loop tracks only frame 4, the slowest, so this
-    /// assumes at least five frames. At the end, every frame snaps to its exact slot.
+    /// Frames jump to the left and slide in. The loop tracks only the last frame, the slowest. At
+    /// the end, every frame snaps to its exact slot.
     /// </summary>
     IEnumerator ShowNewMissionsAnimCor()
     {
@@ -646,7 +646,7 @@ public class MissionsBoardController : MonoBehaviour
             {
                 missionFramesTrans[i].localPosition = Vector3.Lerp(missionFramesTrans[i].localPosition, showPoss[i], buttonsSpeed[i] * Time.unscaledDeltaTime);
 
-                if (i == 4)
+                if (i == missionFramesTrans.Length - 1)
                 {
                     if (Mathf.Abs(missionFramesTrans[i].localPosition.x) < 2f)
                     {

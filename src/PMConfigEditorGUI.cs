@@ -228,6 +228,16 @@ public class PMConfigEditorGUI : MonoBehaviour {
 	{
 		initialized = false;
 	}
+
+	void OnGUI()
+	{
+		if (hidden) return;
+		if (!initialized) {
+			CreateStyles();
+			initialized = true;
+		}
+		DisplayConfigEditorGUI();
+	}
 					
 	void DisplayConfigEditorGUI()
 	{

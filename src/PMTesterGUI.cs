@@ -261,7 +261,22 @@ public class PMTesterGUI : MonoBehaviour
 
     public void ShowTesterGUI()
     {
-        Debug.LogWarning("PMTesterGUI : CAN'T SHOW TesterGUI! OnGUI disabled!!! Add define: PM_USE_ON_GUI");
+        hidden = false;
+        ShowScreen();
+        ChangeDebugButtonPosition(true);
+        PlatformPluginManager.DisableTouchesforPMTesterGUI();
+        OnTesterGUIWasShown();
+    }
+
+    void OnGUI()
+    {
+        if (hidden) return;
+        if (!stylesPrepared) PrepareStyles();
+        DisplaySwitchScreenButtons();
+        if (GUI.Button(buttonArranger.NextButton(), "Force Debug", buttonStyle)) ForceDebug();
+        if (GUI.Button(buttonArranger.NextButton(), "Reset Inapps", buttonStyle)) ResetInapps();
+        if (GUI.Button(buttonArranger.NextButton(), "Clear Prefs", buttonStyle)) ClearAllPrefs();
+        if (GUI.Button(buttonArranger.NextButton(), "Quit", buttonStyle)) QuitGame();
     }
 
     private void Initialize(bool enable)
@@ -271,13 +286,12 @@ public class PMTesterGUI : MonoBehaviour
     }
 
     /// <summary>
-    /// The early return makes later calls only log. The events are subscribed and the four
+    /// The early return makes later calls do nothing. The events are subscribed and the four
     /// components added just once. Corners are computed before initialized is set, because
     /// ShowScreen and HideAllScreens check that flag before touching the panels.
     /// </summary>
     private void Initialize()
     {
-        Debug.LogWarning("PMTesterGUI : OnGUI disabled!!! Add define: PM_USE_ON_GUI");
         if (initialized) return;
 
         if (PMLogger.DEBUG) PMLogger.Log("Initialize.", PMLogLevel.NORMAL, this);

@@ -111,6 +111,12 @@ public class PMXmlDisplayGUI : MonoBehaviour
 		listWidth = Screen.width;
 	}
 
+	void OnGUI() {
+		if (!show || recalculating) return;
+		if (!stylesReady) PrepareStyles();
+		DisplayXmlDict();
+	}
+
 	private void PrepareStyles() {
 		fieldStyle = PMUtils.CreateStyle(GUI.skin.label, Color.white, TextAnchor.MiddleLeft);
 		backgroundStyle = PMUtils.CreateStyle(GUI.skin.box, backgroundColor, Color.white, TextAnchor.MiddleLeft);

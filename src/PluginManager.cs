@@ -26,6 +26,7 @@ public class PluginManager : PlatformPluginManager
 
     private const string VIDEO = "VIDEO";
     private const string INTER = "INTER";
+    private const string BANNER = "BANNER";
 
     private static PluginManager instance;
     private static bool started;
@@ -36,7 +37,7 @@ public class PluginManager : PlatformPluginManager
     private static PMAdSemafor videoSemafor, interSemafor;
     private static PMGameState gameState = PMGameState.main_menu;
     private static bool allAdsBlocked;
-    private static string videoTag, adTag;
+    private static string videoTag, adTag, videoVariant, bannerTag;
     private static int activityId;
     private static bool buying;
     private static List<Vector3> interactiveIconPlaces = new List<Vector3>();
@@ -255,6 +256,9 @@ public class PluginManager : PlatformPluginManager
             ads.EndOfAdEvent += () => EndAd(provider, false);
             ads.AdFailEvent += () => EndAd(provider, true);
         }
+        IBannerProvider banner = provider as IBannerProvider;
+        if (banner != null)
+            banner.BannerIsNotShownEvent += () => { if (bannerTag != null && providers[bannerTag] == provider) bannerTag = null; };
         IVideoTracking videoTracking = provider as IVideoTracking;
         if (videoTracking != null)
         {
@@ -331,10 +335,11 @@ public class PluginManager : PlatformPluginManager
         foreach (KeyValuePair<string, string> pair in remoteParams)
         {
             bool video = pair.Key.StartsWith("PM_" + VIDEO + "_SEQ");
-            if (video || pair.Key.StartsWith("PM_" + INTER + "_SEQ"))
+            bool banner = pair.Key.StartsWith("PM_" + BANNER + "_SEQ");
+            if (video || banner || pair.Key.StartsWith("PM_" + INTER + "_SEQ"))
             {
                 AdSequenceReader reader = new AdSequenceReader();
-                reader.LoadAdSequence(pair.Value, pair.Key, video ? PMSequenceType.video : PMSequenceType.interstitial);
+                reader.LoadAdSequence(pair.Value, pair.Key, video ? PMSequenceType.video : banner ? PMSequenceType.banner : PMSequenceType.interstitial);
                 sequences[pair.Key] = reader;
             }
         }
@@ -481,6 +486,7 @@ public class PluginManager : PlatformPluginManager
                 IVideoAds video = Provider<IVideoAds>(ad.Name);
                 if (video == null || !video.IsVideoEnable || !video.IsVideoAvailable() || videoSemafor.IsAdBanned(ad.Name)) continue;
                 videoTag = ad.Name;
+                videoVariant = variant;
                 Shown(ad, PMActivityType.video);
                 video.ShowVideoForCoin(variant);
                 return;
@@ -519,6 +525,53 @@ public class PluginManager : PlatformPluginManager
         }
     }
 
+    /// <summary>
+    /// Shows a banner at the position from the next provider of the variant's banner sequence
+    /// (PM_BANNER_SEQ[_variant]) that shows one; one banner at a time.
+    /// </summary>
+    public static bool ShowBanner(string variant, BannerPosition position)
+    {
+        AdSequenceReader reader = Sequence(BANNER, variant);
+        if (reader == null || !AdsAllowed(false) || bannerTag != null) return false;
+        for (int i = 0; i < reader.Count; i++)
+        {
+            Ad ad = reader.GetNextAd();
+            IBannerProvider banner = Provider<IBannerProvider>(ad.Name);
+            if (banner == null || !banner.IsBannerEnable || !banner.ShowBanner(position)) continue;
+            bannerTag = ad.Name;
+            ad.AdShowed();
+            if (PMLogger.DEBUG) PMLogger.Log("[PM] shows banner of " + ad.Name + " at " + position, PMLogLevel.NORMAL);
+            return true;
+        }
+        return false;
+    }
+
+    public static bool HideBanner()
+    {
+        IBannerProvider banner = bannerTag == null ? null : Provider<IBannerProvider>(bannerTag);
+        bannerTag = null;
+        return banner != null && banner.HideBanner();
+    }
+
+    /// <summary>
+    /// Opens the more-games page of the first provider of the variant's interstitial sequence
+    /// that has one (Chartboost's more apps, Everbadge...).
+    /// </summary>
+    public static bool ShowMoreGames(string variant)
+    {
+        AdSequenceReader reader = Sequence(INTER, variant);
+        if (reader == null || adTag != null) return false;
+        for (int i = 0; i < reader.Count; i++)
+        {
+            Ad ad = reader.GetNextAd();
+            IAdsProvider ads = Provider<IAdsProvider>(ad.Name);
+            if (ads == null || !ads.ShowMoreGames(variant)) continue;
+            if (PMLogger.DEBUG) PMLogger.Log("[PM] shows more games of " + ad.Name, PMLogLevel.NORMAL);
+            return true;
+        }
+        return false;
+    }
+
     private static void Shown(Ad ad, PMActivityType type)
     {
         ad.AdShowed();
@@ -532,6 +585,9 @@ public class PluginManager : PlatformPluginManager
         if (videoTag == null || !providers.ContainsKey(videoTag) || providers[videoTag] != provider) return false;
         if (failed) videoSemafor.BanAd(videoTag);
         videoTag = null;
+        // The shown video is used up: one that must be cached first is asked for the next.
+        IVideoAds video = (IVideoAds)provider;
+        if (video.Availability == PMVideoAvailability.after_cache) video.CacheVideo(videoVariant);
         PMActivityTracker.StopTrackPluginActivity(activityId);
         return true;
     }

@@ -79,7 +79,7 @@ public class PluginsBinding : MonoBehaviour
 
     private bool showVideoCorIsRunning;
 
-    private string[] videoVariants = { string.Empty, "MENU", "GAME", "MENU" };
+    private string[] videoVariants = { string.Empty, "MENU", "GAME", "MENU", "MENU" };
 
     private string[] inAppId = { "buyEnergy", "infinityEnergy", "smallDiamondsPack", "mediumDiamondsPack", "bigDiamondsPack" };
     private string[] debugPricesForEditor = { "$2.19 editor", "$5.49 editoreditor editor", "1.88 PLN", "22.88 PLN", "541.79 PLN" };

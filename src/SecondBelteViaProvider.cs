@@ -22,6 +22,12 @@ public class SecondBelteViaProvider : MonoBehaviour, IProvider, IVideoAds {
 		// Looked up once here; with no BelteViaProvider present every call below does nothing and
 		// no video is reported available.
 		belteVia = FindObjectOfType(typeof(BelteViaProvider)) as BelteViaProvider;
+		// BelteVia raises this slot's results on its own events: they are this provider's results.
+		if (belteVia != null) {
+			belteVia.VideoWatchedWithSuccessEvent += amount => { if (VideoWatchedWithSuccessEvent != null) VideoWatchedWithSuccessEvent(amount); };
+			belteVia.FailWhileWathchingVideoEvent += () => { if (FailWhileWathchingVideoEvent != null) FailWhileWathchingVideoEvent(); };
+			belteVia.VideoWatchingCaneceledEvent += () => { if (VideoWatchingCaneceledEvent != null) VideoWatchingCaneceledEvent(); };
+		}
 		if (PMLogger.DEBUG) PMLogger.Log("END Second BELTEVIA INITIALIZE");
 	}
 	

@@ -14,9 +14,7 @@ public class TextTranslator : MonoBehaviour {
     void Awake() {
         text = GetComponent<Text>();
         Translator.LanguageChanged += HandleLanguageChanged;
-        if (!string.IsNullOrEmpty(key)) {
-            UpdateText();
-        }
+        UpdateText();
     }
 
     void OnDestroy() {
@@ -33,7 +31,11 @@ public class TextTranslator : MonoBehaviour {
         UpdateText();
     }
 
+    // A text with no key yet keeps what it shows.
     void UpdateText() {
+        if (string.IsNullOrEmpty(key)) {
+            return;
+        }
         if (text == null) {
             text = GetComponent<Text>();
         }

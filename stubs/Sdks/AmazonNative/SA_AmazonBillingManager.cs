@@ -1,8 +1,10 @@
 // Stand-in for Stan's Assets Amazon Native billing manager: answers on a later frame, unpaid. Product data comes from
-// the store's Catalogue (SKUs not in it come back unavailable), a purchase fails as not paid, and the purchase
-// updates (restore) list only receipts of paid purchases, so none. Only a test sets Paid.
+// the store's Catalogue, read from AmazonNative/Catalogue.txt (the app's products as the store lists them; SKUs not in
+// it come back unavailable), a purchase fails as not paid, and the purchase updates (restore) list only receipts of
+// paid purchases, so none. Only a test sets Paid. Handlers of destroyed objects (an earlier run) are not called.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using StandIns;
 
@@ -33,6 +35,33 @@ public class SA_AmazonBillingManager
         unavailableSkus = new List<string>();
         availableItems = new Dictionary<string, SA_AmazonProductData>();
         listReceipts = new List<SA_AmazonReceipt>();
+        if (Catalogue.Count == 0) ReadCatalogue();
+    }
+
+    private static void ReadCatalogue()
+    {
+        for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+        {
+            string file = Path.Combine(d.FullName, "stubs", "Sdks", "AmazonNative", "Catalogue.txt");
+            if (!File.Exists(file)) continue;
+            foreach (string line in File.ReadAllLines(file))
+            {
+                string[] f = line.Split(';');
+                if (line.StartsWith("#") || f.Length < 5) continue;
+                Catalogue.Add(new SA_AmazonProductData { Sku = f[0], Price = f[1], Title = f[2], Description = f[3], ProductType = f[4] });
+            }
+            return;
+        }
+    }
+
+    private static void Raise<T>(Action<T> handlers, T response)
+    {
+        foreach (Action<T> h in handlers.GetInvocationList())
+        {
+            UnityEngine.Object target = h.Target as UnityEngine.Object;
+            if (target == null && h.Target is UnityEngine.Object) continue;
+            h(response);
+        }
     }
 
     public void Initialize(List<string> skus)
@@ -49,7 +78,7 @@ public class SA_AmazonBillingManager
                 else unavailableSkus.Add(sku);
             }
             Debug.Log("[billing] amazon product data: " + availableItems.Count + " available, " + unavailableSkus.Count + " unavailable");
-            OnGetProductDataReceived(new AMN_GetProductDataResponse { isSuccess = true });
+            Raise(OnGetProductDataReceived, new AMN_GetProductDataResponse { isSuccess = true });
         });
     }
 
@@ -59,7 +88,7 @@ public class SA_AmazonBillingManager
         StandInRunner.After(0f, () =>
         {
             Debug.Log("[billing] amazon purchase updates: " + listReceipts.Count + " receipts");
-            OnGetPurchaseProductsUpdatesReceived(new AMN_GetPurchaseProductsUpdateResponse { isSuccess = true });
+            Raise(OnGetPurchaseProductsUpdatesReceived, new AMN_GetPurchaseProductsUpdateResponse { isSuccess = true });
         });
     }
 
@@ -92,7 +121,7 @@ public class SA_AmazonBillingManager
                 response.isSuccess = true;
             }
             Debug.Log("[billing] amazon purchase " + sku + ": " + response.Status + (Paid ? string.Empty : " (not paid)"));
-            OnPurchaseProductReceived(response);
+            Raise(OnPurchaseProductReceived, response);
         });
     }
 }

@@ -206,30 +206,44 @@ namespace UnityEngine
             }
         }
 
-        static void DropDeadHandlers()
+        // As a new process would: the scripts' static flags, numbers and strings go back to the values they had
+        // when the first run started, and static delegates drop the handlers of destroyed objects.
+        static List<(System.Reflection.FieldInfo field, object value)> initialStatics;
+
+        static IEnumerable<System.Reflection.FieldInfo> ScriptStatics()
         {
             foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
             {
                 if (asm == typeof(Object).Assembly || asm.IsDynamic) continue;
-                bool usesEngine = false;
-                foreach (var r in asm.GetReferencedAssemblies()) if (r.Name == typeof(Object).Assembly.GetName().Name) usesEngine = true;
-                if (!usesEngine) continue;
+                var refs = asm.GetReferencedAssemblies();
+                if (!Array.Exists(refs, r => r.Name == typeof(Object).Assembly.GetName().Name) || Array.Exists(refs, r => r.Name == "xunit.core")) continue;
                 Type[] types;
                 try { types = asm.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, t => t != null); }
                 foreach (var t in types)
                 {
-                    if (t.ContainsGenericParameters) continue;
-                    foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-                    {
-                        if (f.IsInitOnly || f.IsLiteral || !typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                        var d = f.GetValue(null) as Delegate;
-                        if (d == null) continue;
-                        Delegate kept = null;
-                        foreach (var h in d.GetInvocationList())
-                            if (!(h.Target is Object o && o.destroyed)) kept = Delegate.Combine(kept, h);
-                        f.SetValue(null, kept);
-                    }
+                    if (t.ContainsGenericParameters || t.IsInterface) continue;
+                    foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                        if (!f.IsLiteral && !f.IsInitOnly) yield return f;
                 }
+            }
+        }
+
+        static void ReloadStatics()
+        {
+            if (initialStatics == null)
+            {
+                initialStatics = new List<(System.Reflection.FieldInfo, object)>();
+                foreach (var f in ScriptStatics())
+                    if (f.FieldType.IsValueType || f.FieldType == typeof(string)) initialStatics.Add((f, f.GetValue(null)));
+            }
+            else foreach (var s in initialStatics) s.field.SetValue(null, s.value);
+            foreach (var f in ScriptStatics())
+            {
+                if (!(f.GetValue(null) is Delegate d)) continue;
+                Delegate kept = null;
+                foreach (var h in d.GetInvocationList())
+                    if (!(h.Target is Object o && o.destroyed)) kept = Delegate.Combine(kept, h);
+                f.SetValue(null, kept);
             }
         }
 
@@ -257,12 +271,11 @@ namespace UnityEngine
             }
         }
 
-        // Clears every object, script, coroutine and timer (a new run in the same process). Static delegates
-        // drop the handlers of destroyed objects, as a new process would not have them.
+        // Clears every object, script, coroutine and timer and the scripts' statics (a new run in the same process).
         public static void Reset()
         {
             foreach (var go in GameObject.all.ToArray()) if (go.transform.parent == null) go.DestroyNow();
-            DropDeadHandlers();
+            ReloadStatics();
             GameObject.all.Clear();
             MonoBehaviour.live.Clear();
             coroutines.Clear(); invokes.Clear(); timers.Clear(); destroyQueue.Clear();

@@ -1,5 +1,5 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout): OnGUI runs once a frame; nothing is drawn, but every
-// label, box and button text drawn in a frame is recorded, and the player clicks a button or types into a text
+// label, box, button and text field text drawn in a frame is recorded, and the player clicks a button or types into a text
 // field through GUIInput. Layout options are taken and ignored.
 using System;
 using System.Collections.Generic;
@@ -78,7 +78,7 @@ namespace UnityEngine
         internal static string Field(string value)
         {
             string name = nextName ?? string.Empty;
-            Draw(null);
+            Draw(value);
             fields.Add(name);
             bool aimed = focused.Length > 0 && lastFields.Contains(focused) ? name == focused : true;
             if (text == null || !aimed) return value;

@@ -22,6 +22,7 @@ namespace UnityEngine
         private readonly Task<Reply> task;
         private Reply reply;
         private Texture2D tex;
+        private bool awaited;
 
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
@@ -61,11 +62,13 @@ namespace UnityEngine
             running.Remove(this);
         }
 
-        // Called at the start of each frame: requests that finished since the last frame become done now.
+        // Called at the start of each frame: requests that finished since the last frame become done now. A request
+        // is awaited once (up to 5 s), so one to this machine finishes in the frame after it was sent, as runs repeat.
         internal static void Frame()
         {
             foreach (WWW w in running.ToList())
             {
+                if (!w.awaited) { w.awaited = true; w.task.Wait(TimeSpan.FromSeconds(5)); }
                 if (!w.task.IsCompleted) continue;
                 running.Remove(w);
                 if (w.reply == null) w.reply = w.task.Result;
