@@ -12,6 +12,8 @@ public static class GameplayParts
     {
         Transform gameplayBoard = MainScene.Board(BoardManager.Board.gameplay).transform;
 
+        // Before the beat clock: its game-start hide must come before the first beat shows the particles.
+        BuildBgParticles();
         var timer = UIKit.Add<GameTimer>("GameTimer", null);
         timer.music = timer.gameObject.AddComponent<AudioSource>();
         var stepText = UIKit.Add<TextMesh>("DebugStepText", timer.transform);
@@ -217,6 +219,31 @@ public static class GameplayParts
             clip.SetCurve("", typeof(Transform), "localScale." + axis, AnimationCurve.Linear(0, from, length, to));
         anim.AddClip(clip, name);
         anim.playAutomatically = false;
+    }
+
+    // Background particles: a sprite and scales per level ID, the first particle cloned around it at start.
+    static void BuildBgParticles()
+    {
+        var manager = UIKit.Add<BgParticlesManager>("BgParticlesManager", null);
+        manager.bgWhitePlaneRend = UIKit.Add<SpriteRenderer>("BgParticlesWhitePlane", manager.transform);
+        var first = UIKit.Add<SpriteRenderer>("BgParticle", UIKit.Obj("BgParticles", manager.transform).transform);
+        first.gameObject.AddComponent<BgParticle>();
+        manager.firstParticle = first.gameObject;
+        manager.enableBgParticles = true;
+        manager.particlesCount = 12;
+        manager.fromPos = new Vector2(-40f, -30f);
+        manager.toPos = new Vector2(40f, 30f);
+        manager.gameplayCamera = MainScene.MainCamera;
+        int levels = Levels.Infos.Length;
+        manager.sprites = new Sprite[levels];
+        manager.minScales = new float[levels];
+        manager.maxScales = new float[levels];
+        for (int id = 0; id < levels; id++)
+        {
+            manager.sprites[id] = Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f));
+            manager.minScales[id] = 0.5f + 0.1f * id;
+            manager.maxScales[id] = 4f;
+        }
     }
 
     static void BuildParticles()

@@ -132,9 +132,18 @@ public static class Levels
         var editorScene = root.AddComponent<EditorSceneController>();
         editorScene.inputFileName = Names[id] + "Input";
 
-        MakeBackground(root.transform, id);
-        MakeSceneElement(root.transform, "Tower", bricks[6].transform.position + new Vector3(-12, 2, 0), 4);
-        MakeSceneElement(root.transform, "Rock", bricks[14].transform.position + new Vector3(12, 1, 0), 12);
+        GameObject scenery = MakeBackground(root.transform, id);
+        var elements = UIKit.Obj("SceneElements", root.transform).transform;
+        MakeSceneElement(elements, "Tower", bricks[6].transform.position + new Vector3(-12, 2, 0), 4);
+        MakeSceneElement(elements, "Rock", bricks[14].transform.position + new Vector3(12, 1, 0), 12);
+        MakeFog(root.transform);
+
+        // Hard mode (GameManager.useHardMode, the level button's extreme switch) hides what lies past the first turn.
+        var hardMode = root.AddComponent<HardModeManager>();
+        SetField(hardMode, "bricksParent", bricksParent.gameObject);
+        SetField(hardMode, "sceneryParent", scenery);
+        SetField(hardMode, "sceneElementsParent", elements.gameObject);
+        SetField(hardMode, "useTransition", true);
 
         SceneLookManager.InitLevelInEditor();
     }
@@ -188,7 +197,7 @@ public static class Levels
     }
 
     // Background blocks in zones under a BgControler (SceneLookManager.SetBgColors colours them per zone).
-    static void MakeBackground(Transform parent, int id)
+    static GameObject MakeBackground(Transform parent, int id)
     {
         var bg = UIKit.Obj("Bg", parent).transform;
         for (int z = 0; z < 5; z++)
@@ -198,10 +207,28 @@ public static class Levels
             {
                 var block = UIKit.Obj("Block" + k, zone, typeof(MeshFilter), typeof(MeshRenderer));
                 block.transform.position = new Vector3(-30 + 15 * k, -20 - 5 * z, 20 * z);
-                block.GetComponent<MeshRenderer>().material = UIKit.Material("Bg" + z, Tints[id]);
+                var material = UIKit.Material("Bg" + z, Tints[id]);
+                material.EnableKeyword("USE_COLOR");   // the game's unlit colour shader, which hard mode swaps for its fade
+                block.GetComponent<MeshRenderer>().material = material;
             }
         }
         bg.gameObject.AddComponent<BgControler>();
+        return bg.gameObject;
+    }
+
+    // The scene's fog (its lighting settings) and the snow under a pivot that turns; both thicken on step 8 and
+    // clear on step 20.
+    static void MakeFog(Transform parent)
+    {
+        RenderSettings.fog = true;
+        RenderSettings.fogStartDistance = 60f;
+        RenderSettings.fogEndDistance = 300f;
+        var fog = UIKit.Add<FogController>("Fog", parent);
+        fog.snowRenderer = UIKit.Add<ParticleSystem>("Snow", UIKit.Obj("SnowPivot", fog.transform).transform);
+        fog.changes = new[] {
+            new FogController.FogChange { onStep = 8, fogStartDistance = 10f, fogEndDistance = 80f, alpha = 0.8f, speed = 2f, rotationZ = 30f },
+            new FogController.FogChange { onStep = 20, fogStartDistance = 60f, fogEndDistance = 300f, alpha = 0f, speed = 1f },
+        };
     }
 
     static void MakeSceneElement(Transform parent, string name, Vector3 position, int step)

@@ -11,6 +11,7 @@ public class DragObserverPMGUI : MonoBehaviour
 	private ObserverColliderPMGUI current;
 	private ObserverTouchPMGUI touch = new ObserverTouchPMGUI();
 	private Vector3 lastWorldPosition;
+	private bool wasPressed;
 
 	void Awake()
 	{
@@ -33,11 +34,13 @@ public class DragObserverPMGUI : MonoBehaviour
 	{
 		Vector3 screenPosition;
 		bool pressed = GetPointer(out screenPosition);
+		bool began = pressed && !wasPressed;
+		wasPressed = pressed;
 
 		if (current == null)
 		{
 			// A drag starts on the press that hits an observed collider.
-			if (pressed)
+			if (began)
 			{
 				current = HitObserver(screenPosition);
 				if (current != null)

@@ -106,6 +106,8 @@ public class PMFPS : PMCounter
     protected override void Show()
     {
         show = true;
+        // Hide disabled the tap area; a shown box takes taps again.
+        GetComponent<PMTouchArea>().Enable();
         Reset();
         RecalculateScreen();
     }

@@ -232,6 +232,12 @@ namespace UnityEngine
         {
             if (initialStatics == null)
             {
+                // The scripts' assemblies that no code has touched yet (the SDK stand-ins) are loaded first, so
+                // their statics are in the snapshot too.
+                for (int i = 0; i < 2; i++)
+                    foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+                        foreach (var r in asm.GetReferencedAssemblies())
+                            try { System.Reflection.Assembly.Load(r); } catch (System.IO.IOException) { }
                 initialStatics = new List<(System.Reflection.FieldInfo, object)>();
                 foreach (var f in ScriptStatics())
                     if (f.FieldType.IsValueType || f.FieldType == typeof(string)) initialStatics.Add((f, f.GetValue(null)));
@@ -283,6 +289,7 @@ namespace UnityEngine
             activeSceneName = "";
             quitRequested = false;
             Time.Reset();
+            Random.InitState(12345);
             EngineHooks.RunReset();
         }
     }

@@ -286,6 +286,7 @@ namespace UnityEngine
 
     public static class Random
     {
+        // A fixed seed at every start (EngineLoop.Reset too), so runs repeat exactly.
         static System.Random rng = new System.Random(12345);
         public static void InitState(int seed) { rng = new System.Random(seed); }
         public static int seed { set { InitState(value); } }

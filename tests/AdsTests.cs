@@ -1,0 +1,93 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// P2 to P6: ads and cross promotion through the plugin manager, its ad sequences and the real providers.
+public class AdsTests
+{
+    static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
+
+    // P2: each diamonds-for-a-video press asks PluginsBinding for a video; the manager takes the next network of
+    // the MENU sequence that has one, the provider shows it and its reward reaches the game. Wrappers (DFP over
+    // AdMob, CP over Chartboost, BelteVia's second slot) report through their own tags.
+    [Fact]
+    public void RewardedVideosComeFromEveryNetworkOfTheSequenceInTurn()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 4", "click DiamondShop", "wait 1");
+        string seen = game.Run(Enumerable.Range(0, 14).SelectMany(i => new[] { "click DiamondsForVideo", "wait 2.5" }).Append("look").ToArray());
+        string[] order = { "AM", "AL", "AC", "AS", "DFP", "FL", "LB", "VU", "CB", "CP", "FAN", "SS", "BV", "BV2" };
+        string shown = string.Join(" ", Regex.Matches(seen, @"shows video of (\w+) for PM_VIDEO_SEQ_MENU").Select(m => m.Groups[1].Value));
+        Assert.Equal(string.Join(" ", order), shown);
+        Assert.Equal(14, Count(seen, "VideoWatchedWithSuccess addDiamonds"));
+        Assert.Contains("[ads] beltevia shows video standin_video_2", seen);
+        Assert.Contains("text Diamonds: 140", seen);
+    }
+
+    // P3: the game-over ad is asked for every _GAME_END_GAME_AD_INTERVAL (2) attempts, as GameManager asks at each
+    // game over; each time the next cached provider of the GAMEOVER_AD sequence shows its interstitial.
+    [Fact]
+    public void GameOverInterstitialsComeEverySecondAttemptFromTheSequence()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 4");
+        string seen = "";
+        for (int i = 0; i < 28; i++)
+        {
+            PluginsBinding.Instance.ShowGameEndAd(0.5f);
+            seen += game.Run("wait 2.5");
+        }
+        seen += game.Run("look");
+        string all = game.Output;
+        Assert.Equal(14, Count(all, "ShowGameEndAd: True"));
+        Assert.Equal(14, Count(all, "ShowGameEndAd: False"));
+        foreach (string tag in new[] { "AM", "AS", "DFP", "AL", "LB", "CB", "FAN", "AZ", "MM" })
+            Assert.Contains("[PM] shows interstitial of " + tag + " for PM_INTER_SEQ_GAMEOVER_AD", all);
+    }
+
+    // P3: the ads that stay open until answered: the native ad (closed by its button, then by the back key), the
+    // link popup (its link opened) and the rate-this-app popup; each answer ends the ad, so the next one can show.
+    [Fact]
+    public void NativeLinkAndRateAdsStayUntilAnsweredThenTheSequenceGoesOn()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 4");
+        var answers = new System.Collections.Generic.Queue<string>(new[] { "click Close", "key Escape" });
+        int answered = 0;
+        for (int i = 0; i < 40 && answered < 4; i++)
+        {
+            int from = game.Output.Length;
+            PluginManager.CacheAdWithVariant("GAMEOVER_AD");
+            PluginManager.ShowCachedAdWithVariant("GAMEOVER_AD");
+            game.Run("wait 1.5");
+            Match shown = Regex.Match(game.Output.Substring(from), @"shows interstitial of (NA|LP|RTA) ");
+            if (!shown.Success) continue;
+            string tag = shown.Groups[1].Value;
+            if (tag == "NA" && answers.Count == 0) continue;
+            game.Run(tag == "NA" ? answers.Dequeue() : tag == "LP" ? "click Get it now!" : "click 4 stars", "wait 0.5");
+            answered++;
+        }
+        string all = game.Output;
+        Assert.Equal(4, answered);
+        Assert.Equal(2, Count(all, "[PM] shows interstitial of NA for"));
+        Assert.Contains("market://details?id=com.standin.ballhop2", all);
+        Assert.Contains("[PM] shows interstitial of RTA for", all);
+        Assert.Contains("[PM] shows interstitial of EA for", all);
+    }
+
+    // P4: a banner shows at a position from the banner sequence and hides again.
+    [Fact]
+    public void BannersShowAndHideThroughEachBannerProvider()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 4");
+        string seen = "";
+        for (int i = 0; i < 9; i++)
+        {
+            Assert.True(PluginManager.ShowBanner("MENU", BannerPosition.bottom_center), "banner " + i);
+            seen += game.Run("wait 1");
+            Assert.True(PluginManager.HideBanner(), "hide " + i);
+            seen += game.Run("wait 1");
+        }
+    }
+}
