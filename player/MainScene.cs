@@ -379,6 +379,43 @@ public static class MainScene
         // the corners top left, top right, bottom right, bottom left while the remote PM_TESTER_GUI_ON is TRUE.
         UIKit.Add<PMTesterGUI>("PMTesterGUI", pluginManager.transform).Sequence = "TL;TR;BR;BL;";
         UIKit.Add<PMFPS>("PMFPS", pluginManager.transform);
+        BuildHouseBanner();
+    }
+
+    // The maker's house banners (ValvitixBanner, found by FindObjectOfType): its own orthographic camera far off the
+    // game's, a full-screen banner with its close button and a small banner, hit on layer 31 through that camera.
+    static void BuildHouseBanner()
+    {
+        var rig = new GameObject("ValvitixBanner");
+        rig.SetActive(false);
+        rig.transform.position = new Vector3(5000, 0, -10);
+        var camera = rig.AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.orthographicSize = 1.5f;
+        camera.depth = 5;
+        var banner = rig.AddComponent<ValvitixBanner>();
+        banner.ValvitixCamera = camera;
+        banner.landscapeOrientation = false;
+        float height = 3f, width = height * Screen.width / Screen.height;
+        banner.ValvitixScreen = UIKit.Obj("Screen", rig.transform, typeof(MeshFilter), typeof(MeshRenderer));
+        banner.ValvitixScreen.transform.localPosition = new Vector3(0, 0, 12);
+        banner.ValvitixScreen.transform.localScale = new Vector3(width, height, 0.1f);
+        banner.ValvitixFullScreenBanner = UIKit.Obj("FullScreenBanner", rig.transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider));
+        banner.ValvitixFullScreenBanner.transform.localPosition = new Vector3(0, 0, 11);
+        banner.ValvitixFullScreenBanner.transform.localScale = new Vector3(width, height, 0.1f);
+        // The close button sits in the full-screen banner's top right corner (screen pixels about 970, 1825).
+        banner.ValvitixCloseButton = UIKit.Obj("CloseButton", banner.ValvitixFullScreenBanner.transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider));
+        banner.ValvitixCloseButton.transform.localPosition = new Vector3(0.4f, 0.45f, -5f);
+        banner.ValvitixCloseButton.transform.localScale = new Vector3(0.1f, 0.06f, 1f);
+        banner.TopLeftPoint = UIKit.Obj("TopLeftPoint", rig.transform);
+        banner.TopLeftPoint.transform.localPosition = new Vector3(-width / 2, height / 2, 10);
+        banner.ValvitixSmallBannerTopLeftPoint = UIKit.Obj("SmallBannerTopLeftPoint", banner.TopLeftPoint.transform, typeof(BoxCollider));
+        banner.ValvitixSmallBanner = UIKit.Obj("SmallBanner", banner.ValvitixSmallBannerTopLeftPoint.transform, typeof(MeshFilter), typeof(MeshRenderer));
+        banner.Lights = UIKit.Obj("Lights", rig.transform, typeof(MeshFilter), typeof(MeshRenderer));
+        banner.Lights.transform.localPosition = new Vector3(0, 0, 13);
+        banner.Lights.GetComponent<Renderer>().material = UIKit.Material("ValvitixLights", new Color(0, 0, 0, 0));
+        foreach (Transform part in rig.GetComponentsInChildren<Transform>(true)) part.gameObject.layer = 31;
+        rig.SetActive(true);
     }
 
     // Links between the parts, made once every part is built.

@@ -40,7 +40,6 @@ public class PluginManager : PlatformPluginManager
     private static string videoTag, adTag, videoVariant, bannerTag;
     private static int activityId;
     private static bool buying;
-    private static List<Vector3> interactiveIconPlaces = new List<Vector3>();
     private static AmazonIAPProvider store;
     private static AndroidGameCenterProvider gameCenter;
     private static AndroidEtceteraProvider etcetera;
@@ -343,7 +342,67 @@ public class PluginManager : PlatformPluginManager
                 sequences[pair.Key] = reader;
             }
         }
+        PM.MoreGames.PMMGAppList.mgAppList = ReadMoreGames(GetRemoteParameter("PM_MG_APPS"));
+        PM.MoreGames.PMMGAppList.mgBannerList = ReadMoreGames(GetRemoteParameter("PM_MG_BANNERS"));
+        LoadCrossPromoCampaign();
         OnConfigurationWasChanged();
+    }
+
+    /// <summary>
+    /// The More Games window's games (PM_MG_APPS icons, PM_MG_BANNERS banners): a JSON list of objects
+    /// with PMMGAppInfo's fields.
+    /// </summary>
+    private static List<PM.MoreGames.PMMGAppInfo> ReadMoreGames(string json)
+    {
+        var apps = new List<PM.MoreGames.PMMGAppInfo>();
+        List<object> list = MiniJSON.Json.Deserialize(json) as List<object>;
+        if (list == null) return apps;
+        foreach (object entry in list)
+        {
+            Dictionary<string, object> app = entry as Dictionary<string, object>;
+            if (app == null) continue;
+            int priority;
+            int.TryParse(Field(app, "priority"), out priority);
+            apps.Add(new PM.MoreGames.PMMGAppInfo { appId = Field(app, "appId"), priority = priority, name = Field(app, "name"),
+                iconUrl = Field(app, "iconUrl"), bannerUrl = Field(app, "bannerUrl"), link = Field(app, "link") });
+        }
+        return apps;
+    }
+
+    private static string Field(Dictionary<string, object> values, string key)
+    {
+        object value;
+        return values.TryGetValue(key, out value) && value != null ? value.ToString() : null;
+    }
+
+    /// <summary>
+    /// A remote key holding ADS_CAMPAIGN gives the URL of a cross-promo campaign XML (as PMConfigEditorGUI
+    /// shows it): "applications" (a JSON list in PMCrossPromoCampaign's entry layout), "domain" (put before the
+    /// creatives' paths) and "tracker" (put before the links). The campaign feeds the interactive icons.
+    /// </summary>
+    private static void LoadCrossPromoCampaign()
+    {
+        foreach (KeyValuePair<string, string> pair in remoteParams)
+        {
+            if (!pair.Key.Contains("ADS_CAMPAIGN") || pair.Value == string.Empty) continue;
+            string name = pair.Key;
+            PMXmlDownloader downloader = Instance.GetComponent<PMXmlDownloader>();
+            if (downloader == null) downloader = Instance.gameObject.AddComponent<PMXmlDownloader>();
+            downloader.XmlDownloadedEvent = (url, campaign) =>
+            {
+                string apps, domain, tracker;
+                campaign.TryGetValue("applications", out apps);
+                campaign.TryGetValue("domain", out domain);
+                campaign.TryGetValue("tracker", out tracker);
+                PMInteractiveIconsManager.Campaign = new PMCrossPromoCampaign(name, MiniJSON.Json.Deserialize(apps) as List<object>, domain, tracker);
+                if (FindObjectOfType<CrossPromoAdsManager>() == null)
+                    new GameObject("CrossPromoAdsManager").AddComponent<CrossPromoAdsManager>().transform.SetParent(Instance.transform);
+                Debug.Log("[PM] cross-promo campaign " + name + " loaded from " + url);
+            };
+            downloader.XmlDownloadFailedEvent = (url, error) => Debug.LogWarning("[PM] cross-promo campaign not loaded from " + url + ": " + error);
+            downloader.DownloadXml(pair.Value);
+            return;
+        }
     }
 
     #endregion
@@ -388,10 +447,9 @@ public class PluginManager : PlatformPluginManager
         else Application.OpenURL("market://details?id=" + appId);
     }
 
-    // Nothing but this game is installed on this device.
     public static bool AppIsInstalled(string appId)
     {
-        return false;
+        return PMNativeUtils.HasAppInstalledById(appId);
     }
 
     /// <summary>
@@ -399,12 +457,12 @@ public class PluginManager : PlatformPluginManager
     /// </summary>
     public static void RegisterInteractiveIconPlace(int x, int y, int size)
     {
-        interactiveIconPlaces.Add(new Vector3(x, y, size));
+        PMInteractiveIconsManager.RegisterIconPlace(x, y, size);
     }
 
     public static void UnregisterInteractiveIconPlace(int x, int y, int size)
     {
-        interactiveIconPlaces.RemoveAll(place => place.x == x && place.y == y);
+        PMInteractiveIconsManager.UnregisterIconPlace(x, y);
     }
 
     #endregion
@@ -555,13 +613,13 @@ public class PluginManager : PlatformPluginManager
 
     /// <summary>
     /// Opens the more-games page of the first provider of the variant's interstitial sequence
-    /// that has one (Chartboost's more apps, Everbadge...).
+    /// that has one (Chartboost's more apps, Everbadge...); with none, the house More Games window.
     /// </summary>
     public static bool ShowMoreGames(string variant)
     {
         AdSequenceReader reader = Sequence(INTER, variant);
-        if (reader == null || adTag != null) return false;
-        for (int i = 0; i < reader.Count; i++)
+        if (adTag != null) return false;
+        for (int i = 0; reader != null && i < reader.Count; i++)
         {
             Ad ad = reader.GetNextAd();
             IAdsProvider ads = Provider<IAdsProvider>(ad.Name);
@@ -569,7 +627,8 @@ public class PluginManager : PlatformPluginManager
             if (PMLogger.DEBUG) PMLogger.Log("[PM] shows more games of " + ad.Name, PMLogLevel.NORMAL);
             return true;
         }
-        return false;
+        PM.MoreGames.ValvitixMoreGamesWindowManager.Instance.ShowMoreGames();
+        return true;
     }
 
     private static void Shown(Ad ad, PMActivityType type)

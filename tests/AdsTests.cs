@@ -90,4 +90,70 @@ public class AdsTests
             seen += game.Run("wait 1");
         }
     }
+
+    // P5: a variant with no more-games network opens the house More Games window with the config's games: icons
+    // loaded from the server in priority order, this game itself (installed) left out, the banner shown; an icon
+    // opens its store page; the window closes by its button and, opened again, by the back key.
+    [Fact]
+    public void MoreGamesWindowShowsTheConfigsGamesAndClosesByButtonAndBackKey()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 4");
+        Assert.True(PluginManager.ShowMoreGames("WINDOW"));
+        string seen = game.Run("wait 1", "look");
+        var window = PM.MoreGames.ValvitixMoreGamesWindowManager.Instance;
+        Assert.True(window.AMMoreGamecCanvas.enabled);
+        Assert.Contains("text AppName: Ball Hop 2\ntext AppName: Beat Run\n", seen.Replace("\r", ""));
+        Assert.DoesNotContain("text AppName: Ball Hop\n", seen.Replace("\r", ""));
+        Assert.True(window.banner.isSetUp);
+        seen = game.Run("click AppPortrait(Clone)", "click Close", "look");
+        Assert.Contains("[device] open URL market://details?id=com.standin.ballhop2", seen);
+        Assert.DoesNotContain("text AppName:", seen);
+        Assert.False(window.gameObject.activeSelf);
+        PluginManager.ShowMoreGames("WINDOW");
+        Assert.Contains("text AppName: Beat Run", game.Run("wait 1", "look"));
+        seen = game.Run("key Escape", "look");
+        Assert.DoesNotContain("text AppName:", seen);
+        Assert.False(window.gameObject.activeSelf);
+    }
+
+    // P6: the campaign that the config's PM_CP_ADS_CAMPAIGN points at picks the next app (this game, installed, never),
+    // the app with a video, a banner and a screen ad; the device's cross-promo video callbacks raise their events;
+    // the house full-screen banner shows and its close button closes it; an interactive icon's tap opens its app.
+    [Fact]
+    public void CrossPromoCampaignPicksAppsAndItsVideoBannerAndIconsWork()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 4");
+        PMCrossPromoCampaign campaign = PMInteractiveIconsManager.Campaign;
+        Assert.Equal("com.standin.ballhop2", campaign.GetNextCrossPromo().appId);
+        PMCrossPromoApplication video = campaign.GetNextCrossPromoWithVideo();
+        Assert.Equal("com.standin.beatrun", video.appId);
+        Assert.Equal(0.5f, video.videoAds[0].chance);
+        Assert.EndsWith("files/cp_banner_ballhop2.png", campaign.GetNextCrossPromoWithBanner().banners[0].link);
+        Assert.EndsWith("files/cp_screen_beatrun.png", campaign.GetNextCrossPromoWithScreenAd().screenAds[0].link);
+
+        int videoEvents = 0;
+        CrossPromoAdsManager videoManager = UnityEngine.Object.FindObjectOfType<CrossPromoAdsManager>();
+        videoManager.CrossPromoAdsManagerVideoSuccessEvent += () => videoEvents++;
+        videoManager.CrossPromoAdsManagerVideoCloseEvent += () => videoEvents++;
+        com.unity3d.player.UnityPlayer.UnitySendMessage("CrossPromoAdsManager", "VideoSuccess", "");
+        com.unity3d.player.UnityPlayer.UnitySendMessage("CrossPromoAdsManager", "VideoClose", "");
+        Assert.Equal(2, videoEvents);
+
+        ValvitixBanner.Instance.ShowFullScreen();
+        Assert.True(ValvitixBanner.Instance.ValvitixFullScreenBanner.activeSelf);
+        int closed = 0;
+        ValvitixBanner.Instance.EndOfFullscreenAdEvent += () => closed++;
+        game.Run("tap 970 1825");
+        Assert.Equal(1, closed);
+        Assert.False(ValvitixBanner.Instance.ValvitixFullScreenBanner.activeSelf);
+
+        UnityEngine.Object.FindObjectOfType<InteractiveIconsProvider>().ShowBanner(BannerPosition.bottom_center);
+        string seen = game.Run("wait 0.5", "tap 540 94");
+        Assert.Contains("[device] open URL market://details?id=com.standin.ballhop2", seen);
+        UnityEngine.Object.FindObjectOfType<InteractiveIconsProvider>().HideBanner();
+        game.Run("wait 0.5");
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<PMInteractiveIconController>());
+    }
 }

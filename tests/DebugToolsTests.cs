@@ -223,4 +223,23 @@ public class DebugToolsTests : IDisposable
         string seen = game.Run("wait 0.1", "click Get App Version");
         Assert.Contains("App Verssion: 1.0", seen);
     }
+
+    // The house banners' test buttons (ValvitixBannerGUI) drive the scene's ValvitixBanner: the full-screen banner,
+    // the small banner in its place, and a step of the test sequence (code 1: full screen again).
+    [Fact]
+    public void TheHouseBannerButtonsShowTheFullScreenAndSmallBanners()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 1");
+        new GameObject("ValvitixBannerGUI").AddComponent<ValvitixBannerGUI>();
+        ValvitixBanner banner = ValvitixBanner.Instance;
+        game.Run("wait 0.1", "click ValvitixFullScreen");
+        Assert.True(banner.ValvitixFullScreenBanner.activeSelf);
+        game.Run("click ValvitixSmallBanner");
+        Assert.False(banner.ValvitixFullScreenBanner.activeSelf);
+        Assert.True(banner.ValvitixSmallBannerTopLeftPoint.activeSelf);
+        game.Run("click Sequence test (122333444455555)");
+        Assert.True(banner.ValvitixFullScreenBanner.activeSelf);
+        Assert.False(banner.ValvitixSmallBannerTopLeftPoint.activeSelf);
+    }
 }

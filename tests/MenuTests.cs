@@ -202,4 +202,107 @@ public class MenuTests
         Assert.Contains("[playgames] shows leaderboard", seen);
         Assert.Contains("[playgames] shows achievements", seen);
     }
+
+    // The winning taps on Ocean, from the level select.
+    static readonly string[] OceanWin = { "tap 540 900", "wait 2.43", "tap", "wait 1.88", "tap", "wait 1.88", "tap", "wait 4.38", "tap", "wait 2.38", "tap", "wait 8" };
+
+    static void SaveAfterQuit(System.Action write)
+    {
+        write();
+        PlayerPrefs.Save();
+    }
+
+    // G14 and G19: once the saved deadline has passed, a relaunch draws a new set; played missions and a skipped one
+    // open the chest, whose XP with the collected missions' raises the player level, reported to the leaderboard.
+    [Fact]
+    public void TheTimerBringsANewSetWhoseChestRaisesThePlayerLevel()
+    {
+        var first = new PlayerSession();
+        first.Run("wait 3");
+        first.Run(OceanWin);
+        first.Quit();
+        int now = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        SaveAfterQuit(() => GameDataManager.SetInt(GameDataManager.PrefsType.nextMissionsChangeTime, now - 60));
+
+        var game = new PlayerSession(first.DataFolder);
+        string seen = game.Run("wait 3", "click Leaderboard", "wait 0.5", "click Missions", "wait 1", "look");
+        Assert.Contains("text Description: Get 3 crowns in \"Ocean\"", seen);
+        Assert.Contains("text Description: Make a combo 0 in \"Island\"", seen);
+        Assert.DoesNotContain("Travel 300 tiles", seen);
+        Assert.True(GameDataManager.GetInt(GameDataManager.PrefsType.nextMissionsChangeTime) > now);
+        // One tap on Island makes its combo; winning Ocean gets its crowns and the perfect taps; a video skips the fourth.
+        game.Run("key Escape", "wait 1.2", "swipe 900 1000 200 1000", "wait 1", "tap 540 900", "wait 2.43", "tap", "wait 8", "click Menu", "wait 1.5", "swipe 200 1000 900 1000", "wait 1");
+        game.Run(OceanWin);
+        seen = game.Run("click Missions", "wait 1", "click Skip", "wait 3", "look");
+        Assert.Equal(4, MissionsManager.Instance.DoneMissionsCount);
+        Assert.Contains("text Text: OPEN CHEST", seen);
+        seen = game.Run("click OpenChest", "wait 6");
+        Assert.False(MissionsManager.Instance.WaitingForOpenChest);
+        Assert.Equal(2, MissionsManager.Instance.PlayerLevel);
+        Assert.Contains("[playgames] ReportScore CgkIstandin_leaderboard_level 2", seen);
+    }
+
+    // G16: a language chosen on the languages board is saved and its marker lights (LanguageChanged); texts stay
+    // English, the only language of Resources/Translations.txt.
+    [Fact]
+    public void AChosenLanguageIsSavedAndAnnounced()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 2", "click Settings", "wait 1", "click Languages", "wait 1", "click Polish", "wait 0.5");
+        Assert.True(Find("Polish").transform.Find("LangEnabled").GetComponent<Image>().enabled);
+        Assert.False(Find("English").transform.Find("LangEnabled").GetComponent<Image>().enabled);
+        game.Quit();
+        game = new PlayerSession(game.DataFolder);
+        game.Run("wait 1");
+        Assert.Equal("Polish", PlayerPrefs.GetString("usedLanguage"));
+    }
+
+    // G17: with three other levels done, winning Ocean asks for a rating once; Yes opens the store page.
+    [Fact]
+    public void TheRatePromptShowsOnceWhenDueAndYesOpensTheStore()
+    {
+        var setup = new PlayerSession();
+        setup.Run("wait 1");
+        setup.Quit();
+        SaveAfterQuit(() =>
+        {
+            foreach (string level in new[] { "_island", "_castle", "_desert" })
+                GameDataManager.Instance.SetIntPerLevelPrefs(GameDataManager.PrefsType.progress, level, 100);
+        });
+        var game = new PlayerSession(setup.DataFolder);
+        game.Run("wait 3");
+        game.Run(OceanWin);
+        Assert.Equal(BoardManager.Board.rateMe, BoardManager.Instance.currentBoard);
+        Assert.Contains("[device] open URL amzn://apps/android?p=com.standin.ballhop", game.Run("click Yes", "wait 1"));
+        Assert.Equal(BoardManager.Board.gameOver, BoardManager.Instance.currentBoard);
+        game.Run("click Menu", "wait 1.5");
+        game.Run(OceanWin);
+        Assert.Equal(BoardManager.Board.gameOver, BoardManager.Instance.currentBoard);
+    }
+
+    // G19: a win reports its level and crown achievements, the last level done all levels, a level-up past 10 its own.
+    [Fact]
+    public void WinsAllLevelsAndLevelUpsUnlockAchievements()
+    {
+        var setup = new PlayerSession();
+        setup.Run("wait 1");
+        setup.Quit();
+        SaveAfterQuit(() =>
+        {
+            foreach (string level in new[] { "_island", "_castle", "_desert", "_lava", "_winter", "_cave" })
+                GameDataManager.Instance.SetIntPerLevelPrefs(GameDataManager.PrefsType.progress, level, 100);
+            GameDataManager.SetInt(GameDataManager.PrefsType.playerLevel, 10);
+            GameDataManager.SetInt(GameDataManager.PrefsType.exp, 3900);
+        });
+        var game = new PlayerSession(setup.DataFolder);
+        string seen = game.Run("wait 2", "click Leaderboard", "wait 0.5");
+        seen += game.Run(OceanWin);
+        Assert.Contains("[playgames] achievement CgkIstandin_achi_01 unlocked", seen);
+        // The win made the Ocean combo mission; its 100 XP fills level 10.
+        seen = game.Run("click No", "wait 1", "click Missions", "wait 1", "click Collect", "wait 3");
+        Assert.Equal(11, MissionsManager.Instance.PlayerLevel);
+        Assert.Contains("[playgames] achievement CgkIstandin_achi_10 unlocked", seen);
+        seen = game.Run("key Escape", "wait 1.2", "click Menu", "wait 1.5", "click Achievements", "wait 0.5");
+        Assert.Matches(@"shows achievements.*(?=.*CgkIstandin_achi_02=100%)(?=.*CgkIstandin_achi_12=100%)", seen);
+    }
 }

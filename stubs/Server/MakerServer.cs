@@ -1,7 +1,8 @@
 // Stand-in for the maker's servers, as one small HTTP server on 127.0.0.1 over its data folder (data/, copied
 // beside the program as ServerData/): the remote config XML (XmlLoader), the reward-code service (PMRewardForCode:
 // GET .../send?code=&t=&r=md5(privkey_code_t), the key being the config's PM_REWARD_PRIVKEY) and the share-picture
-// upload (FacebookProvider: a form with r, auth=md5(salt+r) and image; answers the picture's URL, or NOPE).
+// upload (FacebookProvider: a form with r, auth=md5(salt+r) and image; answers the picture's URL, or NOPE), and the
+// files of data/files/ at /files/NAME (the More Games icons and banners, the cross-promo campaign and its pictures).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,6 +42,9 @@ namespace StandIns
             WebApplication web = builder.Build();
             web.MapGet("/RemoteConfig.xml", () => Results.Bytes(File.ReadAllBytes(Path.Combine(dataFolder, "RemoteConfig.xml")), "text/xml"));
             web.MapGet("/rewards/send", (HttpRequest q) => Results.Json(Redeem(q.Query["code"], q.Query["t"], q.Query["r"]), asWritten));
+            web.MapGet("/files/{name}", (string name) => File.Exists(Path.Combine(dataFolder, "files", Path.GetFileName(name)))
+                ? Results.Bytes(File.ReadAllBytes(Path.Combine(dataFolder, "files", Path.GetFileName(name))), name.EndsWith(".png") ? "image/png" : "text/xml")
+                : Results.NotFound());
             web.MapPost("/screenshot", Upload);
             web.MapGet("/shared/{n:int}.jpg", (int n) => n < pictures.Count ? Results.Bytes(pictures[n], "image/jpeg") : Results.NotFound());
             web.StartAsync().GetAwaiter().GetResult();

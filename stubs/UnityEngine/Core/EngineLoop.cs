@@ -206,15 +206,15 @@ namespace UnityEngine
             }
         }
 
-        // As a new process would: the scripts' static flags, numbers and strings go back to the values they had
-        // when the first run started, and static delegates drop the handlers of destroyed objects.
+        // As a new process would: the scripts' static flags, numbers, strings and lazily made objects go back to
+        // the values they had when the first run started, and static delegates drop the handlers of destroyed objects.
         static List<(System.Reflection.FieldInfo field, object value)> initialStatics;
 
         static IEnumerable<System.Reflection.FieldInfo> ScriptStatics()
         {
             foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (asm == typeof(Object).Assembly || asm.IsDynamic) continue;
+                if (asm == typeof(Object).Assembly || asm.IsDynamic || asm.EntryPoint != null) continue;
                 var refs = asm.GetReferencedAssemblies();
                 if (!Array.Exists(refs, r => r.Name == typeof(Object).Assembly.GetName().Name) || Array.Exists(refs, r => r.Name == "xunit.core")) continue;
                 Type[] types;
@@ -240,7 +240,10 @@ namespace UnityEngine
                             try { System.Reflection.Assembly.Load(r); } catch (System.IO.IOException) { }
                 initialStatics = new List<(System.Reflection.FieldInfo, object)>();
                 foreach (var f in ScriptStatics())
-                    if (f.FieldType.IsValueType || f.FieldType == typeof(string)) initialStatics.Add((f, f.GetValue(null)));
+                {
+                    object value = f.GetValue(null);
+                    if (f.FieldType.IsValueType || f.FieldType == typeof(string) || value == null) initialStatics.Add((f, value));
+                }
             }
             else foreach (var s in initialStatics) s.field.SetValue(null, s.value);
             foreach (var f in ScriptStatics())
