@@ -302,6 +302,7 @@ public class AmazonIAPProvider : MonoBehaviour
                     }
                 }
             }
+            if (restoreInProgress) RestoreSuccessfull();
         }
         else
         {
@@ -310,6 +311,7 @@ public class AmazonIAPProvider : MonoBehaviour
                 PMLogger.Log("AMAZON PurchaseUpdateRequestFailed");
             }
             SA_StatusBar.text = "OnPurchaseUpdatesRequestFailed!";
+            if (restoreInProgress) RestoreFail(SA_StatusBar.text);
         }
     }
 
@@ -483,7 +485,9 @@ public class AmazonIAPProvider : MonoBehaviour
         {
             PMLogger.Log("RestoreInapp NOT NEEDED ON KINDLE");
         }
-        RestoreSuccessfull();
+        // The store's purchase updates re-grant the entitled receipts; its answer is the restore's result.
+        restoreInProgress = true;
+        SA_AmazonBillingManager.instance.GetProductUpdates();
     }
 
     private bool TryGetInapp(string key, out string inapp)

@@ -2,6 +2,7 @@
 // config names and answers the game's static calls through them, relaying the providers' events.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using PM.Utils;
@@ -208,6 +209,7 @@ public class PluginManager : PlatformPluginManager
                 // A purchase that arrives while none was asked for is one the store restored.
                 bool restored = !buying;
                 buying = false;
+                if (!restored) TrackPurchase(key);
                 if (PurchaseInappSucesfullEvent != null) PurchaseInappSucesfullEvent(key, restored);
             };
             store.PurchaseFailEvent += key => { buying = false; if (PurchaseInappFailEvent != null) PurchaseInappFailEvent(key); };
@@ -627,7 +629,13 @@ public class PluginManager : PlatformPluginManager
             if (PMLogger.DEBUG) PMLogger.Log("[PM] shows more games of " + ad.Name, PMLogLevel.NORMAL);
             return true;
         }
-        PM.MoreGames.ValvitixMoreGamesWindowManager.Instance.ShowMoreGames();
+        // While the window is open the game takes no touches (nor its back key): its open and close switch them.
+        PM.MoreGames.ValvitixMoreGamesWindowManager window = PM.MoreGames.ValvitixMoreGamesWindowManager.Instance;
+        window.MoreGamesOpened -= DisableTouchesforPMTesterGUI;
+        window.MoreGamesOpened += DisableTouchesforPMTesterGUI;
+        window.MoreGamesClosed -= EnableTouchesforPMTesterGUI;
+        window.MoreGamesClosed += EnableTouchesforPMTesterGUI;
+        window.ShowMoreGames();
         return true;
     }
 
@@ -686,6 +694,17 @@ public class PluginManager : PlatformPluginManager
         }
         buying = true;
         store.BuyInapp(key);
+    }
+
+    /// <summary>
+    /// A new purchase goes to AppsFlyer (and Facebook) with the store's price, "number currency".
+    /// </summary>
+    private static void TrackPurchase(string key)
+    {
+        string[] price = (store.GetInappPriceWithoutSpecialCharacters(key) + " ").Split(' ');
+        float amount;
+        float.TryParse(price[0].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out amount);
+        AppsFlyerProvider.TrackPurchaseEvent(GetLocalParameter(key), amount, 1, price[1]);
     }
 
     public static void RestoreInapps()
