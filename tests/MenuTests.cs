@@ -96,7 +96,8 @@ public class MenuTests
         return sources[0].clip != null ? sources[0].clip.name : null;
     }
 
-    // G13: a pack purchase reaches billing, which answers unpaid, and the game says so; a video pays 10 diamonds.
+    // G13: a pack purchase reaches billing, which answers unpaid, and the game says so in a dialog that the back key
+    // closes; a video pays 10 diamonds.
     [Fact]
     public void DiamondPacksFailUnpaidAndAVideoPaysDiamonds()
     {
@@ -104,7 +105,10 @@ public class MenuTests
         string seen = game.Run("wait 6", "click DiamondShop", "wait 1", "click SmallPack", "wait 1");
         Assert.Contains("[billing] amazon purchase com.standin.ballhop.smalldiamonds: FAILED (not paid)", seen);
         Assert.Contains("[dialog] popup \"Purchase Failed\"", seen);
-        seen = game.Run("click Ok", "click DiamondsForVideo", "wait 3", "look");
+        seen = game.Run("key Escape", "look");   // the back key closes the dialog that covers the game, not the board
+        Assert.Contains("boards: diamondShop (current diamondShop)", seen);
+        Assert.DoesNotContain("a dialog is open", seen);
+        seen = game.Run("click DiamondsForVideo", "wait 3", "look");
         Assert.Contains("[ads] admob shows video", seen);
         Assert.Contains("text Diamonds: 10", seen);
     }
