@@ -39,6 +39,7 @@ public static class Player
         EngineLoop.Reset();
         if (Server == null) StartServer();
         Application.Configure(dataFolder, "1.0", "com.standin.ballhop", "Ball Hop");
+        Server.UsedCodesFile = Path.Combine(Directory.CreateDirectory(Application.dataFolderPath).FullName, "RedeemedCodes.txt");
         Scenes.Register();
         SceneManager.LoadScene(LevelManager.mainSceneName);
         Frames(1f);

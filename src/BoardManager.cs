@@ -193,8 +193,8 @@ public class BoardManager : MonoBehaviour
 	void Update()
 	{
 		// Escape is the Android back key in Unity. Boards not listed (loading, shopTutorial, none)
-		// ignore it.
-		if (Input.GetKeyDown(KeyCode.Escape))
+		// ignore it, and so does a canvas taken off the screen while touches are disabled.
+		if (Input.GetKeyDown(KeyCode.Escape) && canvas.targetDisplay == 0)
 		{
 			switch (currentBoard)
 			{

@@ -5,8 +5,7 @@ using PM.Utils;
 
 public class PMCrossPromoStandardLogic : IPMCrossPromoLogic
 {
-    // Apps shown or clicked since the game started (once_per_session, and no repeat after a click).
-    private static readonly HashSet<string> shownThisSession = new HashSet<string>();
+    // Apps clicked since the game started (no repeat after a click); displays are counted by PMActivityTracker.
     private static readonly HashSet<string> clickedThisSession = new HashSet<string>();
 
     private readonly List<PMCrossPromoApplication> applications = new List<PMCrossPromoApplication>();
@@ -46,7 +45,8 @@ public class PMCrossPromoStandardLogic : IPMCrossPromoLogic
         switch (app.frequency)
         {
             case PMCrossPromoFrequention.once_per_session:
-                return !shownThisSession.Contains(app.appId);
+                // Not yet seen this session in any form (More Games included).
+                return PMActivityTracker.CheckImpressionCount(app.appId, PMImpressionType.all) == 0;
             case PMCrossPromoFrequention.once_per_day:
                 return sinceLastDisplay >= TimeSpan.FromDays(1);
             case PMCrossPromoFrequention.once_per_week:
@@ -61,12 +61,12 @@ public class PMCrossPromoStandardLogic : IPMCrossPromoLogic
 
     public PMCrossPromoApplication GetNextApp()
     {
-        return Pick(app => true, null);
+        return Pick(app => true, null, PMImpressionType.interactive_icon);
     }
 
     public PMCrossPromoApplication GetNextAppWithVideoAd()
     {
-        return Pick(app => app.videoAds != null && app.videoAds.Count > 0, null);
+        return Pick(app => app.videoAds != null && app.videoAds.Count > 0, null, PMImpressionType.cross_promo_interstitial);
     }
 
     /// <summary>
@@ -74,19 +74,20 @@ public class PMCrossPromoStandardLogic : IPMCrossPromoLogic
     /// </summary>
     public PMCrossPromoApplication GetNextAppWithBanner(PMCrossPromoApplication lastApp)
     {
-        return Pick(app => app.banners != null && app.banners.Count > 0, lastApp);
+        return Pick(app => app.banners != null && app.banners.Count > 0, lastApp, PMImpressionType.cross_promo_banner);
     }
 
     public PMCrossPromoApplication GetNextAppWithScreenAd()
     {
-        return Pick(app => app.screenAds != null && app.screenAds.Count > 0, null);
+        return Pick(app => app.screenAds != null && app.screenAds.Count > 0, null, PMImpressionType.screen_ad);
     }
 
     /// <summary>
-    /// The chosen app counts as displayed now: its time is stored, so frequency rules apply to the next pick.
+    /// The chosen app counts as displayed now (an impression of that kind, and its time is stored), so frequency
+    /// rules apply to the next pick.
     /// Returns null when no app qualifies.
     /// </summary>
-    private PMCrossPromoApplication Pick(Predicate<PMCrossPromoApplication> hasContent, PMCrossPromoApplication avoid)
+    private PMCrossPromoApplication Pick(Predicate<PMCrossPromoApplication> hasContent, PMCrossPromoApplication avoid, PMImpressionType kind)
     {
         PMCrossPromoApplication best = null;
         PMCrossPromoApplication avoided = null;
@@ -113,7 +114,7 @@ public class PMCrossPromoStandardLogic : IPMCrossPromoLogic
         }
         if (best != null)
         {
-            shownThisSession.Add(best.appId);
+            PMActivityTracker.TrackAppImpression(best.appId, kind);
             best.SaveLastDisplayTime(DateTime.UtcNow);
         }
         return best;

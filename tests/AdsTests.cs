@@ -93,7 +93,8 @@ public class AdsTests
 
     // P5: a variant with no more-games network opens the house More Games window with the config's games: icons
     // loaded from the server in priority order, this game itself (installed) left out, the banner shown; an icon
-    // opens its store page; the window closes by its button and, opened again, by the back key.
+    // opens its store page; the window closes by its button and, opened again (pictures and display counts kept by
+    // PMResourcesManager and PMActivityTracker), by the back key, which then reaches the game no more.
     [Fact]
     public void MoreGamesWindowShowsTheConfigsGamesAndClosesByButtonAndBackKey()
     {
@@ -112,8 +113,10 @@ public class AdsTests
         Assert.False(window.gameObject.activeSelf);
         PluginManager.ShowMoreGames("WINDOW");
         Assert.Contains("text AppName: Beat Run", game.Run("wait 1", "look"));
+        Assert.Equal(2, PMActivityTracker.CheckImpressionCount("com.standin.beatrun", PMImpressionType.more_games_icon));
         seen = game.Run("key Escape", "look");
         Assert.DoesNotContain("text AppName:", seen);
+        Assert.Contains("boards: levelSelect", seen);
         Assert.False(window.gameObject.activeSelf);
     }
 

@@ -108,8 +108,21 @@ public class DebugToolsTests : IDisposable
     {
         var game = new PlayerSession();
         game.Run("wait 2");
+        PluginManager.RefreshConfig(new System.Collections.Generic.Dictionary<string, string> { { "PM_TESTER_GUI_ON", "FALSE" } });
         Swipe(game, corners);
         Assert.False(PMTesterGUI.IsShown);
+    }
+
+    // The stand-in server's config switches the tester GUI on, and serves its test address to the config editor.
+    [Fact]
+    public void OnTheStandInConfigTheConfigEditorLoadsTheTestConfig()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 2");
+        Swipe(game, corners);
+        string seen = game.Run("wait 1", "click Load Test config", "wait 1");
+        Assert.True(PMTesterGUI.IsShown);
+        Assert.Contains("Config downloaded SUCCESSFULLY: http://127.0.0.1:8130/RemoteConfig.xml_TEST", seen);
     }
 
     [Fact]

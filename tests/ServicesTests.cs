@@ -279,21 +279,18 @@ public class ServicesTests
         game.Quit();
     }
 
-    // P16: the video player provider starts the Valinta player; its playlist loads, plays after its ad, skips and stops.
+    // P16: the plugin manager starts the video player provider and so the Valinta player; its playlist loads, plays
+    // after its ad, skips and stops.
     [Fact]
     public void TheVideoPlayerLoadsAndPlaysItsPlaylist()
     {
         var game = new PlayerSession();
-        game.Run("wait 1");
+        game.Run("wait 2");
         var events = new List<string>();
-        System.Action loading = () => events.Add("loading");
         System.Action adDone = () => events.Add("ad finished");
-        PM.VPlayer.loadingStartEvent += loading;
         PM.VPlayer.adFinishedEvent += adDone;
         try
         {
-            new GameObject("VPlayerProvider").AddComponent<VPlayerProvider>().Initialize(PluginManager.Instance.transform, new[] { "standin-valinta-app" });
-            game.Run("wait 1");
             Assert.Equal("standin-valinta-app", Assert.Single(PM.VPlayer.playlists).ToString());
             PM.VPlayer.ChangePlaylist(PM.VPlayer.playlists[0]);
             string seen = game.Run("wait 3");
@@ -304,11 +301,10 @@ public class ServicesTests
             Assert.Contains("[ads] evnora plays playlist standin-valinta-app", seen);
             Assert.Contains("[ads] evnora skips to the next track of standin-valinta-app", seen);
             Assert.Contains("[ads] evnora stops playlist standin-valinta-app", seen);
-            Assert.Equal(new[] { "loading", "ad finished" }, events);
+            Assert.Equal(new[] { "ad finished" }, events);
         }
         finally
         {
-            PM.VPlayer.loadingStartEvent -= loading;
             PM.VPlayer.adFinishedEvent -= adDone;
             game.Quit();
         }

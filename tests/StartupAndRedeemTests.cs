@@ -36,7 +36,7 @@ public class StartupAndRedeemTests
     }
 
     [Fact]
-    public void AGoodCodePaysOnceAndIsThenRefusedAsUsed()
+    public void AGoodCodePaysOnceAndIsRefusedAsUsedInTheNextRun()
     {
         var game = new PlayerSession();
         var paid = new List<string>();
@@ -49,6 +49,9 @@ public class StartupAndRedeemTests
             Assert.Contains("Redeem Code", game.Output);
             Assert.Equal(new[] { "diamonds 25" }, paid);
 
+            game.Quit();
+            game = new PlayerSession(game.DataFolder);
+            PMRewardForCode.GetRewardSuccessEvent += onPaid;
             PMRewardForCode.GetRewardForCode();
             string seen = game.Run("type FRIEND25", "wait 0.5");
             Assert.Contains("REDEEM ERROR", seen);

@@ -46,7 +46,8 @@ public class StoreAndSocialTests
         Assert.Equal(0, Diamonds());
     }
 
-    // P7: with the billing set to paid (here only), the pack is granted once.
+    // P7, P10: with the billing set to paid (here only), the pack is granted once and its purchase reaches AppsFlyer
+    // and Facebook with the store's price.
     [Fact]
     public void APaidPurchaseGrantsThePackOnce()
     {
@@ -59,6 +60,8 @@ public class StoreAndSocialTests
             Assert.DoesNotContain("Purchase Failed", seen);
             Assert.Contains("text Diamonds: 7,500", seen);
             Assert.Equal(7500, Diamonds());
+            Assert.Contains("[analytics] appsflyer af_purchase af_revenue=1.99 af_content_type=purchase af_content_id=com.standin.ballhop.smalldiamonds af_price=1.99 af_quantity=1 af_currency=USD", seen);
+            Assert.Contains("[analytics] facebook fb_mobile_purchase _valueToSum=1.99 fb_currency=USD", seen);
         }
         finally
         {
@@ -66,7 +69,7 @@ public class StoreAndSocialTests
         }
     }
 
-    // P7: restore shows "restoring..." on its button, then its result.
+    // P7: restore shows "restoring..." on its button, then the result the store answers.
     [Fact]
     public void RestoreReportsItsResultOnTheRestoreButton()
     {
@@ -74,6 +77,8 @@ public class StoreAndSocialTests
         game.Run("wait 3", "click Settings", "wait 0.5");
         Text label = PluginsBinding.Instance.restorePurchaseButtonTxt;
         string seen = game.Run("click Restore");
+        int answer = seen.IndexOf("[billing] amazon purchase updates: 0 receipts");
+        Assert.InRange(answer, 0, seen.IndexOf("Restore purchase successful"));
         Assert.Contains("[dialog] popup \"Restore purchase\" \"Restore purchase successful\"", seen);
         Assert.Equal("restore purchases", label.text);
     }
@@ -127,14 +132,7 @@ public class StoreAndSocialTests
     [Fact]
     public void SavedGamesSaveListLoadAndDelete()
     {
-        string data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ballhop-" + Path.GetRandomFileName())).FullName;
-        Application.Configure(data, "1.0", "com.standin.ballhop", "Ball Hop");
-        string config = Path.Combine(data, "CloudSaveConfig.xml");
-        string served = Path.Combine(AppContext.BaseDirectory, "ServerData", "RemoteConfig.xml");
-        File.WriteAllText(config, File.ReadAllText(served).Replace("<PM_USE_CLOUD_SAVE>FALSE", "<PM_USE_CLOUD_SAVE>TRUE"));
-        PlatformPluginManager.SetNewStartConfigForTest(true, "file://" + config);
-
-        var game = new PlayerSession(data);
+        var game = new PlayerSession();
         string seen = game.Run("wait 3", "click Settings", "wait 0.5", "click PlayGames", "wait 0.5");
         Assert.Contains("[playgames] InitializeInstance saved games on", game.Output);
         var gc = UnityEngine.Object.FindObjectOfType<AndroidGameCenterProvider>();

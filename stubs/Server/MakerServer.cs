@@ -1,6 +1,7 @@
 // Stand-in for the maker's servers, as one small HTTP server on 127.0.0.1 over its data folder (data/, copied
 // beside the program as ServerData/): the remote config XML (XmlLoader), the reward-code service (PMRewardForCode:
-// GET .../send?code=&t=&r=md5(privkey_code_t), the key being the config's PM_REWARD_PRIVKEY) and the share-picture
+// GET .../send?code=&t=&r=md5(privkey_code_t), the key being the config's PM_REWARD_PRIVKEY; the used codes are kept in
+// the file UsedCodesFile, which the player puts in its data folder, so a second run of it finds them) and the share-picture
 // upload (FacebookProvider: a form with r, auth=md5(salt+r) and image; answers the picture's URL, or NOPE), and the
 // files of data/files/ at /files/NAME (the More Games icons and banners, the cross-promo campaign and its pictures).
 using System;
@@ -28,7 +29,8 @@ namespace StandIns
         static readonly string dataFolder = Path.Combine(AppContext.BaseDirectory, "ServerData");
         static readonly JsonSerializerOptions asWritten = new JsonSerializerOptions();
         readonly int port;
-        readonly HashSet<string> usedCodes = new HashSet<string>();
+        public string UsedCodesFile;
+        readonly object usedCodes = new object();
         readonly List<byte[]> pictures = new List<byte[]>();
         WebApplication app;
 
@@ -40,7 +42,9 @@ namespace StandIns
             builder.Logging.ClearProviders();
             builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port));
             WebApplication web = builder.Build();
-            web.MapGet("/RemoteConfig.xml", () => Results.Bytes(File.ReadAllBytes(Path.Combine(dataFolder, "RemoteConfig.xml")), "text/xml"));
+            // The config editor's "Load Test config" asks for the config's address + "_TEST": here one config serves both.
+            foreach (string config in new[] { "/RemoteConfig.xml", "/RemoteConfig.xml_TEST" })
+                web.MapGet(config, () => Results.Bytes(File.ReadAllBytes(Path.Combine(dataFolder, "RemoteConfig.xml")), "text/xml"));
             web.MapGet("/rewards/send", (HttpRequest q) => Results.Json(Redeem(q.Query["code"], q.Query["t"], q.Query["r"]), asWritten));
             web.MapGet("/files/{name}", (string name) => File.Exists(Path.Combine(dataFolder, "files", Path.GetFileName(name)))
                 ? Results.Bytes(File.ReadAllBytes(Path.Combine(dataFolder, "files", Path.GetFileName(name))), name.EndsWith(".png") ? "image/png" : "text/xml")
@@ -67,7 +71,10 @@ namespace StandIns
             if (campaign == null) return Fail("WRONG_CODE");
             if (!campaign.enabled) return Fail("CAMPAIGN_DISABLED");
             lock (usedCodes)
-                if (!usedCodes.Add(code)) return Fail("CODE_USED");
+            {
+                if (File.Exists(UsedCodesFile) && File.ReadAllLines(UsedCodesFile).Contains(code)) return Fail("CODE_USED");
+                File.AppendAllLines(UsedCodesFile, new[] { code });
+            }
             return new { Success = true, Rewards = campaign.rewards };
         }
 

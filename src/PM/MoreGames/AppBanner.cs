@@ -17,14 +17,15 @@ namespace PM.MoreGames
         // True once a banner picture is loaded and shown.
         public bool isSetUp;
 
+        private readonly List<PMMGAppInfo> loadingBanners = new List<PMMGAppInfo>();
         private readonly List<PMMGAppInfo> loadedBanners = new List<PMMGAppInfo>();
-        private readonly List<Texture2D> loadedTextures = new List<Texture2D>();
         private PMMGAppInfo shownBanner;
         private RectTransform canvas;
         private bool listening;
 
         /// <summary>
-        /// An empty list hides the strip. The banners are shown in list order, each as wide as the canvas.
+        /// An empty list hides the strip. PMResourcesManager loads the pictures (by their URLs, kept for the next
+        /// opening); a banner joins the turns once loaded, each shown as wide as the canvas.
         /// </summary>
         public void StartBannerSequence(List<PMMGAppInfo> banners, RectTransform canvas)
         {
@@ -41,41 +42,59 @@ namespace PM.MoreGames
                 listening = true;
             }
             this.canvas = canvas;
-            StartCoroutine(LoadBanners(banners));
+            PMResourcesManager.PMResorcesLoadedEvent += BannerLoaded;
+            PMResourcesManager.FailToLoadUrlPMResourceEvent += BannerFailed;
+            foreach (PMMGAppInfo banner in banners)
+            {
+                if (!string.IsNullOrEmpty(banner.bannerUrl))
+                {
+                    loadingBanners.Add(banner);
+                    PMActivityTracker.TrackAppRequest(banner.appId, PMImpressionType.more_games_banner);
+                    PMResourcesManager.TryLoadResourceFromUrl(banner.bannerUrl, banner.bannerUrl);
+                }
+            }
             StartCoroutine(Rotate());
         }
 
         public void StopBannerSequence()
         {
             StopAllCoroutines();
+            PMResourcesManager.PMResorcesLoadedEvent -= BannerLoaded;
+            PMResourcesManager.FailToLoadUrlPMResourceEvent -= BannerFailed;
             isSetUp = false;
             shownBanner = null;
+            loadingBanners.Clear();
             loadedBanners.Clear();
-            loadedTextures.Clear();
         }
 
-        private IEnumerator LoadBanners(List<PMMGAppInfo> banners)
+        void OnDestroy()
         {
-            foreach (PMMGAppInfo banner in banners)
+            StopBannerSequence();
+        }
+
+        private void BannerLoaded(PMResourceType type, string url)
+        {
+            PMMGAppInfo banner = loadingBanners.Find(b => b.bannerUrl == url);
+            if (banner == null)
             {
-                if (string.IsNullOrEmpty(banner.bannerUrl))
-                {
-                    continue;
-                }
-                WWW www = new WWW(banner.bannerUrl);
-                yield return www;
-                if (!string.IsNullOrEmpty(www.error) || www.texture == null)
-                {
-                    PMLogger.LogWarning("[More Games] Banner of " + banner.appId + " not loaded: " + www.error, this);
-                    continue;
-                }
-                loadedBanners.Add(banner);
-                loadedTextures.Add(www.texture);
-                if (!isSetUp)
-                {
-                    Show(0);
-                    isSetUp = true;
-                }
+                return;
+            }
+            loadingBanners.Remove(banner);
+            loadedBanners.Add(banner);
+            if (!isSetUp)
+            {
+                Show(0);
+                isSetUp = true;
+            }
+        }
+
+        private void BannerFailed(PMResourceType type, string url)
+        {
+            PMMGAppInfo banner = loadingBanners.Find(b => b.bannerUrl == url);
+            if (banner != null)
+            {
+                loadingBanners.Remove(banner);
+                PMLogger.LogWarning("[More Games] Banner of " + banner.appId + " not loaded from " + url, this);
             }
         }
 
@@ -96,7 +115,8 @@ namespace PM.MoreGames
         private void Show(int index)
         {
             shownBanner = loadedBanners[index];
-            Texture2D texture = loadedTextures[index];
+            Texture2D texture = PMResourcesManager.GetResource(shownBanner.bannerUrl);
+            PMActivityTracker.TrackAppImpression(shownBanner.appId, PMImpressionType.more_games_banner);
             if (bannerImage == null)
             {
                 return;

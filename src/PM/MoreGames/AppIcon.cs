@@ -1,5 +1,4 @@
 // One game's icon in the More Games window: loads its picture, marks an installed game and opens its store page.
-using System.Collections;
 using PM.Utils;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,8 +28,7 @@ namespace PM.MoreGames
         }
 
         /// <summary>
-        /// Fills the texts and starts loading the picture. The icon is still hidden, so the window manager runs the
-        /// load and is told AppIconLoaded or AppIconFailed.
+        /// Fills the texts and starts loading the picture; the window manager is told AppIconLoaded or AppIconFailed.
         /// </summary>
         public void SetAndLoad(PMMGAppInfo info)
         {
@@ -45,7 +43,7 @@ namespace PM.MoreGames
                 button.onClick.AddListener(OnClick);
             }
             SetInstalledAppGraphics();
-            ValvitixMoreGamesWindowManager.Instance.StartCoroutine(LoadIcon(ValvitixMoreGamesWindowManager.Instance));
+            LoadIcon();
         }
 
         public bool IsAppInstalled()
@@ -73,30 +71,58 @@ namespace PM.MoreGames
             }
         }
 
-        private IEnumerator LoadIcon(ValvitixMoreGamesWindowManager manager)
+        /// <summary>
+        /// PMResourcesManager loads the picture (by its URL, kept for the next opening); the load counts as a
+        /// request and the shown icon as an impression of the app (PMActivityTracker).
+        /// </summary>
+        private void LoadIcon()
         {
             if (string.IsNullOrEmpty(appInfo.iconUrl))
             {
-                manager.AppIconFailed(this);
-                yield break;
+                ValvitixMoreGamesWindowManager.Instance.AppIconFailed(this);
+                return;
             }
-            WWW www = new WWW(appInfo.iconUrl);
-            yield return www;
-            if (this == null)
+            PMResourcesManager.PMResorcesLoadedEvent += IconLoaded;
+            PMResourcesManager.FailToLoadUrlPMResourceEvent += IconFailed;
+            PMActivityTracker.TrackAppRequest(AppId, PMImpressionType.more_games_icon);
+            PMResourcesManager.TryLoadResourceFromUrl(appInfo.iconUrl, appInfo.iconUrl);
+        }
+
+        private void IconLoaded(PMResourceType type, string url)
+        {
+            if (url != appInfo.iconUrl)
             {
-                yield break;
+                return;
             }
-            if (!string.IsNullOrEmpty(www.error) || www.texture == null)
-            {
-                PMLogger.LogWarning("[More Games] Icon of " + AppId + " not loaded: " + www.error, this);
-                manager.AppIconFailed(this);
-                yield break;
-            }
+            StopListening();
             if (icon != null)
             {
-                icon.texture = www.texture;
+                icon.texture = PMResourcesManager.GetResource(url);
             }
-            manager.AppIconLoaded(this);
+            PMActivityTracker.TrackAppImpression(AppId, PMImpressionType.more_games_icon);
+            ValvitixMoreGamesWindowManager.Instance.AppIconLoaded(this);
+        }
+
+        private void IconFailed(PMResourceType type, string url)
+        {
+            if (url != appInfo.iconUrl)
+            {
+                return;
+            }
+            StopListening();
+            PMLogger.LogWarning("[More Games] Icon of " + AppId + " not loaded from " + url, this);
+            ValvitixMoreGamesWindowManager.Instance.AppIconFailed(this);
+        }
+
+        void OnDestroy()
+        {
+            StopListening();
+        }
+
+        private void StopListening()
+        {
+            PMResourcesManager.PMResorcesLoadedEvent -= IconLoaded;
+            PMResourcesManager.FailToLoadUrlPMResourceEvent -= IconFailed;
         }
 
         private void OnClick()
