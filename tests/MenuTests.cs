@@ -242,8 +242,8 @@ public class MenuTests
         Assert.Contains("[playgames] ReportScore CgkIstandin_leaderboard_level 2", seen);
     }
 
-    // G16: a language chosen on the languages board is saved and its marker lights (LanguageChanged); texts stay
-    // English, the only language of Resources/Translations.txt.
+    // G16: a language chosen on the languages board is saved, its marker lights (LanguageChanged) and the shown
+    // texts change to it.
     [Fact]
     public void AChosenLanguageIsSavedAndAnnounced()
     {
@@ -251,6 +251,7 @@ public class MenuTests
         game.Run("wait 2", "click Settings", "wait 1", "click Languages", "wait 1", "click Polish", "wait 0.5");
         Assert.True(Find("Polish").transform.Find("LangEnabled").GetComponent<Image>().enabled);
         Assert.False(Find("English").transform.Find("LangEnabled").GetComponent<Image>().enabled);
+        Assert.Contains("text Text: DŹWIĘKI: WŁ.", game.Run("key Escape", "wait 1.2", "look"));
         game.Quit();
         game = new PlayerSession(game.DataFolder);
         game.Run("wait 1");
