@@ -36,9 +36,9 @@ public static class Player
     // Starts a fresh run: the data folder, the scenes and prefabs, the main scene and its first second.
     public static void Start(string dataFolder)
     {
+        Application.Configure(dataFolder, "1.0", "com.standin.ballhop", "Ball Hop");
         EngineLoop.Reset();
         if (Server == null) StartServer();
-        Application.Configure(dataFolder, "1.0", "com.standin.ballhop", "Ball Hop");
         Scenes.Register();
         SceneManager.LoadScene(LevelManager.mainSceneName);
         Frames(1f);
