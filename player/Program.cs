@@ -36,9 +36,9 @@ public static class Player
     // Starts a fresh run: the data folder, the scenes and prefabs, the main scene and its first second.
     public static void Start(string dataFolder)
     {
+        Application.Configure(dataFolder, "1.0", "com.standin.ballhop", "Ball Hop");
         EngineLoop.Reset();
         if (Server == null) StartServer();
-        Application.Configure(dataFolder, "1.0", "com.standin.ballhop", "Ball Hop");
         Server.UsedCodesFile = Path.Combine(Directory.CreateDirectory(Application.dataFolderPath).FullName, "RedeemedCodes.txt");
         Scenes.Register();
         SceneManager.LoadScene(LevelManager.mainSceneName);
