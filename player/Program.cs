@@ -38,6 +38,7 @@ public static class Player
     {
         Application.Configure(dataFolder, "1.0", "com.standin.ballhop", "Ball Hop");
         EngineLoop.Reset();
+        DeviceDialogs.CloseAll();
         if (Server == null) StartServer();
         Server.UsedCodesFile = Path.Combine(Directory.CreateDirectory(Application.dataFolderPath).FullName, "RedeemedCodes.txt");
         Scenes.Register();

@@ -35,6 +35,7 @@ public class StartupAndRedeemTests
         }
     }
 
+    // The server keeps the used codes where the next run of the same data folder finds them.
     [Fact]
     public void AGoodCodePaysOnceAndIsRefusedAsUsedInTheNextRun()
     {
@@ -50,6 +51,8 @@ public class StartupAndRedeemTests
             Assert.Equal(new[] { "diamonds 25" }, paid);
 
             game.Quit();
+            Player.Server.Stop();
+            Player.Server = null;   // the next run starts its own server, as a new process would
             game = new PlayerSession(game.DataFolder);
             PMRewardForCode.GetRewardSuccessEvent += onPaid;
             PMRewardForCode.GetRewardForCode();

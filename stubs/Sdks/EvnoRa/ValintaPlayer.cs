@@ -81,7 +81,13 @@ namespace EvnoRa
 
     public class VPlayerController
     {
-        public static readonly VPlayerController Instance = new VPlayerController();
+        private static VPlayerController instance;
+
+        // One a run of the app (a new run starts with none, and so with no listeners of the last).
+        public static VPlayerController Instance
+        {
+            get { return instance ?? (instance = new VPlayerController()); }
+        }
 
         public event Action controllerLoadingStartEvent;
         public event Action controllerLoadingEndEvent;
