@@ -181,7 +181,9 @@ public static class MainScene
         var shop = UIKit.Button("Shop", panel, game.ShowShop, "SHOP");
         var badge = UIKit.Image("Badge", shop.transform);
         levelSelect.shopNotificationTxt = UIKit.Text("Count", badge.transform);
-        levelSelect.buttonMissions = UIKit.Button("Missions", panel, game.ShowMissionsPanel, "MISSIONS").gameObject;
+        var missions = UIKit.Button("Missions", panel, game.ShowMissionsPanel, "MISSIONS");
+        levelSelect.buttonMissions = missions.gameObject;
+        missionsIcons[0] = MissionsBadge(missions);
         UIKit.Button("Energy", panel, () => game.ShowEnergyPanel(false), "BALLS");
         UIKit.Button("DiamondShop", panel, game.ShowDiamondShop, "DIAMONDS");
         UIKit.Button("Leaderboard", panel, game.ShowLeaderboards, "LEADERBOARD");
@@ -192,6 +194,20 @@ public static class MainScene
     }
 
     static Image startButtonImage;
+    static MissionsIcon[] missionsIcons = new MissionsIcon[2];
+
+    // The MISSIONS button's badge: its state image, the uncollected count, "LVL n", the countdown and the level bar.
+    static MissionsIcon MissionsBadge(Button button)
+    {
+        var icon = button.gameObject.AddComponent<MissionsIcon>();
+        icon.images = new[] { UIKit.Image("State", button.transform) };
+        icon.notificationObject = UIKit.Image("Badge", button.transform).gameObject;
+        icon.notificationText = UIKit.Text("Count", icon.notificationObject.transform);
+        icon.levelTxt = UIKit.Text("Level", button.transform);
+        icon.missionsTime = UIKit.Text("Time", button.transform);
+        icon.levelProgressBar = UIKit.Image("LevelBar", button.transform);
+        return icon;
+    }
 
     static void BuildGameplayBoard()
     {
@@ -285,6 +301,7 @@ public static class MainScene
 
         var missionsButton = UIKit.Button("Missions", t, game.ShowMissionsPanel, "MISSIONS");
         Place(missionsButton.transform, -440, 860);
+        missionsIcons[1] = MissionsBadge(missionsButton);
         g.leftUpMissionsButton = Slide(missionsButton.transform, false);
         g.missionsButtonsParent = MetaParts.GameOverMissions != null ? MetaParts.GameOverMissions : UIKit.Rect("Missions", t);
         g.missionsButtonsParentPosWin = -350f;
@@ -433,6 +450,7 @@ public static class MainScene
         if (colors.levelsDefaultColors.Length == 0) colors.levelsDefaultColors = Levels.Colors;
         var missions = game.GetComponent<MissionsManager>();
         if (missions.missionBoardController == null) missions.missionBoardController = MetaParts.Missions;
+        MetaParts.Missions.missionsButtons = missionsIcons;
         if (MetaParts.Settings != null && MetaParts.Settings.startGameplayButton == null)
             MetaParts.Settings.startGameplayButton = startButtonImage;
     }

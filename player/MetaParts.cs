@@ -157,7 +157,6 @@ public static class MetaParts
         Missions.buttonStateSecondColors = new[] { new Color(0.1f, 0.2f, 0.5f), new Color(0.1f, 0.5f, 0.2f), new Color(0.3f, 0.3f, 0.3f) };
         Missions.hideRightPosX = 1200f;
         Missions.hideLeftPosX = -1200f;
-        Missions.missionsButtons = new MissionsIcon[0];
 
         var panel = Panel(BoardManager.Board.missions);
         // Frame 0 is the template the controller clones for the other frames and for the game-over board.

@@ -183,6 +183,18 @@ public class MenuTests
         Assert.Contains("text Progress: Skipped", seen);
     }
 
+    // G14: the MISSIONS button's badge on the results board shows the uncollected mission, the level and the countdown.
+    [Fact]
+    public void TheMissionsBadgeShowsUncollectedLevelAndCountdown()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 3");
+        game.Run(OceanWin);
+        string seen = game.Run("look");
+        Assert.Contains("text Text: MISSIONS\ntext Count: 1\ntext Level: LVL <color=#ffff00ff>1</color>\n", seen);
+        Assert.Matches(@"text Time: \d\d:\d\d", seen);
+    }
+
     // G16 and G19: the switches are saved and shown after a relaunch; Play Games logs in and out; the leaderboard
     // and the achievements show.
     [Fact]
