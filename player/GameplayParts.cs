@@ -155,7 +155,7 @@ public static class GameplayParts
     }
 
     // A flat quad with vertex colours: opaque at the bottom edge, clear at the top (the light's glow).
-    static Mesh Quad(float size)
+    public static Mesh Quad(float size)
     {
         var mesh = new Mesh();
         float h = size / 2;
@@ -212,7 +212,7 @@ public static class GameplayParts
     }
 
     // A clip that scales its object from one size to another.
-    static void AddClip(Animation anim, string name, float length, float from, float to)
+    public static void AddClip(Animation anim, string name, float length, float from, float to)
     {
         var clip = new AnimationClip { name = name, legacy = true };
         foreach (string axis in new[] { "x", "y", "z" })

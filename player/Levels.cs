@@ -119,6 +119,7 @@ public static class Levels
             if (c == 'w') { b.myBehaviourType = Brick.BehaviourType.stopAndWait; b.waitForSteps = 2; }
             if (c == 't') b.myBehaviourType = Brick.BehaviourType.teleport;
             if (c == 'w' || c == 't') pendingLink = b;
+            if (c == 'j' || c == 'w' || c == 't') b.typeObject[0].name = "Octagon";
             if (c == 'c')
             {
                 b.changeColorsOnThisBrick = true;
@@ -136,6 +137,7 @@ public static class Levels
         var elements = UIKit.Obj("SceneElements", root.transform).transform;
         MakeSceneElement(elements, "Tower", bricks[6].transform.position + new Vector3(-12, 2, 0), 4);
         MakeSceneElement(elements, "Rock", bricks[14].transform.position + new Vector3(12, 1, 0), 12);
+        MakeSceneLook(elements, bricks);
         MakeFog(root.transform);
 
         // Hard mode (GameManager.useHardMode, the level button's extreme switch) hides what lies past the first turn.
@@ -148,8 +150,9 @@ public static class Levels
         SceneLookManager.InitLevelInEditor();
     }
 
-    // Brick prefab as the editor lays it: the tile under a type parent, the obstacle, the barrier, the gap to
-    // jump, the jump placeholder and the coin; a box collider on the layer the bake's rays look at.
+    // Brick prefab as the editor lays it: the tile (named "brick", or "Octagon" on the special bricks, as the debug
+    // dark mode finds them) under a type parent, the obstacle, the barrier, the gap to jump, the jump placeholder and
+    // the coin; a box collider on the layer the bake's rays look at.
     static Brick MakeBrick(Transform parent, Vector3 cell, int index)
     {
         var go = new GameObject("Brick" + index);
@@ -160,7 +163,7 @@ public static class Levels
         box.size = new Vector3(Cell, 1f, Cell);
 
         var typeParent = UIKit.Obj("Type", go.transform).transform;
-        var tile = UIKit.Obj("Tile", typeParent, typeof(MeshFilter), typeof(MeshRenderer));
+        var tile = UIKit.Obj("brick", typeParent, typeof(MeshFilter), typeof(MeshRenderer));
         tile.transform.localScale = new Vector3(Cell, 1f, Cell);
         var obstacle = UIKit.Obj("Obstacle", go.transform, typeof(MeshFilter), typeof(MeshRenderer));
         var barrier = UIKit.Obj("Barrier", go.transform, typeof(MeshRenderer)).AddComponent<BrickBarrier>();
@@ -241,6 +244,100 @@ public static class Levels
         e.deactivateAfterSteps = 10;
         e.deltaShowPos = new Vector3(0, -10, 0);
         e.deltaHidePos = new Vector3(0, -10, 0);
+    }
+
+    // One of each other scene-look part beside the path. The steps (through SceneElementsEventsController) start:
+    // 2 the floor rising, 3 the boat and the windmill, 4 the splash model, 5 the cloud fading in, 6 the whale's
+    // "Anim" (skinned model, then static again), 7 the bubbles, 8 the splash turning sprite, 9 the buoy going,
+    // 10 the fish. The ray sways every 4 steps; the sign faces the camera, the propeller turns, the water scrolls.
+    // MaterialChanger and ConvertMesh hand the whale's and the reef's models to MaterialManager's conversion.
+    static void MakeSceneLook(Transform parent, List<Brick> bricks)
+    {
+        Vector3 At(int brick, float side) => bricks[brick].transform.position + new Vector3(side, 1, 0);
+        parent.gameObject.AddComponent<MaterialChanger>();
+        var floor = Model("Floor", parent, At(2, -6)).AddComponent<SceneFloorElement>();
+        floor.sctivateOnStepNo = 2;
+        floor.deactivateAfterSteps = 12;
+        floor.deltaShowHeight = floor.deltaHideHeight = -10;
+        var boat = Model("Boat", parent, At(3, -10)).AddComponent<SceneElementMove>();
+        boat.sctivateOnStepNo = 3;
+        boat.moveVelocity = new Vector3(0, 0, 2);
+        var windmill = Model("Windmill", parent, At(3, 10)).AddComponent<SceneElementRotate>();
+        windmill.sctivateOnStepNo = 3;
+        windmill.rotVelocity = new Vector3(0, 0, 90);
+        Sprite("Cloud", parent, At(5, -10) + Vector3.up * 6).gameObject.AddComponent<SceneElementSprite>().activateOnStepNo = 5;
+
+        var whale = UIKit.Obj("Whale", parent);
+        whale.transform.position = At(6, 10);
+        GameplayParts.AddClip(whale.AddComponent<Animation>(), "Anim", 1f, 1f, 1.5f);
+        var skinned = UIKit.Add<SkinnedMeshRenderer>("WhaleSkinned", whale.transform);
+        skinned.sharedMesh = GameplayParts.Quad(2f);
+        skinned.material = UIKit.Material("Whale", Color.gray);
+        Model("WhaleStatic", whale.transform, whale.transform.position);
+        whale.AddComponent<SceneElementFbx>().activateOnStepNo = 6;
+
+        var bubbles = UIKit.Obj("Bubbles", parent);
+        bubbles.transform.position = At(7, 6);
+        for (int i = 0; i < 3; i++) Sprite("Bubble" + i, bubbles.transform, bubbles.transform.position);
+        var rise = bubbles.AddComponent<SceneSpriteElement>();
+        rise.sctivateOnStepNo = 7;
+        rise.speed = 2f;
+        rise.spriteTriggers = new[] { 0f, 0.3f, 0.6f };
+        rise.scaleCurve = AnimationCurve.Linear(0, 0.5f, 1, 1.5f);
+        rise.move = true;
+        rise.moveVector = Vector3.up;
+
+        var splash = UIKit.Obj("Splash", parent).AddComponent<SceneFbxAndSpriteElement>();
+        splash.transform.position = At(8, 8);
+        splash.fbxRenderer = Model("SplashModel", splash.transform, splash.transform.position).GetComponent<MeshRenderer>();
+        splash.mySprite = Sprite("SplashSprite", splash.transform, splash.transform.position);
+        splash.showOnStepNo = 4;
+        splash.sctivateOnStepNo = 8;
+        splash.speed = 2f;
+        splash.useAnimScale = splash.useAnimAlpha = true;
+        splash.scaleCurve = AnimationCurve.Linear(0, 1, 1, 2);
+        splash.alphaCurve = AnimationCurve.Linear(0, 1, 1, 0);
+        Model("Buoy", parent, At(9, -6)).AddComponent<SceneObject>().disableWholeGameObjectOnStepNo = 9;
+
+        var fish = UIKit.Obj("Fish", parent);
+        fish.transform.position = At(10, -8);
+        Model("FishBody", fish.transform, fish.transform.position);
+        Model("FishFin", fish.transform, fish.transform.position + Vector3.up);
+        var fishAnim = fish.AddComponent<Animation>();
+        GameplayParts.AddClip(fishAnim, "Swim", 1f, 1f, 1.2f);
+        fishAnim.clip = fishAnim["Swim"].clip;
+        var swim = fish.AddComponent<SceneAnimationElement>();
+        swim.sctivateOnStepNo = 10;
+        swim.speed = 2f;
+        swim.changeColor = true;
+        swim.targetColor = Color.red;
+        swim.moveVector = new Vector3(0, 0, 1);
+
+        Model("Ray", parent, At(12, 6) + Vector3.up * 4).AddComponent<UnderwaterRay>();
+        Model("Sign", parent, At(4, -6)).AddComponent<LookAtCamera>();
+        Model("Propeller", parent, At(3, -10) + Vector3.up).AddComponent<RotateObject>().rotationSpeed = new Vector3(0, 180, 0);
+        Model("Water", parent, At(0, 0) + Vector3.down * 3).AddComponent<ScrollUV>();
+        var reef = UIKit.Obj("Reef", parent);
+        for (int i = 0; i < 2; i++) Model("Coral" + i, reef.transform, At(14, 8 + 3 * i));
+        reef.AddComponent<ConvertMesh>();
+    }
+
+    // A model (a quad mesh with a plain sand-coloured Standard material) or a sprite at a world position.
+    static GameObject Model(string name, Transform parent, Vector3 position)
+    {
+        var go = UIKit.Obj(name, parent, typeof(MeshFilter), typeof(MeshRenderer));
+        go.transform.position = position;
+        go.GetComponent<MeshFilter>().sharedMesh = GameplayParts.Quad(2f);
+        go.GetComponent<MeshRenderer>().material = UIKit.Material(name, new Color(0.9f, 0.8f, 0.6f));
+        return go;
+    }
+
+    static SpriteRenderer Sprite(string name, Transform parent, Vector3 position)
+    {
+        var s = UIKit.Add<SpriteRenderer>(name, parent);
+        s.transform.position = position;
+        s.sprite = UnityEngine.Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f));
+        return s;
     }
 
     // A private serialized field, set as the scene file would set it.

@@ -142,6 +142,16 @@ public class GameplayTests
         Assert.False(tower.activeSelf);
         Assert.Equal(300f, RenderSettings.fogEndDistance);
         Assert.Equal(12, Object.FindObjectsOfType<BgParticle>().Count(p => p.GetComponent<SpriteRenderer>().enabled));
+        // The other scene-look parts: each moves, turns, scales, fades, recolours or goes during play.
+        Transform parts = tower.transform.parent;
+        string[] names = { "Floor", "Boat", "Windmill", "Cloud", "Whale", "Bubbles", "Splash", "Buoy", "Fish", "Ray", "Sign", "Propeller", "Water" };
+        string State(string n)
+        {
+            Transform t = parts.Find(n);
+            return t.gameObject.activeSelf + " " + t.position + t.rotation + t.localScale + string.Join(",",
+                t.GetComponentsInChildren<Renderer>(true).Select(r => r.enabled + " " + r.sharedMaterial.color + r.sharedMaterial.mainTextureOffset));
+        }
+        string[] before = names.Select(State).ToArray();
 
         game.Run(OceanTaps.Take(6).ToArray());
         Assert.True(tower.activeSelf && tower.transform.localScale.x > 0.9f);
@@ -150,6 +160,9 @@ public class GameplayTests
         game.Run(OceanTaps.Skip(6).Concat(new[] { "wait 1" }).ToArray());
         Assert.Equal("Ocean 2", GameColorManager.Instance.currentLevelColorsDescription.descriptionForDeveloperOnly);
         Assert.NotEqual(oceanSky, sky.GetColor("_ColorTop"));
+        Assert.Empty(names.Where((n, i) => State(n) == before[i]));
+        foreach (string converted in new[] { "Whale/WhaleSkinned", "Reef/Coral0" })   // by MaterialChanger and ConvertMesh
+            Assert.Equal("CustomMobile/VertexColor", parts.Find(converted).GetComponent<Renderer>().sharedMaterial.shader.name);
     }
 
     // The extreme switch shows on a level finished at 100 %; the debug dark mode switches from the level select.
@@ -171,8 +184,9 @@ public class GameplayTests
         string seen = game.Run("wait 1", "click Menu", "wait 1.5", "click DarkModeSwitch", "click DarkMode", "look");   // from the results
         Assert.Contains("text Text: DarkMode: ON", seen);
         game.Run(StartOcean.Skip(1).Concat(new[] { "wait 1" }).ToArray());
-        // The bricks shown at the start stay drawn; those that spawn ahead of the ball later are not.
+        // The tiles shown at the start are hidden by name ("brick"); those that spawn ahead of the ball later are not drawn.
         int atStart = LevelManager.Instance.currentLevelInfo.showBricksAheadCounter;
+        Assert.All(Object.FindObjectsOfType<Brick>().Where(b => b.arrayDepth < atStart), b => Assert.False(b.typeObject[0].activeSelf));
         var spawned = Object.FindObjectsOfType<Brick>().Where(b => b.typeObject[0].activeInHierarchy && b.arrayDepth >= atStart).ToArray();
         Assert.NotEmpty(spawned);
         Assert.All(spawned, b => Assert.False(b.typeObject[0].GetComponent<MeshRenderer>().enabled));
