@@ -38,6 +38,7 @@ public static class Player
     {
         Application.Configure(dataFolder, "1.0", "com.standin.ballhop", "Ball Hop");
         EngineLoop.Reset();
+        DeviceDialogs.CloseAll();
         if (Server == null) StartServer();
         Scenes.Register();
         SceneManager.LoadScene(LevelManager.mainSceneName);

@@ -29,6 +29,12 @@ namespace StandIns
             get { return open.Count > 0; }
         }
 
+        // A new run in the same process starts with no dialog open, as a new process would.
+        public static void CloseAll()
+        {
+            open.Clear();
+        }
+
         public static void ShowPopup(string title, string message, string[] buttons, Action<string> onClick, Action onCancel)
         {
             Debug.Log("[dialog] popup " + Quote(title) + " " + Quote(message) + " " + Buttons(buttons));
