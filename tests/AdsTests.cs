@@ -75,20 +75,25 @@ public class AdsTests
         Assert.Contains("[PM] shows interstitial of EA for", all);
     }
 
-    // P4: a banner shows at a position from the banner sequence and hides again.
+    // P4: the banner controller shows the banner sequence's next banner while the menus are up and hides it while a
+    // level is played; hidden and shown again, the banner comes from each provider in turn, the interactive icons
+    // (II, with their cross-promotion picks) last.
     [Fact]
-    public void BannersShowAndHideThroughEachBannerProvider()
+    public void BannersShowAtTheMenusHideInALevelAndComeFromEachProvider()
     {
         var game = new PlayerSession();
         game.Run("wait 4");
-        string seen = "";
-        for (int i = 0; i < 9; i++)
+        Assert.Contains("[ads] admob shows banner", game.Output);
+        Assert.Contains("[ads] admob hides banner", game.Run("tap", "wait 4"));
+        Assert.Contains("[PM] shows banner of AS", game.Run("click Menu", "wait 1"));
+        for (int i = 0; i < 7; i++)
         {
-            Assert.True(PluginManager.ShowBanner("MENU", BannerPosition.bottom_center), "banner " + i);
-            seen += game.Run("wait 1");
             Assert.True(PluginManager.HideBanner(), "hide " + i);
-            seen += game.Run("wait 1");
+            Assert.True(PluginManager.ShowBanner("MENU", BannerPosition.bottom_center), "banner " + i);
+            game.Run("wait 1");
         }
+        Assert.Contains("[PM] shows banner of II", game.Output);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<PMInteractiveIconController>().app);
     }
 
     // P5: a variant with no more-games network opens the house More Games window with the config's games: icons
