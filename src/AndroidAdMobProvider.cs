@@ -227,7 +227,7 @@ public class AndroidAdMobProvider : MonoBehaviour, IProvider, IAdsProvider, IBan
     /// </summary>
     private void ClickOnBanner() {
         if (ClickOnBannerEvent != null) {
-            // The tag passed is the same fixed "AdMob" string that the interstitial events carry.
+            // The tag passed is the fixed "AdMob" string.
             ClickOnBannerEvent("AdMob");
         }
     }
@@ -278,7 +278,7 @@ public class AndroidAdMobProvider : MonoBehaviour, IProvider, IAdsProvider, IBan
         AdMobAndroidManager.interstitialReceivedAdEvent += () => {
             hasCachedInterestitial = true;
             whileCachingInterstitial = false;
-            OnInterstitialCachedSuccessfulEvent("AdMob");
+            OnInterstitialCachedSuccessfulEvent("AM");
             if (PMLogger.DEBUG) {
                 PMLogger.Log("ADMOB::interstitialReceivedAdEvent");
             }
@@ -294,7 +294,7 @@ public class AndroidAdMobProvider : MonoBehaviour, IProvider, IAdsProvider, IBan
                 PMLogger.Log("ADMOB::interstitialFailedToReceiveAdEvent with text=" + text);
             }
 
-            OnInterstitialCachedFailEvent("AdMob");
+            OnInterstitialCachedFailEvent("AM");
 
             StartCoroutine(WaitBeforeFail());
         };

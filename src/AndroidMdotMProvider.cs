@@ -100,9 +100,8 @@ public class AndroidMdotMProvider : MonoBehaviour, IProvider , IAdsProvider , IB
 		if (PMLogger.DEBUG) {
 			PMLogger.Log ("[PM] [MM] onReceiveInterstitialAdErrorEvent");
 		}
-		// Interstitial tracking events use the tag "MdotM", while the request and banner click
-		// events use "MM".
-		OnInterstitialCachedFailEvent("MdotM");
+		// The interstitial click event uses the tag "MdotM"; the others use "MM".
+		OnInterstitialCachedFailEvent("MM");
 		isAdShow = false;
 		OnAdFail ();
 	}
@@ -114,7 +113,7 @@ public class AndroidMdotMProvider : MonoBehaviour, IProvider , IAdsProvider , IB
 		// The ad is shown as soon as it loads, so a ShowAd call acts as request-and-show. Success
 		// is reported after the show call.
 		MdotMAndroid.showInterstitialAd();
-		OnInterstitialCachedSuccessfulEvent("MdotM");
+		OnInterstitialCachedSuccessfulEvent("MM");
 		// The plugin reports no close, so the ad is over for the manager once shown.
 		OnEndOfAd();
 	}

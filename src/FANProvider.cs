@@ -472,7 +472,7 @@ public class FANProvider : MonoBehaviour, IProvider, IAdsProvider, IBannerProvid
             isCachingInterstitial = false;
             isInterstitialLoaded = true;
 
-            OnInterstitialCachedSuccessfulEvent("FB");
+            OnInterstitialCachedSuccessfulEvent("FAN");
             // Indicate the interstitial has been successfully loaded
         });
         interstitialAd.InterstitialAdDidFailWithError = (delegate (string error)
@@ -502,7 +502,7 @@ public class FANProvider : MonoBehaviour, IProvider, IAdsProvider, IBannerProvid
                 isCachingInterstitial = false;
                 interstitialAd.Dispose();
 
-                OnInterstitialCachedFailEvent("FB");
+                OnInterstitialCachedFailEvent("FAN");
             }
 
             // Indicate an error has occurred during the loading process
@@ -792,7 +792,7 @@ public class FANProvider : MonoBehaviour, IProvider, IAdsProvider, IBannerProvid
         }
 
 
-        OnVideoCachedSuccessfulEvent("FB");
+        OnVideoCachedSuccessfulEvent("FAN");
     }
 
     /// <summary>
@@ -842,7 +842,7 @@ public class FANProvider : MonoBehaviour, IProvider, IAdsProvider, IBannerProvid
         }
         
         // During playback the failure raises FailWhileWathchingVideoEvent; otherwise it is a
-        // caching failure reported with the "FB" tag.
+        // caching failure reported with the "FAN" tag.
         if (isVideoShowed)
         {
             isVideoShowed = false;
@@ -850,7 +850,7 @@ public class FANProvider : MonoBehaviour, IProvider, IAdsProvider, IBannerProvid
         }
         else
         {
-            OnVideoCachedFailEvent("FB");
+            OnVideoCachedFailEvent("FAN");
         }
 
     }

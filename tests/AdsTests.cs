@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -7,6 +8,18 @@ public class AdsTests
 {
     static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
 
+    // P14: the tags the providers report their cache results under, which the plugin manager bans and unbans.
+    static HashSet<string> CacheTags()
+    {
+        var tags = new HashSet<string>();
+        foreach (var provider in UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>())
+        {
+            if (provider is IInterstitialTracking inter) inter.InterstitialCachedSuccessfulEvent += t => tags.Add(t);
+            if (provider is IVideoTracking video) video.VideoCachedSuccessfulEvent += t => tags.Add(t);
+        }
+        return tags;
+    }
+
     // P2: each diamonds-for-a-video press asks PluginsBinding for a video; the manager takes the next network of
     // the MENU sequence that has one, the provider shows it and its reward reaches the game. Wrappers (DFP over
     // AdMob, CP over Chartboost, BelteVia's second slot) report through their own tags.
@@ -15,6 +28,7 @@ public class AdsTests
     {
         var game = new PlayerSession();
         game.Run("wait 4", "click DiamondShop", "wait 1");
+        HashSet<string> tags = CacheTags();
         string seen = game.Run(Enumerable.Range(0, 14).SelectMany(i => new[] { "click DiamondsForVideo", "wait 2.5" }).Append("look").ToArray());
         string[] order = { "AM", "AL", "AC", "AS", "DFP", "FL", "LB", "VU", "CB", "CP", "FAN", "SS", "BV", "BV2" };
         string shown = string.Join(" ", Regex.Matches(seen, @"shows video of (\w+) for PM_VIDEO_SEQ_MENU").Select(m => m.Groups[1].Value));
@@ -22,6 +36,7 @@ public class AdsTests
         Assert.Equal(14, Count(seen, "VideoWatchedWithSuccess addDiamonds"));
         Assert.Contains("[ads] beltevia shows video standin_video_2", seen);
         Assert.Contains("text Diamonds: 140", seen);
+        Assert.Contains("FAN", tags);
     }
 
     // P3: the game-over ad is asked for every _GAME_END_GAME_AD_INTERVAL (2) attempts, as GameManager asks at each
@@ -31,6 +46,7 @@ public class AdsTests
     {
         var game = new PlayerSession();
         game.Run("wait 4");
+        HashSet<string> tags = CacheTags();
         string seen = "";
         for (int i = 0; i < 28; i++)
         {
@@ -43,6 +59,7 @@ public class AdsTests
         Assert.Equal(14, Count(all, "ShowGameEndAd: False"));
         foreach (string tag in new[] { "AM", "AS", "DFP", "AL", "LB", "CB", "FAN", "AZ", "MM" })
             Assert.Contains("[PM] shows interstitial of " + tag + " for PM_INTER_SEQ_GAMEOVER_AD", all);
+        Assert.Superset(new HashSet<string> { "AM", "FAN", "MM" }, tags);
     }
 
     // P3: the ads that stay open until answered: the native ad (closed by its button, then by the back key), the
