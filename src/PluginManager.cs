@@ -644,11 +644,18 @@ public class PluginManager : PlatformPluginManager
         if (videoTag == null || !providers.ContainsKey(videoTag) || providers[videoTag] != provider) return false;
         if (failed) videoSemafor.BanAd(videoTag);
         videoTag = null;
-        // The shown video is used up: one that must be cached first is asked for the next.
+        // The shown video is used up: one that must be cached first is asked for the next, a frame later, once the
+        // provider has finished its report (AdColony lets go of the shown video only after it).
         IVideoAds video = (IVideoAds)provider;
-        if (video.Availability == PMVideoAvailability.after_cache) video.CacheVideo(videoVariant);
+        if (video.Availability == PMVideoAvailability.after_cache) Instance.StartCoroutine(CacheNextVideo(video, videoVariant));
         PMActivityTracker.StopTrackPluginActivity(activityId);
         return true;
+    }
+
+    private static System.Collections.IEnumerator CacheNextVideo(IVideoAds video, string variant)
+    {
+        yield return null;
+        video.CacheVideo(variant);
     }
 
     private static void EndAd(Component provider, bool failed)

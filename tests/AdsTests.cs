@@ -37,6 +37,7 @@ public class AdsTests
         Assert.Contains("[ads] beltevia shows video standin_video_2", seen);
         Assert.Contains("text Diamonds: 140", seen);
         Assert.Contains("FAN", tags);
+        Assert.True(UnityEngine.Object.FindObjectOfType<AdColonyProvider>().IsVideoAvailable());
     }
 
     // P3: the game-over ad is asked for every _GAME_END_GAME_AD_INTERVAL (2) attempts, as GameManager asks at each
