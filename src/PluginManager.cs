@@ -254,6 +254,7 @@ public class PluginManager : PlatformPluginManager
         {
             ads.EndOfAdEvent += () => EndAd(provider, false);
             ads.AdFailEvent += () => EndAd(provider, true);
+            ads.EndOfMoreGamesEvent += () => EndAd(provider, false);
         }
         IBannerProvider banner = provider as IBannerProvider;
         if (banner != null)
@@ -340,6 +341,8 @@ public class PluginManager : PlatformPluginManager
                 AdSequenceReader reader = new AdSequenceReader();
                 reader.LoadAdSequence(pair.Value, pair.Key, video ? PMSequenceType.video : banner ? PMSequenceType.banner : PMSequenceType.interstitial);
                 sequences[pair.Key] = reader;
+                for (int i = 0; i < reader.Count; i++)
+                    if (reader[i].Alternative != null) AdSequenceReader.usedTags.UnionWith(reader[i].Alternative);
             }
         }
         PM.MoreGames.PMMGAppList.mgAppList = ReadMoreGames(GetRemoteParameter("PM_MG_APPS"));
@@ -520,10 +523,13 @@ public class PluginManager : PlatformPluginManager
         bool available = false;
         for (int i = 0; i < reader.Count; i++)
         {
-            IVideoAds video = Provider<IVideoAds>(reader[i].Name);
-            if (video == null || !video.IsVideoEnable) continue;
-            if (video.IsVideoAvailable()) available = true;
-            else if (video.Availability == PMVideoAvailability.after_cache) video.CacheVideo(variant);
+            foreach (string tag in Tags(reader[i], false))
+            {
+                IVideoAds video = Provider<IVideoAds>(tag);
+                if (video == null || !video.IsVideoEnable) continue;
+                if (video.IsVideoAvailable()) available = true;
+                else if (video.Availability == PMVideoAvailability.after_cache) video.CacheVideo(variant);
+            }
         }
         return available;
     }
@@ -541,13 +547,16 @@ public class PluginManager : PlatformPluginManager
             for (int i = 0; i < reader.Count; i++)
             {
                 Ad ad = reader.GetNextAd();
-                IVideoAds video = Provider<IVideoAds>(ad.Name);
-                if (video == null || !video.IsVideoEnable || !video.IsVideoAvailable() || videoSemafor.IsAdBanned(ad.Name)) continue;
-                videoTag = ad.Name;
-                videoVariant = variant;
-                Shown(ad, PMActivityType.video);
-                video.ShowVideoForCoin(variant);
-                return;
+                foreach (string tag in Tags(ad, true))
+                {
+                    IVideoAds video = Provider<IVideoAds>(tag);
+                    if (video == null || !video.IsVideoEnable || !video.IsVideoAvailable() || videoSemafor.IsAdBanned(tag)) continue;
+                    videoTag = tag;
+                    videoVariant = variant;
+                    Shown(ad, tag, PMActivityType.video);
+                    video.ShowVideoForCoin(variant);
+                    return;
+                }
             }
         }
         if (PMLogger.DEBUG) PMLogger.Log("[PM] no video for " + variant);
@@ -560,8 +569,11 @@ public class PluginManager : PlatformPluginManager
         if (reader == null || !AdsAllowed(false)) return;
         for (int i = 0; i < reader.Count; i++)
         {
-            ICachedInterstitial cached = Provider<ICachedInterstitial>(reader[i].Name);
-            if (cached != null && !cached.IsInterstitialCached()) cached.CacheInterstitial(variant);
+            foreach (string tag in Tags(reader[i], false))
+            {
+                ICachedInterstitial cached = Provider<ICachedInterstitial>(tag);
+                if (cached != null && !cached.IsInterstitialCached()) cached.CacheInterstitial(variant);
+            }
         }
     }
 
@@ -573,13 +585,16 @@ public class PluginManager : PlatformPluginManager
         for (int i = 0; i < reader.Count; i++)
         {
             Ad ad = reader.GetNextAd();
-            IAdsProvider ads = Provider<IAdsProvider>(ad.Name);
-            ICachedInterstitial cached = ads as ICachedInterstitial;
-            if (ads == null || (cached != null && !cached.IsInterstitialCached()) || interSemafor.IsAdBanned(ad.Name)) continue;
-            adTag = ad.Name;
-            Shown(ad, PMActivityType.interstitial);
-            if (ads.ShowAd(variant)) return;
-            EndAd((Component)ads, true);
+            foreach (string tag in Tags(ad, true))
+            {
+                IAdsProvider ads = Provider<IAdsProvider>(tag);
+                ICachedInterstitial cached = ads as ICachedInterstitial;
+                if (ads == null || (!ad.AlwaysMoreGames && cached != null && !cached.IsInterstitialCached()) || interSemafor.IsAdBanned(tag)) continue;
+                adTag = tag;
+                Shown(ad, tag, ad.AlwaysMoreGames ? PMActivityType.more_games : PMActivityType.interstitial);
+                if (Show(ads, ad, variant, false)) return;
+                EndAd((Component)ads, true);
+            }
         }
     }
 
@@ -594,12 +609,15 @@ public class PluginManager : PlatformPluginManager
         for (int i = 0; i < reader.Count; i++)
         {
             Ad ad = reader.GetNextAd();
-            IBannerProvider banner = Provider<IBannerProvider>(ad.Name);
-            if (banner == null || !banner.IsBannerEnable || !banner.ShowBanner(position)) continue;
-            bannerTag = ad.Name;
-            ad.AdShowed();
-            if (PMLogger.DEBUG) PMLogger.Log("[PM] shows banner of " + ad.Name + " at " + position, PMLogLevel.NORMAL);
-            return true;
+            foreach (string tag in Tags(ad, true))
+            {
+                IBannerProvider banner = Provider<IBannerProvider>(tag);
+                if (banner == null || !banner.IsBannerEnable || !banner.ShowBanner(position)) continue;
+                bannerTag = tag;
+                ad.AdShowed();
+                if (PMLogger.DEBUG) PMLogger.Log("[PM] shows banner of " + tag + " at " + position, PMLogLevel.NORMAL);
+                return true;
+            }
         }
         return false;
     }
@@ -622,21 +640,48 @@ public class PluginManager : PlatformPluginManager
         for (int i = 0; reader != null && i < reader.Count; i++)
         {
             Ad ad = reader.GetNextAd();
-            IAdsProvider ads = Provider<IAdsProvider>(ad.Name);
-            if (ads == null || !ads.ShowMoreGames(variant)) continue;
-            if (PMLogger.DEBUG) PMLogger.Log("[PM] shows more games of " + ad.Name, PMLogLevel.NORMAL);
-            return true;
+            foreach (string tag in Tags(ad, true))
+            {
+                IAdsProvider ads = Provider<IAdsProvider>(tag);
+                if (ads == null || !Show(ads, ad, variant, true)) continue;
+                if (PMLogger.DEBUG) PMLogger.Log("[PM] shows more games of " + tag, PMLogLevel.NORMAL);
+                return true;
+            }
         }
         PM.MoreGames.ValvitixMoreGamesWindowManager.Instance.ShowMoreGames();
         return true;
     }
 
-    private static void Shown(Ad ad, PMActivityType type)
+    /// <summary>
+    /// The tags a sequence entry offers, in order: its own, then its '&amp;' alternatives, each tried when the one
+    /// before has nothing to show. When drawn for a show, an entry with a '%' percentage offers them at that chance.
+    /// </summary>
+    private static List<string> Tags(Ad ad, bool draw)
+    {
+        var tags = new List<string>();
+        if (draw && ad.Percentage > 0f && UnityEngine.Random.value >= ad.Percentage) return tags;
+        tags.Add(ad.Name);
+        if (ad.Alternative != null) tags.AddRange(ad.Alternative);
+        return tags;
+    }
+
+    /// <summary>
+    /// An entry's '@' location goes to a provider that takes locations; '$' shows more games instead of the ad.
+    /// </summary>
+    private static bool Show(IAdsProvider ads, Ad ad, string variant, bool moreGames)
+    {
+        ILocationAdsProvider located = string.IsNullOrEmpty(ad.Location) ? null : ads as ILocationAdsProvider;
+        if (moreGames || ad.AlwaysMoreGames)
+            return located != null ? located.ShowMoreGamesWithLocation(ad.Location) : ads.ShowMoreGames(variant);
+        return located != null ? located.ShowAdWithLocation(ad.Location) : ads.ShowAd(variant);
+    }
+
+    private static void Shown(Ad ad, string tag, PMActivityType type)
     {
         ad.AdShowed();
-        PMActivityTracker.LastAdDisplayed = ad.Name;
-        activityId = PMActivityTracker.StartTrackPluginActivityAndGetId(type, ad.Name);
-        if (PMLogger.DEBUG) PMLogger.Log("[PM] shows " + type + " of " + ad.Name + " for " + ad.Variant, PMLogLevel.NORMAL);
+        PMActivityTracker.LastAdDisplayed = tag;
+        activityId = PMActivityTracker.StartTrackPluginActivityAndGetId(type, tag);
+        if (PMLogger.DEBUG) PMLogger.Log("[PM] shows " + type + " of " + tag + " for " + ad.Variant, PMLogLevel.NORMAL);
     }
 
     private static bool EndVideo(Component provider, bool failed)

@@ -93,6 +93,30 @@ public class AdsTests
         Assert.Contains("[PM] shows interstitial of EA for", all);
     }
 
+    // P2, P3: the sequence flags: an entry's '&' alternative shows when its own network has no interstitial, a '%'
+    // entry is used only at its chance (AL at 1 %), '$' shows the network's more games, '@' takes the entry's
+    // location to a network that has locations.
+    [Fact]
+    public void SequenceFlagsGiveAlternativesChancesMoreGamesAndLocations()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 4");
+        PluginManager.RefreshConfig(new Dictionary<string, string> { { "PM_INTER_SEQ_FLAGS", "VU&AM;AL%1;EB$" }, { "PM_INTER_SEQ_CB", "CB@Level" } });
+        PluginManager.CacheAdWithVariant("FLAGS");
+        game.Run("wait 1");
+        for (int i = 0; i < 2; i++)
+        {
+            PluginManager.ShowCachedAdWithVariant("FLAGS");
+            game.Run("wait 2");
+        }
+        Assert.True(PluginManager.ShowMoreGames("CB"));
+        string seen = game.Run("wait 1");
+        Assert.Contains("[PM] shows interstitial of AM for PM_INTER_SEQ_FLAGS", game.Output);
+        Assert.DoesNotContain("of AL for PM_INTER_SEQ_FLAGS", game.Output);
+        Assert.Contains("[device] open URL http://android.gamesandapps.com/standin-everbadge", game.Output);
+        Assert.Contains("[ads] chartboost shows moreapps Level", seen);
+    }
+
     // P4: the banner controller shows the banner sequence's next banner while the menus are up and hides it while a
     // level is played; hidden and shown again, the banner comes from each provider in turn, the interactive icons
     // (II, with their cross-promotion picks) last.
