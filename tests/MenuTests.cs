@@ -96,7 +96,8 @@ public class MenuTests
         return sources[0].clip != null ? sources[0].clip.name : null;
     }
 
-    // G13: a pack purchase reaches billing, which answers unpaid, and the game says so; a video pays 10 diamonds.
+    // G13: a pack purchase reaches billing, which answers unpaid, and the game says so in a dialog that the back key
+    // closes; a video pays 10 diamonds.
     [Fact]
     public void DiamondPacksFailUnpaidAndAVideoPaysDiamonds()
     {
@@ -104,7 +105,10 @@ public class MenuTests
         string seen = game.Run("wait 6", "click DiamondShop", "wait 1", "click SmallPack", "wait 1");
         Assert.Contains("[billing] amazon purchase com.standin.ballhop.smalldiamonds: FAILED (not paid)", seen);
         Assert.Contains("[dialog] popup \"Purchase Failed\"", seen);
-        seen = game.Run("click Ok", "click DiamondsForVideo", "wait 3", "look");
+        seen = game.Run("key Escape", "look");   // the back key closes the dialog that covers the game, not the board
+        Assert.Contains("boards: diamondShop (current diamondShop)", seen);
+        Assert.DoesNotContain("a dialog is open", seen);
+        seen = game.Run("click DiamondsForVideo", "wait 3", "look");
         Assert.Contains("[ads] admob shows video", seen);
         Assert.Contains("text Diamonds: 10", seen);
     }
@@ -183,6 +187,18 @@ public class MenuTests
         Assert.Contains("text Progress: Skipped", seen);
     }
 
+    // G14: the MISSIONS button's badge on the results board shows the uncollected mission, the level and the countdown.
+    [Fact]
+    public void TheMissionsBadgeShowsUncollectedLevelAndCountdown()
+    {
+        var game = new PlayerSession();
+        game.Run("wait 3");
+        game.Run(OceanWin);
+        string seen = game.Run("look");
+        Assert.Contains("text Text: MISSIONS\ntext Count: 1\ntext Level: LVL <color=#ffff00ff>1</color>\n", seen);
+        Assert.Matches(@"text Time: \d\d:\d\d", seen);
+    }
+
     // G16 and G19: the switches are saved and shown after a relaunch; Play Games logs in and out; the leaderboard
     // and the achievements show.
     [Fact]
@@ -242,8 +258,8 @@ public class MenuTests
         Assert.Contains("[playgames] ReportScore CgkIstandin_leaderboard_level 2", seen);
     }
 
-    // G16: a language chosen on the languages board is saved and its marker lights (LanguageChanged); texts stay
-    // English, the only language of Resources/Translations.txt.
+    // G16: a language chosen on the languages board is saved, its marker lights (LanguageChanged) and the shown
+    // texts change to it.
     [Fact]
     public void AChosenLanguageIsSavedAndAnnounced()
     {
@@ -251,6 +267,7 @@ public class MenuTests
         game.Run("wait 2", "click Settings", "wait 1", "click Languages", "wait 1", "click Polish", "wait 0.5");
         Assert.True(Find("Polish").transform.Find("LangEnabled").GetComponent<Image>().enabled);
         Assert.False(Find("English").transform.Find("LangEnabled").GetComponent<Image>().enabled);
+        Assert.Contains("text Text: DŹWIĘKI: WŁ.", game.Run("key Escape", "wait 1.2", "look"));
         game.Quit();
         game = new PlayerSession(game.DataFolder);
         game.Run("wait 1");
