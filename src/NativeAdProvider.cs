@@ -216,7 +216,7 @@ public class NativeAdProvider : MonoBehaviour, IProvider, IAdsProvider, ICachedI
             if (!mediationMode)
             {
                 if (InterstitialCachedSuccessfulEvent != null)
-                    InterstitialCachedSuccessfulEvent("NativeAdInterstitial");
+                    InterstitialCachedSuccessfulEvent("NA");
             }
             else
             {
