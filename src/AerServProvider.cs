@@ -452,6 +452,7 @@ public class AerServProvider : MonoBehaviour, IProvider, IBannerProvider, IVideo
 
             if (hasCachedInterstitial)
             {
+                hasCachedInterstitial = false;
                 AerServ.SDK.ShowInterstitial();
             }
             else

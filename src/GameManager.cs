@@ -182,6 +182,10 @@ public class GameManager : MonoBehaviour {
 
     void HandleOnLevelLoadStart(int levelID) {
         currentLevelID = levelID;
+        if (!continueGame) {
+            GameTimer.Instance.startStep = 0;
+        }
+        LevelSelectBoardController.Instance.FadeAndDisableWhole3DObject();
         SceneLookManager.Instance.SetBgColors(GameColorManager.Instance.GetBgColor());
     }
 
@@ -395,6 +399,7 @@ public class GameManager : MonoBehaviour {
         // A pending level start is cancelled before unloading, so the level does not start on the
         // level-select board.
         LevelManager.Instance.CancelLevelStart();
+        continueGame = false;
 
         LevelManager.Instance.UnloadLoadedLevel();
         BoardManager.Instance.SwitchBoard(BoardManager.Board.levelSelect);

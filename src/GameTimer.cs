@@ -31,7 +31,7 @@ public class GameTimer : MonoBehaviour {
     public int expectedInputTapCount;
     // Indexed by step (brick depth): true where that brick waits for a tap.
     public bool[] currentInputTab = new bool[0];
-    // Spectrum bands of the music; the placeholder clips are silent.
+    // Spectrum bands of the music, read every frame of play.
     public float[] Samples = new float[64];
 
     // Fields, not events: other scripts combine them with Delegate.Combine.
@@ -97,6 +97,7 @@ public class GameTimer : MonoBehaviour {
     }
 
     void Update() {
+        music.GetSpectrumData(Samples, 0, FFTWindow.Blackman);
         while (music.time >= startTime + (beatsDone + 1) * currentStepInterval) {
             beatsDone++;
             if (stepsToWait > 0) {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 // The run's progress: the depth of the ball's brick against the depth of the finish brick, in percent.
 // Path markers show each of markersProgress over its brick when that brick spawns, and hide as the ball
-// reaches it. SaveProgress keeps the level's bests.
+// reaches it. SaveProgress keeps the level's bests and opens the levels that a completion unlocks.
 public class GameplayProgressController : MonoBehaviour {
 
     private static GameplayProgressController instance;
@@ -109,6 +109,7 @@ public class GameplayProgressController : MonoBehaviour {
         previousBestProgress = data.GetIntPerLevelPrefs(GameDataManager.PrefsType.progress, prefsSuffix, 0);
         if (progress > previousBestProgress) {
             data.SetIntPerLevelPrefs(GameDataManager.PrefsType.progress, prefsSuffix, progress);
+            data.UpdateUnlockedLevels();
         }
 
         int crowns = perfectTime.CrownsCount;

@@ -160,6 +160,10 @@ public class LevelManager : MonoBehaviour {
             pendingStart = null;
             yield break;
         }
+        // HandAnim may open the tutorial board on the load; the start waits until it is closed.
+        while (BoardManager.Instance.currentBoard == BoardManager.Board.tutorial) {
+            yield return null;
+        }
         yield return new WaitForSeconds(levelStartDelay);
         pendingStart = null;
         StartLevelGameplay();

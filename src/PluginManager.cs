@@ -470,12 +470,12 @@ public class PluginManager : PlatformPluginManager
     #region Ads
 
     /// <summary>
-    /// No ad while the game is in gameplay or all ads are blocked; interstitials also stay off for
-    /// good once an in-app purchase removed them.
+    /// No ad while all ads are blocked and no video while the game is in gameplay; interstitials
+    /// also stay off for good once an in-app purchase removed them.
     /// </summary>
     private static bool AdsAllowed(bool video)
     {
-        return gameState != PMGameState.gameplay && !allAdsBlocked && (video || PlayerPrefs.GetInt("PM_ADS_BLOCKED_AFTER_INAPP", 0) == 0);
+        return !allAdsBlocked && (video ? gameState != PMGameState.gameplay : PlayerPrefs.GetInt("PM_ADS_BLOCKED_AFTER_INAPP", 0) == 0);
     }
 
     private static AdSequenceReader Sequence(string kind, string variant)

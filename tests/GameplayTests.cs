@@ -25,7 +25,22 @@ public class GameplayTests
         Assert.True(ball.currentPlayerBrick.firstBrick);
         Assert.Equal(ball.parentToLookAt, ball.fixedObjectTrans.parent);
         Assert.True(GameTimer.Instance.enabled && GameTimer.Instance.music.isPlaying);
+        Assert.DoesNotContain(LevelSelectBoardController.Instance.GetComponents<AudioSource>(), s => s.isPlaying);   // the preview faded out
         Assert.Contains("boards: gameplay", game.Run("look"));
+    }
+
+    // The first start of a level other than the first after a win opens the tutorial board; the run waits for it.
+    [Fact]
+    public void G4_TheTutorialBoardHoldsTheStartUntilItIsClosed()
+    {
+        var game = new PlayerSession();
+        game.Run(Seq(StartOcean, OceanTaps, new[] { "wait 8", "click Next", "wait 2" }));
+        string seen = game.Run("tap 540 900", "wait 3", "look");
+        Assert.Contains("boards: tutorial", seen);
+        Assert.DoesNotContain("status=Start", seen);
+        seen = game.Run("click Back", "wait 1.5", "look");
+        Assert.Contains("status=Start progression1=level progression2=1", seen);
+        Assert.Contains("boards: gameplay", seen);
     }
 
     [Fact]
@@ -69,7 +84,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void G7_AMissedTurnEndsTheRunShowsTheResultsAndAsksForTheInterstitialOnTheSecondAttempt()
+    public void G7_AMissedTurnEndsTheRunShowsTheResultsAndTheInterstitialOnTheSecondAttempt()
     {
         var game = new PlayerSession();
         string seen = game.Run(Seq(StartOcean, new[] { "wait 3", "look" }));
@@ -85,6 +100,7 @@ public class GameplayTests
         seen = game.Run("click Restart", "wait 1.1", "wait 3", "look");
         Assert.Contains("start_cause=retry", seen);
         Assert.Contains("ShowGameEndAd: True", seen);
+        Assert.Matches(@"\[ads\] \w+ shows interstitial", seen);
         Assert.Contains("text Best: Highscore: 10%", seen);
     }
 
@@ -105,6 +121,11 @@ public class GameplayTests
         Assert.Contains("text TextLevelName: Island", seen);
         seen = game.Run("click PreviousLevel", "wait 1", "look");
         Assert.Contains("text TextProgress: 100%", seen);
+        // The win opened Castle at once (two past the completed count): it shows open and starts, after the tutorial.
+        seen = game.Run("click NextLevel", "wait 1", "click NextLevel", "wait 1", "look");
+        Assert.Contains("text TextLevelName: Castle", seen);
+        Assert.DoesNotContain("text Locked:", seen);
+        Assert.Contains("status=Start progression1=level progression2=2", game.Run("tap 540 900", "wait 1", "click Back", "wait 1.5"));
     }
 
     [Fact]
@@ -128,6 +149,19 @@ public class GameplayTests
         Assert.Equal(1f, Time.timeScale);
         seen = game.Run("tap 540 900", "wait 1.05", "wait 1.38", "tap", "wait 1");
         Assert.DoesNotContain("status=Fail", seen);
+    }
+
+    // Continue resumes two steps back; any other start, a restart or one from the menu, is from the first brick.
+    [Fact]
+    public void G9_AfterAContinueTheNextStartIsFromTheFirstBrick()
+    {
+        var game = new PlayerSession();
+        game.Run(Seq(StartOcean, new[] { "wait 3", "click Continue", "wait 1.1" }));
+        Assert.False(PlayerMovingTowards.Instance.currentPlayerBrick.firstBrick);
+        game.Run("wait 3", "click Restart", "wait 1.1");
+        Assert.True(PlayerMovingTowards.Instance.currentPlayerBrick.firstBrick);
+        game.Run("wait 3", "click Continue", "wait 0.5", "key Escape", "wait 1.5", "tap 540 900", "wait 1.05");   // a Continue left before it started
+        Assert.True(PlayerMovingTowards.Instance.currentPlayerBrick.firstBrick);
     }
 
     // Ocean's tower rises on step 4, the fog closes in on step 8, the palette brick lies at depth 22.

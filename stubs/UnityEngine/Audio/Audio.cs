@@ -1,6 +1,7 @@
-// Stand-in for Unity's AudioClip, AudioSource and AudioListener: nothing is heard. Clips are blank placeholders
-// with a length, a frequency and a sample count; a source plays its clip with its position (time, timeSamples)
-// advancing with game time at its pitch, stops at the end of a clip or wraps when looping.
+// Stand-in for Unity's AudioClip, AudioSource, FFTWindow and AudioListener: nothing is heard. Clips are blank
+// placeholders with a length, a frequency and a sample count; a source plays its clip with its position (time,
+// timeSamples) advancing with game time at its pitch, stops at the end of a clip or wraps when looping; the
+// spectrum of a placeholder clip is silence.
 using System;
 
 namespace UnityEngine
@@ -77,6 +78,13 @@ namespace UnityEngine
             position = 0;
         }
 
+        // The spectrum of what plays now, one value per band: the placeholder clips hold no sound, so every
+        // band is silent, playing or not.
+        public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
+        {
+            Array.Clear(samples, 0, samples.Length);
+        }
+
         internal override void DeactivateComponent() { Stop(); }
 
         internal override void EngineFrame()
@@ -89,6 +97,8 @@ namespace UnityEngine
             else Stop();
         }
     }
+
+    public enum FFTWindow { Blackman }
 
     public class AudioListener : Behaviour
     {
