@@ -25,7 +25,22 @@ public class GameplayTests
         Assert.True(ball.currentPlayerBrick.firstBrick);
         Assert.Equal(ball.parentToLookAt, ball.fixedObjectTrans.parent);
         Assert.True(GameTimer.Instance.enabled && GameTimer.Instance.music.isPlaying);
+        Assert.DoesNotContain(LevelSelectBoardController.Instance.GetComponents<AudioSource>(), s => s.isPlaying);   // the preview faded out
         Assert.Contains("boards: gameplay", game.Run("look"));
+    }
+
+    // The first start of a level other than the first after a win opens the tutorial board; the run waits for it.
+    [Fact]
+    public void G4_TheTutorialBoardHoldsTheStartUntilItIsClosed()
+    {
+        var game = new PlayerSession();
+        game.Run(Seq(StartOcean, OceanTaps, new[] { "wait 8", "click Next", "wait 2" }));
+        string seen = game.Run("tap 540 900", "wait 3", "look");
+        Assert.Contains("boards: tutorial", seen);
+        Assert.DoesNotContain("status=Start", seen);
+        seen = game.Run("click Back", "wait 1.5", "look");
+        Assert.Contains("status=Start progression1=level progression2=1", seen);
+        Assert.Contains("boards: gameplay", seen);
     }
 
     [Fact]
@@ -69,7 +84,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void G7_AMissedTurnEndsTheRunShowsTheResultsAndAsksForTheInterstitialOnTheSecondAttempt()
+    public void G7_AMissedTurnEndsTheRunShowsTheResultsAndTheInterstitialOnTheSecondAttempt()
     {
         var game = new PlayerSession();
         string seen = game.Run(Seq(StartOcean, new[] { "wait 3", "look" }));
@@ -85,6 +100,7 @@ public class GameplayTests
         seen = game.Run("click Restart", "wait 1.1", "wait 3", "look");
         Assert.Contains("start_cause=retry", seen);
         Assert.Contains("ShowGameEndAd: True", seen);
+        Assert.Matches(@"\[ads\] \w+ shows interstitial", seen);
         Assert.Contains("text Best: Highscore: 10%", seen);
     }
 
@@ -105,6 +121,11 @@ public class GameplayTests
         Assert.Contains("text TextLevelName: Island", seen);
         seen = game.Run("click PreviousLevel", "wait 1", "look");
         Assert.Contains("text TextProgress: 100%", seen);
+        // The win opened Castle at once (two past the completed count): it shows open and starts, after the tutorial.
+        seen = game.Run("click NextLevel", "wait 1", "click NextLevel", "wait 1", "look");
+        Assert.Contains("text TextLevelName: Castle", seen);
+        Assert.DoesNotContain("text Locked:", seen);
+        Assert.Contains("status=Start progression1=level progression2=2", game.Run("tap 540 900", "wait 1", "click Back", "wait 1.5"));
     }
 
     [Fact]
@@ -130,6 +151,19 @@ public class GameplayTests
         Assert.DoesNotContain("status=Fail", seen);
     }
 
+    // Continue resumes two steps back; any other start, a restart or one from the menu, is from the first brick.
+    [Fact]
+    public void G9_AfterAContinueTheNextStartIsFromTheFirstBrick()
+    {
+        var game = new PlayerSession();
+        game.Run(Seq(StartOcean, new[] { "wait 3", "click Continue", "wait 1.1" }));
+        Assert.False(PlayerMovingTowards.Instance.currentPlayerBrick.firstBrick);
+        game.Run("wait 3", "click Restart", "wait 1.1");
+        Assert.True(PlayerMovingTowards.Instance.currentPlayerBrick.firstBrick);
+        game.Run("wait 3", "click Continue", "wait 0.5", "key Escape", "wait 1.5", "tap 540 900", "wait 1.05");   // a Continue left before it started
+        Assert.True(PlayerMovingTowards.Instance.currentPlayerBrick.firstBrick);
+    }
+
     // Ocean's tower rises on step 4, the fog closes in on step 8, the palette brick lies at depth 22.
     [Fact]
     public void G10_SceneElementsFogBackgroundParticlesAndAPaletteBrickFollowTheSteps()
@@ -142,6 +176,16 @@ public class GameplayTests
         Assert.False(tower.activeSelf);
         Assert.Equal(300f, RenderSettings.fogEndDistance);
         Assert.Equal(12, Object.FindObjectsOfType<BgParticle>().Count(p => p.GetComponent<SpriteRenderer>().enabled));
+        // The other scene-look parts: each moves, turns, scales, fades, recolours or goes during play.
+        Transform parts = tower.transform.parent;
+        string[] names = { "Floor", "Boat", "Windmill", "Cloud", "Whale", "Bubbles", "Splash", "Buoy", "Fish", "Ray", "Sign", "Propeller", "Water" };
+        string State(string n)
+        {
+            Transform t = parts.Find(n);
+            return t.gameObject.activeSelf + " " + t.position + t.rotation + t.localScale + string.Join(",",
+                t.GetComponentsInChildren<Renderer>(true).Select(r => r.enabled + " " + r.sharedMaterial.color + r.sharedMaterial.mainTextureOffset));
+        }
+        string[] before = names.Select(State).ToArray();
 
         game.Run(OceanTaps.Take(6).ToArray());
         Assert.True(tower.activeSelf && tower.transform.localScale.x > 0.9f);
@@ -150,6 +194,9 @@ public class GameplayTests
         game.Run(OceanTaps.Skip(6).Concat(new[] { "wait 1" }).ToArray());
         Assert.Equal("Ocean 2", GameColorManager.Instance.currentLevelColorsDescription.descriptionForDeveloperOnly);
         Assert.NotEqual(oceanSky, sky.GetColor("_ColorTop"));
+        Assert.Empty(names.Where((n, i) => State(n) == before[i]));
+        foreach (string converted in new[] { "Whale/WhaleSkinned", "Reef/Coral0" })   // by MaterialChanger and ConvertMesh
+            Assert.Equal("CustomMobile/VertexColor", parts.Find(converted).GetComponent<Renderer>().sharedMaterial.shader.name);
     }
 
     // The extreme switch shows on a level finished at 100 %; the debug dark mode switches from the level select.
@@ -171,8 +218,9 @@ public class GameplayTests
         string seen = game.Run("wait 1", "click Menu", "wait 1.5", "click DarkModeSwitch", "click DarkMode", "look");   // from the results
         Assert.Contains("text Text: DarkMode: ON", seen);
         game.Run(StartOcean.Skip(1).Concat(new[] { "wait 1" }).ToArray());
-        // The bricks shown at the start stay drawn; those that spawn ahead of the ball later are not.
+        // The tiles shown at the start are hidden by name ("brick"); those that spawn ahead of the ball later are not drawn.
         int atStart = LevelManager.Instance.currentLevelInfo.showBricksAheadCounter;
+        Assert.All(Object.FindObjectsOfType<Brick>().Where(b => b.arrayDepth < atStart), b => Assert.False(b.typeObject[0].activeSelf));
         var spawned = Object.FindObjectsOfType<Brick>().Where(b => b.typeObject[0].activeInHierarchy && b.arrayDepth >= atStart).ToArray();
         Assert.NotEmpty(spawned);
         Assert.All(spawned, b => Assert.False(b.typeObject[0].GetComponent<MeshRenderer>().enabled));
