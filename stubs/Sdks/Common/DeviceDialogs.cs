@@ -107,12 +107,6 @@ namespace StandIns
             return true;
         }
 
-        // A new launch of the app: the last run's dialogs are gone.
-        public static void CloseAll()
-        {
-            open.Clear();
-        }
-
         // The back key: closes the newest dialog without a button.
         public static bool Cancel()
         {
