@@ -246,8 +246,8 @@ public class MenuTests
         Assert.Contains("text Description: Make a combo 0 in \"Island\"", seen);
         Assert.DoesNotContain("Travel 300 tiles", seen);
         Assert.True(GameDataManager.GetInt(GameDataManager.PrefsType.nextMissionsChangeTime) > now);
-        // One tap on Island makes its combo; winning Ocean gets its crowns and the perfect taps; a video skips the fourth.
-        game.Run("key Escape", "wait 1.2", "swipe 900 1000 200 1000", "wait 1", "tap 540 900", "wait 2.43", "tap", "wait 8", "click Menu", "wait 1.5", "swipe 200 1000 900 1000", "wait 1");
+        // One tap on Island (after its tutorial board) makes its combo; winning Ocean gets its crowns and the perfect taps; a video skips the fourth.
+        game.Run("key Escape", "wait 1.2", "swipe 900 1000 200 1000", "wait 1", "tap 540 900", "click Back", "wait 2.43", "tap", "wait 8", "click Menu", "wait 1.5", "swipe 200 1000 900 1000", "wait 1");
         game.Run(OceanWin);
         seen = game.Run("click Missions", "wait 1", "click Skip", "wait 3", "look");
         Assert.Equal(4, MissionsManager.Instance.DoneMissionsCount);
