@@ -428,6 +428,8 @@ public static class MainScene
         banner.TopLeftPoint.transform.localPosition = new Vector3(-width / 2, height / 2, 10);
         banner.ValvitixSmallBannerTopLeftPoint = UIKit.Obj("SmallBannerTopLeftPoint", banner.TopLeftPoint.transform, typeof(BoxCollider));
         banner.ValvitixSmallBanner = UIKit.Obj("SmallBanner", banner.ValvitixSmallBannerTopLeftPoint.transform, typeof(MeshFilter), typeof(MeshRenderer));
+        foreach (GameObject art in new[] { banner.ValvitixFullScreenBanner, banner.ValvitixSmallBanner })
+            art.GetComponent<Renderer>().material = UIKit.Material("ValvitixBannerArt", Color.white);
         banner.Lights = UIKit.Obj("Lights", rig.transform, typeof(MeshFilter), typeof(MeshRenderer));
         banner.Lights.transform.localPosition = new Vector3(0, 0, 13);
         banner.Lights.GetComponent<Renderer>().material = UIKit.Material("ValvitixLights", new Color(0, 0, 0, 0));

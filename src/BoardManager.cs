@@ -163,6 +163,10 @@ public class BoardManager : MonoBehaviour
 				gameOverBoard.UpdateBoard();
 				break;
 
+			case Board.settings:
+				Settings.Instance.HandleShow();
+				break;
+
 			case Board.shop:
 				shop.Show();
 				break;

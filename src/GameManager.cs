@@ -447,7 +447,6 @@ public class GameManager : MonoBehaviour {
         EventManager.TrackGAEvent(EventManager.GAEventType.ScrMainMenu_SettingsButton);
         SoundManager.Instance.Play(SoundManager.Sound.buttonDown);
         BoardManager.Instance.SwitchBoard(BoardManager.Board.settings);
-        Settings.Instance.HandleShow();
     }
 
     public void ShowMissionsPanel() {

@@ -124,6 +124,11 @@ public class ValvitixBanner : MonoBehaviour {
 	}
 	
 	private void LoadGraphics(TYPE actType, int number){
+		// The numbered graphic comes from Resources onto the banner's renderer, and the banner is switched on.
+		GameObject banner = actType == TYPE.FULLSCREEN ? ValvitixFullScreenBanner : ValvitixSmallBanner;
+		string prefix = actType == TYPE.FULLSCREEN ? FULLSCREEN_PREFIX : BANNER_PREFIX;
+		banner.GetComponent<Renderer>().material.mainTexture = Resources.Load(prefix + number, typeof(Texture2D)) as Texture2D;
+		banner.SetActive(true);
 	}
 
 	void SetFullScreenBkg() {

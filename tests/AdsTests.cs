@@ -169,7 +169,8 @@ public class AdsTests
 
     // P6: the campaign that the config's PM_CP_ADS_CAMPAIGN points at picks the next app (this game, installed, never),
     // the app with a video, a banner and a screen ad; the device's cross-promo video callbacks raise their events;
-    // the house full-screen banner shows and its close button closes it; an interactive icon's tap opens its app.
+    // the house banners show their numbered graphics and the close button closes the full-screen one; an interactive
+    // icon's tap opens its app.
     [Fact]
     public void CrossPromoCampaignPicksAppsAndItsVideoBannerAndIconsWork()
     {
@@ -191,8 +192,17 @@ public class AdsTests
         com.unity3d.player.UnityPlayer.UnitySendMessage("CrossPromoAdsManager", "VideoClose", "");
         Assert.Equal(2, videoEvents);
 
-        ValvitixBanner.Instance.ShowFullScreen();
-        Assert.True(ValvitixBanner.Instance.ValvitixFullScreenBanner.activeSelf);
+        ValvitixBanner house = ValvitixBanner.Instance;
+        house.ShowFullScreen();
+        Assert.True(house.ValvitixFullScreenBanner.activeSelf);
+        Assert.Equal("FullScreen_1", house.ValvitixFullScreenBanner.GetComponent<UnityEngine.Renderer>().material.mainTexture.name);
+        foreach (string name in new[] { "Banner_1", "Banner_2" })
+        {
+            house.ShowSmallBanner();
+            Assert.True(house.ValvitixSmallBanner.activeInHierarchy);
+            Assert.Equal(name, house.ValvitixSmallBanner.GetComponent<UnityEngine.Renderer>().material.mainTexture.name);
+        }
+        house.ShowFullScreen();
         int closed = 0;
         ValvitixBanner.Instance.EndOfFullscreenAdEvent += () => closed++;
         game.Run("tap 970 1825");

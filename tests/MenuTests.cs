@@ -200,7 +200,7 @@ public class MenuTests
     }
 
     // G16 and G19: the switches are saved and shown after a relaunch; Play Games logs in and out; the leaderboard
-    // and the achievements show.
+    // and the achievements show; the settings board reached by BACK from HINTS asks the four-finger question.
     [Fact]
     public void SettingsAreSavedAndPlayGamesServesTheMenu()
     {
@@ -217,6 +217,8 @@ public class MenuTests
         seen = game.Run("click Back", "wait 1.2", "click Leaderboard", "wait 0.5", "click Achievements", "wait 0.5");
         Assert.Contains("[playgames] shows leaderboard", seen);
         Assert.Contains("[playgames] shows achievements", seen);
+        seen = game.Run("click Settings", "wait 1", "click Hints", "wait 1", "click Back", "wait 1", "hold 4 4", "look");
+        Assert.Contains("text Message: Clear all saved data?", seen);
     }
 
     // The winning taps on Ocean, from the level select.
