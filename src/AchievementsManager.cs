@@ -125,19 +125,20 @@ public class AchievementsManager : MonoBehaviour
     
     void Start()
     {
-        Destroy ( editorDebug.gameObject );
+        if ( !Application.isEditor )
+            Destroy ( editorDebug.gameObject );
         Init ();
     }
     
     void HandleOnPlayerLevelUp ()
     {
-        // The higher threshold is checked first, and the comparison is strict. Level 51 reports
-        // only get_lvl_50, while level 50 still reports get_lvl_10.
-        if ( MissionsManager.Instance.PlayerLevel > 50 )
+        // The higher threshold is checked first. Level 50 and above reports only get_lvl_50,
+        // while levels 10 to 49 report get_lvl_10.
+        if ( MissionsManager.Instance.PlayerLevel >= 50 )
         {
             ReportAchievement ( AchievementType.get_lvl_50 , 1.0f );
         }
-        else if ( MissionsManager.Instance.PlayerLevel > 10 )
+        else if ( MissionsManager.Instance.PlayerLevel >= 10 )
         {
             ReportAchievement ( AchievementType.get_lvl_10 , 1.0f );
         }
