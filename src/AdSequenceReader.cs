@@ -55,9 +55,10 @@ public class AdSequenceReader
         this.sequenceType = sequenceType;
 
         string[] subsequence = sequence.Split(';');
-        // Only adQueue is rebuilt here. forcePriorities and havePriorities keep whatever earlier
-        // loads set.
+        // adQueue, forcePriorities and havePriorities are all rebuilt here.
         adQueue = new List<Ad>();
+        forcePriorities = null;
+        havePriorities = false;
 
         bool isPrioritizedSequence = true;
 
@@ -200,7 +201,7 @@ public class AdSequenceReader
                     {
                         if (adQueue[i].Priority == -2)
                         {
-                            for (int j = 0; j != forcePriorities.Count; j++)
+                            for (int j = 0; forcePriorities != null && j != forcePriorities.Count; j++)
                             {
                                 if (forcePriorities[j] == adQueue[i])
                                 {
