@@ -46,7 +46,7 @@ public class AmazonAdsProvider : MonoBehaviour, IProvider, IAdsProvider, IBanner
 
 		AmazonAdListener.InterstitialAdLoaded += HandleOnInterstitialLoadedEvent;
 		AmazonAdListener.InterstitialAdDismissed += HandleOnInterstitialDismissedEvent;
-		AmazonAdListener.InterstitialFailedToLoadAd += HandleOnErrorEvent;
+		AmazonAdListener.InterstitialFailedToLoadAd += HandleOnInterstitialErrorEvent;
 		AmazonAdListener.InterstitialAdCollapsed += HandleAdCollapsed;
 
 		// Set only after every subscription succeeds. If anything above throws, all public calls
@@ -112,6 +112,7 @@ public class AmazonAdsProvider : MonoBehaviour, IProvider, IAdsProvider, IBanner
 			// needs a new load.
 			isAdCached = false;
 			Debug.Log("Amazon Ads : ShowAd : Ad cached. Showing Ad.");
+			HandleOnInterstitialDisplayedEvent();
 			AmazonAds.showInterstitialAd();
 			
 			return true;
@@ -337,6 +338,11 @@ public class AmazonAdsProvider : MonoBehaviour, IProvider, IAdsProvider, IBanner
 	void HandleOnInterstitialDismissedEvent(string message) {
 		AmazonAds.removeAds();
 		_isAdShown = false;
+		if (_isBannerShowed)
+		{
+			_isBannerShowed = false;
+			StartCoroutine("WaitBeforeBannerHide");
+		}
 		// StartCoroutine by string must match the method name exactly. A rename fails only at run
 		// time.
 		StartCoroutine("WaitBeforeEndOfAd");
@@ -348,8 +354,21 @@ public class AmazonAdsProvider : MonoBehaviour, IProvider, IAdsProvider, IBanner
 		// resume game...
 		PM.Utils.PMLogger.Log("[AndroidAmazonAdsProvider] : onErrorEvent : " + message);
 		AmazonAds.removeAds();
+		_isBannerShowed = false;
 		StartCoroutine("WaitBeforeAdFail");
 		StartCoroutine("WaitBeforeBannerIsNotShown");
+	}
+
+	void HandleOnInterstitialErrorEvent(string message) {
+		PM.Utils.PMLogger.Log("[AndroidAmazonAdsProvider] : onInterstitialErrorEvent : " + message);
+		AmazonAds.removeAds();
+		adWhileCaching = false;
+		if (_isBannerShowed)
+		{
+			_isBannerShowed = false;
+			StartCoroutine("WaitBeforeBannerHide");
+		}
+		StartCoroutine("WaitBeforeAdFail");
 	}
 
 	IEnumerator WaitBeforeAdFail()
