@@ -325,6 +325,7 @@ public class AndroidAdMobProvider : MonoBehaviour, IProvider, IAdsProvider, IBan
         };
 
         AdMobAndroidManager.interstitialDismissingScreenEvent += () => {
+            isAdShowed = false;
             if (PMLogger.DEBUG) {
                 PMLogger.Log("ADMOB::interstitialDidDismissEvent");
             }
@@ -634,7 +635,8 @@ public class AndroidAdMobProvider : MonoBehaviour, IProvider, IAdsProvider, IBan
     }
 
     public void KillShowedAd() {
-        // Raises end-of-ad at once, without calling the plugin or changing any flag.
+        // Clears the showing flag and raises end-of-ad at once, without calling the plugin.
+        isAdShowed = false;
         OnEndOfAd();
     }
 
