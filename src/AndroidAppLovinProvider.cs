@@ -106,7 +106,7 @@ public class AndroidAppLovinProvider : MonoBehaviour, IProvider, IAdsProvider, I
 		}
 		else if( evt == "LOADFAILED" )
 		{
-			// Both failure strings go to AdDidFail, which works out from the current flags which
+			// This failure string goes to AdDidFail, which works out from the current flags which
 			// ad failed.
 			AdDidFail( evt );
 		}
@@ -120,7 +120,7 @@ public class AndroidAppLovinProvider : MonoBehaviour, IProvider, IAdsProvider, I
         }
         else if (evt == "LOADINTERFAILED")
         {
-            AdDidFail(evt);
+            InterstitialFailedToLoad(evt);
         }
 		else if( evt == "DISPLAYEDINTER" )
 		{
