@@ -87,6 +87,9 @@ public class AndroidGameCenterProvider : MonoBehaviour
     {
         PMLogger.Log("GPGS LogIN FAILED");
         PlayerPrefs.SetInt("GPGS_ENABLED", 0);
+        LoginInGCSuccessfullEvent -= HandleShowLeaderboardsLoginInGCSuccessfullEvent;
+        LoginInGCSuccessfullEvent -= HandleShowLeaderboardLoginInGCSuccessfullEvent;
+        LoginInGCSuccessfullEvent -= HandleShowAchievementsLoginInGCSuccessfullEvent;
         if (LoginInGCFailEvent != null)
         {
             LoginInGCFailEvent();
@@ -345,6 +348,7 @@ public class AndroidGameCenterProvider : MonoBehaviour
         {
             PMLogger.Log("SHOWING LEADERBOARDS. PLAYER NOT LOGGED IN");
             _tempTimeScope = timeScope;
+            LoginInGCSuccessfullEvent -= HandleShowLeaderboardsLoginInGCSuccessfullEvent;
             LoginInGCSuccessfullEvent += HandleShowLeaderboardsLoginInGCSuccessfullEvent;
             LogIn();
         }
@@ -383,6 +387,7 @@ public class AndroidGameCenterProvider : MonoBehaviour
             PMLogger.Log("SHOWING LEADERBOARDS. PLAYER NOT LOGGED IN");
             _tempLeaderboardID = leaderboardID;
             _tempTimeScope = timeScope;
+            LoginInGCSuccessfullEvent -= HandleShowLeaderboardLoginInGCSuccessfullEvent;
             LoginInGCSuccessfullEvent += HandleShowLeaderboardLoginInGCSuccessfullEvent;
             LogIn();
         }
@@ -485,6 +490,7 @@ public class AndroidGameCenterProvider : MonoBehaviour
             PMLogger.Log("SHOWING ACHIEVEMENTS. PLAYER NOT LOGGED IN");
             // No arguments need saving here, so after login the handler simply calls
             // ShowAchievements again.
+            LoginInGCSuccessfullEvent -= HandleShowAchievementsLoginInGCSuccessfullEvent;
             LoginInGCSuccessfullEvent += HandleShowAchievementsLoginInGCSuccessfullEvent;
             LogIn();
         }
@@ -515,6 +521,10 @@ public class AndroidGameCenterProvider : MonoBehaviour
         catch (Exception ex)
         {
                 PMLogger.Log("CheckCloudSaves: ex.Message = " + ex.Message);
+                if (CheckCloudFailEvent != null)
+                {
+                    CheckCloudFailEvent();
+                }
         }
     }
 
@@ -690,11 +700,12 @@ public class AndroidGameCenterProvider : MonoBehaviour
     void OpenSavedGame(string filename)
     {
         ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
+        byte[] data = dataSave;
 
         savedGameClient.OpenWithAutomaticConflictResolution(filename,
             DataSource.ReadNetworkOnly,
             ConflictResolutionStrategy.UseOriginal,
-            OnSavedGameOpened);
+            (status, game) => { dataSave = data; OnSavedGameOpened(status, game); });
     }
 
     /// <summary>
@@ -716,6 +727,8 @@ public class AndroidGameCenterProvider : MonoBehaviour
             // handle error
             if (PMLogger.DEBUG)
                 PMLogger.Log("-----> SAVED GAME SELECTED FAILED");
+
+            _texData = null;
 
             if (SaveCloudFailEvent != null)
             {
@@ -780,13 +793,13 @@ public class AndroidGameCenterProvider : MonoBehaviour
     }
 
     /// <summary>
-    /// Creates a 1024 by 700 texture and reads screen pixels into it. The read height uses integer
-    /// division, so a 1080-pixel-wide screen gives 1080 / 1024 = 1, times 700 = 700 rows.
+    /// Creates a 1024 by 700 texture and reads screen pixels into it. The read area starts at the
+    /// bottom-left corner and is clipped to both the screen and the texture size.
     /// </summary>
     public Texture2D getScreenshot()
     {
         Texture2D screenShotTexture = new Texture2D(1024, 700);
-        screenShotTexture.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.width / 1024 * 700), 0, 0);
+        screenShotTexture.ReadPixels(new Rect(0f, 0f, Mathf.Min(Screen.width, screenShotTexture.width), Mathf.Min(Screen.height, screenShotTexture.height)), 0, 0);
 
         return screenShotTexture;
     }
