@@ -272,7 +272,6 @@ public class AndroidLeadboltProvider : MonoBehaviour, IProvider, IAdsProvider, I
 			videoWhileCaching = false;
 			OnFalseBackFromBackground();
 			AppTrackerUnitySDK.AppTrackerAndroid.loadModule("video");
-			StartCoroutine("WaitBeforeFailWatching");
 		}
 	}
 
