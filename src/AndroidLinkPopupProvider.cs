@@ -66,8 +66,10 @@ public class AndroidLinkPopupProvider : MonoBehaviour , IProvider , IAdsProvider
 		// A label not in buttons raises no event, so clicks from other popups pass through. Both
 		// known labels end the ad, and the accept label opens the URL first.
 		if(button == buttons[0]){
+			isAdShow = false;
 			OnEndOfAd();
 		}else if(button == buttons[1]){
+			isAdShow = false;
 			Application.OpenURL(PluginManager.GetRemoteParameter("LINK_POPUP_URL"));
 			OnEndOfAd();
 		}
