@@ -133,7 +133,9 @@ public class AndroidMdotMProvider : MonoBehaviour, IProvider , IAdsProvider , IB
 		// A banner click is treated as leaving the app, so FalseBackFromBackgroundEvent is raised
 		// before the click is reported. BannerHideEvent fires only if the banner was marked shown,
 		// and then the flag is cleared.
-		FalseBackFromBackgroundEvent ();
+		if(FalseBackFromBackgroundEvent != null){
+			FalseBackFromBackgroundEvent ();
+		}
 		ClickOnBanner ();
 		if(isBannerShow){
 			OnBannerHide();
@@ -300,10 +302,11 @@ public class AndroidMdotMProvider : MonoBehaviour, IProvider , IAdsProvider , IB
 	}
 	
 	public bool HideBanner() {
-		// BannerHideEvent is raised before the native banner is destroyed. isBannerShow is not
-		// changed here.
+		// BannerHideEvent is raised before the native banner is destroyed. isBannerShow is then
+		// cleared.
 		OnBannerHide();
 		MdotMAndroid.destroyBanner();
+		isBannerShow=false;
 		return true;
 	}
 	//end banner block
@@ -345,7 +348,7 @@ public class AndroidMdotMProvider : MonoBehaviour, IProvider , IAdsProvider , IB
 	void OnApplicationPause(bool pause) {
 		if(pause){
 			//if ad is show , it may throw FalseBackFrombackground (if background back is not true backgound)
-			if(isAdShow){
+			if(isAdShow && FalseBackFromBackgroundEvent != null){
 				FalseBackFromBackgroundEvent();
 			}
 		}
