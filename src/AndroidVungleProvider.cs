@@ -326,7 +326,7 @@ public class AndroidVungleProvider : MonoBehaviour, IProvider, IVideoAds, IVideo
 				videoForCoinShowed = true;
         if (BRANODEX.Utils.PMLogger.DEBUG) BRANODEX.Utils.PMLogger.Log("SHOW AL VIDEO FOR COIN YEAH");
         var options = new Dictionary<string, object>();
-        options["incentivized"] = false;
+        options["incentivized"] = true;
         Vungle.playAdWithOptions(options);
 			} else {
 				StartCoroutine(WaitBeforeFailWatching());
@@ -348,9 +348,13 @@ public class AndroidVungleProvider : MonoBehaviour, IProvider, IVideoAds, IVideo
     Debug.Log("onAdEndedEvent");
 
     if (args.IsCompletedView) {
-      // A completed view pays a fixed 1 point here, independent of CalculatePointsForVideo.
-      OnVideoWatchedWithSuccess(1);
+      if (videoForCoinShowed) {
+        videoForCoinShowed = false;
+        // A completed view pays a fixed 1 point here, independent of CalculatePointsForVideo.
+        OnVideoWatchedWithSuccess(1);
+      }
     } else {
+      videoForCoinShowed = false;
       OnVideoWatchingCaneceled();
     }
   }
