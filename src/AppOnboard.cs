@@ -102,7 +102,7 @@ public class AppOnboard : MonoBehaviour
         }
         else
         {
-            OnExperienceCompleted(true, false);
+            Debug.Log("App Onboard Experience completed with no handler subscribed");
         }
     }
 
