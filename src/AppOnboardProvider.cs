@@ -42,6 +42,8 @@ public class AppOnboardProvider : MonoBehaviour, IProvider, IVideoAds, IVideoTra
     void OnDestroy()
     {
         AppOnboard.Instance.OnExperienceCompleted -= AppOnboardCompleted;
+        AppOnboard.Instance.OnAppOnboardFailEvent -= OnAppOnboardFail;
+        manager.AOBSuccessEvent -= AppOnboardCompleted;
     }
 
     public event AdAction FalseBackFromBackgroundEvent;
