@@ -19,8 +19,8 @@ namespace AudienceNetwork.Utility
 		private static IAdUtilityBridge createInstance()
 		{
 			// This runs once in the static initializer, so the choice holds for the whole process.
-			// Only the macOS editor keeps the fixed values below.
-			if (Application.platform != RuntimePlatform.OSXEditor)
+			// Only Android uses the native bridge; other platforms keep the fixed values below.
+			if (Application.platform == RuntimePlatform.Android)
 			{
 				return new AdUtilityBridgeAndroid();
 			}
