@@ -51,7 +51,7 @@ namespace BelteVia.UnityPlugin
 				if(EnableDebugLog){
 					BelteViaCore.isDebugLogEnabled = EnableDebugLog;
 					android.enableLogging = EnableDebugLog;
-					ios.enableLogging = EnableDebugLog;
+					if(ios != null) ios.enableLogging = EnableDebugLog;
 				}
 
 				BelteViaSession.InitSession(android, ios);
