@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
 using System;
+using System.Globalization;
 using BelteVia.UnityPlugin;
 
 /// <summary>
@@ -156,7 +157,7 @@ public class BelteViaRewardData : IEnumerable {
 							}else if ( tempDict["Amount"] is double ){
 								b.Amount = (double)tempDict["Amount"];
 							}else if ( tempDict["Amount"] is string ){
-								b.Amount = Convert.ToDouble( (string)tempDict["Amount"] );
+								b.Amount = Convert.ToDouble( (string)tempDict["Amount"], CultureInfo.InvariantCulture );
 							}else {
 								UnityEngine.Debug.Log("Reward Data: unknown type!!");
 								b.Amount = 0.0;
