@@ -87,7 +87,7 @@ public class BgParticle : MonoBehaviour
 
 
 
-		currentVal = GameTimer.Instance.Samples[sampleIndex] / maxSampleVal;
+		maxSampleVal = Mathf.Max(maxSampleVal, GameTimer.Instance.Samples[sampleIndex]);
 
 
 
