@@ -632,7 +632,6 @@ public class Brick : MonoBehaviour
 
         typeObject[0].GetComponent<MeshRenderer>().material = deafaultBrickMaterial;
         obstacleRenderer.material = deafaultBrickMaterial;
-        Material obstacleMaterialInstanceTmp = new Material(deafaultBrickMaterial);
 
         // The plane is chosen by which world axis trans.up lies within about 8 degrees of (|dot| >
         // 0.99). If none matches, the flags keep their old values.
