@@ -154,6 +154,8 @@ private Dictionary<string,bool> haveCachedLocations;
 				// video closed early leaves -1 and pays nothing.
 				if (currentVideoPoints != -1)
 					OnVideoWatchedWithSuccess(currentVideoPoints);
+				else
+					OnVideoWatchingCaneceled();
 
 				OnTouchesEnable();
 				currentVideoPoints = -1;
@@ -235,7 +237,6 @@ private Dictionary<string,bool> haveCachedLocations;
 
 			haveCachedLocations.Add(location.ToString(), false);
 			ChartboostSDK.Chartboost.cacheInterstitial(location);
-			whileCachingInterstitial = true;
 		}
 		else
 			haveCachedLocations[location.ToString()] = false;
@@ -318,7 +319,7 @@ private Dictionary<string,bool> haveCachedLocations;
 		}
 		else if (!haveCachedLocations.ContainsKey(location.ToString()))
 		{
-			haveCachedLocations.Add(location.ToString(), false);
+			haveCachedLocations.Add(location.ToString(), true);
 		}
 		else
 			haveCachedLocations[location.ToString()] = true;
@@ -695,6 +696,7 @@ private Dictionary<string,bool> haveCachedLocations;
 				
 				OnTouchesDisable();
 				ChartboostSDK.Chartboost.showInterstitial(location);
+				isAdShow = true;
 				
 				haveCachedLocations[location.ToString()] = false;
 			}
@@ -711,7 +713,6 @@ private Dictionary<string,bool> haveCachedLocations;
 			// Requests the next interstitial for this location whether or not one was just shown.
 			ChartboostSDK.Chartboost.cacheInterstitial(location);
 			
-			isAdShow = true;
 		}
 		else
 		{
