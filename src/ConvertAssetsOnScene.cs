@@ -63,7 +63,9 @@ public class ConvertAssetsOnScene : MonoBehaviour
 			}
 
 			meshRen.sharedMaterials = new Material[] { sharedMaterial };
+			int[] allTris = mesh.triangles;
 			mesh.subMeshCount = 1;
+			mesh.triangles = allTris;
 			mesh.uv = newUv;
 		}
 	}
