@@ -33,7 +33,7 @@ public class DebugStartFrom : MonoBehaviour
 				times[i] = i * GameTimer.Instance.currentStepInterval + GameTimer.Instance.currentStepInterval * 0.5f;
 			}
 		}
-		int index = 0;
+		int index = -1;
 		bool run = true;
 		// Times are offsets from when the coroutine starts.
 		float startTime = Time.time;
