@@ -18,4 +18,11 @@ public class DeepUnderwater : MonoBehaviour
 	{
 		Graphics.Blit(source, destination, material);
 	}
+
+	void OnDestroy()
+	{
+		if (material == null) return;
+		if (Application.isPlaying) Destroy(material);
+		else DestroyImmediate(material);
+	}
 }
