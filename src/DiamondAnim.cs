@@ -84,7 +84,7 @@ public class DiamondAnim : MonoBehaviour
 				if (factor >= 1)
 				{
 					factor = 0;
-					trans.localScale = s2;
+					trans.localScale = s1;
 					animPhaze = Phaze.move;
 				}
 				break;
