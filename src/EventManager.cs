@@ -40,8 +40,8 @@ public class EventManager : MonoBehaviour
                 else if (progress >= 10 && progress < 20)               { progress = 10;                                        }
                 // Only progress of 10 or more gets a name. Anything below 10, including the
                 // default -1, leaves the string empty. For level "Forest" with progress 47 the
-                // name starts with "level_forest_pass_40".
-                if      (progress >= 10)                                { eventString = "level_" + levelName.ToLower() + "_pass_" + progress + " "; }
+                // name is "level_forest_pass_40".
+                if      (progress >= 10)                                { eventString = "level_" + levelName.ToLower() + "_pass_" + progress; }
                 break;
             }
 
