@@ -155,14 +155,15 @@ public class FANProvider : MonoBehaviour, IProvider, IAdsProvider, IBannerProvid
     private IEnumerator RefreshBanner()
     {
         float timeFlag = Time.realtimeSinceStartup;
+        AdView refreshedBanner = bannerAd;
         while (Time.realtimeSinceStartup - timeFlag < 30.0f)
         {
             yield return new WaitForEndOfFrame();
         }
 
         // HideBanner clears this flag when it disposes the banner, so a banner already hidden
-        // during the wait is not disposed again.
-        if (bannerDidActualyShoved)
+        // during the wait is not disposed again, and a newer banner is left to its own timer.
+        if (bannerDidActualyShoved && bannerAd == refreshedBanner)
         {
             bannerAd.Dispose();
 
@@ -820,6 +821,12 @@ public class FANProvider : MonoBehaviour, IProvider, IAdsProvider, IBannerProvid
         if (PMLogger.DEBUG)
         {
             PMLogger.Log("FANProvider :: VideoDidClose");
+        }
+
+        if (isVideoShowed)
+        {
+            isVideoShowed = false;
+            OnVideoWatchingCaneceled();
         }
     }
 
