@@ -294,7 +294,7 @@ public class FacebookProvider : MonoBehaviour, IProvider
             fbInvokeDetail.Add("data", data);
             fbInvokeDetail.Add("title", title);
             fbInvokeDetail.Add("maxRecipents", maxRecipents);
-            fbInvokeDetail.Add("excludeIds", new List<string>(excludeIds));
+            fbInvokeDetail.Add("excludeIds", excludeIds != null ? new List<string>(excludeIds) : null);
             if(to != null)
                 fbInvokeDetail.Add("to", new List<string>(to));
             FBAppRequest();
@@ -322,7 +322,7 @@ public class FacebookProvider : MonoBehaviour, IProvider
             fbInvokeDetail.Add("inviteLink", inviteLink);
 
             if(toFBUsers != null)
-                fbInvokeDetail.Add("toFBUsers", toFBUsers);
+                fbInvokeDetail.Add("toFBUsers", new List<string>(toFBUsers));
 
             FBInvite();
         }
@@ -346,7 +346,7 @@ public class FacebookProvider : MonoBehaviour, IProvider
         }
         else
         {
-            OnFacebookInviteFail();
+            OnFacebookShareFail();
         }
     }
 
@@ -365,7 +365,7 @@ public class FacebookProvider : MonoBehaviour, IProvider
         }
         else
         {
-            OnFacebookInviteFail();
+            OnFacebookShareFail();
         }
     }
 
@@ -449,7 +449,7 @@ public class FacebookProvider : MonoBehaviour, IProvider
         }
         else
         {
-            var perms = new List<string>() { "user_friends, publish_actions, user_photos" };
+            var perms = new List<string>() { "user_friends", "user_photos" };
             FB.LogInWithReadPermissions(perms, FacebookLoginCallback);
         }
     }
@@ -573,7 +573,7 @@ public class FacebookProvider : MonoBehaviour, IProvider
     {
         var bytes = ImageConversion.EncodeToJPG(picture, 88);
         var form = new WWWForm();
-        float r = Time.realtimeSinceStartup * System.DateTime.Now.Date.Millisecond;
+        float r = Time.realtimeSinceStartup * System.DateTime.Now.Millisecond;
         form.AddField("r", r.ToString());
         form.AddField("auth", CreateMD5("SHARE_UPLOAD_SALT_PLACEHOLDER" + r.ToString()));
         form.AddBinaryData("image", bytes, "screenShot.jpg", "image/jpg");
@@ -596,6 +596,7 @@ public class FacebookProvider : MonoBehaviour, IProvider
             if(PMLogger.DEBUG) PMLogger.Log("FacebookProvider :: SendImageToServer :: Finished Uploading Screenshot :: " + w.text);
             FBShareWithTexture(w.text);
         }
+        w.Dispose();
     }
 
     string CreateMD5(string stringToHash)
@@ -603,6 +604,7 @@ public class FacebookProvider : MonoBehaviour, IProvider
         string hash = string.Empty;
         HashAlgorithm hashAlg = MD5.Create();
         byte[] hashedBytes = hashAlg.ComputeHash(System.Text.Encoding.UTF8.GetBytes(stringToHash));
+        hashAlg.Clear();
         
         for (int i = 0; i < hashedBytes.Length; i++)
         {
@@ -652,7 +654,7 @@ public class FacebookProvider : MonoBehaviour, IProvider
         if(result != null)
         {
             Dictionary<string, object> data = Json.Deserialize(result.RawResult) as Dictionary<string, object>;
-            if(data.ContainsKey("error"))
+            if(data == null || data.ContainsKey("error"))
                 gr.completionHandler(result.RawResult, null);
             else
                 gr.completionHandler(null, data);
@@ -680,6 +682,10 @@ public class FacebookProvider : MonoBehaviour, IProvider
             {
                 actualAction = FacebookAction.waiting;
                 OnFacebookShareCompleted();
+            }
+            else if(!string.IsNullOrEmpty(result.Error))
+            {
+                MakeFacebookFail();
             }
             else
             {
@@ -854,8 +860,8 @@ public class FacebookProvider : MonoBehaviour, IProvider
             var json = result.RawResult;
             Dictionary<string, object> data = Json.Deserialize(json) as Dictionary<string, object>;
             PMFacebookInfo info = new PMFacebookInfo();
-            if(data.ContainsKey("id")) info.id = data["id"].ToString();
-            if(data.ContainsKey("name")) info.name = data["name"].ToString();
+            if(data != null && data.ContainsKey("id")) info.id = data["id"].ToString();
+            if(data != null && data.ContainsKey("name")) info.name = data["name"].ToString();
             fbInfo = info;
             actualAction = FacebookAction.waiting;
             OnFacebookLoginCompleted(info);
