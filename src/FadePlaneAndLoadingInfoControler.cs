@@ -53,9 +53,12 @@ public class FadePlaneAndLoadingInfoControler : MonoBehaviour {
 		currentColor = whitePlaneImage.color;
 		currentColor.a = 1f;
 		whitePlaneImage.color = currentColor;
+		factor = 1f;
+		enabledAlpha = 1f;
 		show = true;
 		ready = true;
 		whitePlaneImage.enabled = true;
+		this.enabled = false;
 	}
 
 	public void Show (float _speed = 2f, float _enabledAlpha = 0.5f) {
