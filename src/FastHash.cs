@@ -141,6 +141,7 @@ public class FastHash : MonoBehaviour
         // hash bytes
         MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
         byte[] hashBytes = md5.ComputeHash(bytes);
+        md5.Clear();
 
         // Convert the hashed bytes to a string (base 16)
         string hashString = "";
