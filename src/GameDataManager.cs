@@ -124,6 +124,7 @@ public class GameDataManager : MonoBehaviour {
             case PrefsType.noAds:
             case PrefsType.tutorialWasShown:
             case PrefsType.UserTotalGamesPlayed:
+            case PrefsType.UserFT_LevelsFinished:
             case PrefsType.UserGameWons:
             case PrefsType.UserGameLosts:
             case PrefsType.UserLastGamePlayedDate:
@@ -177,6 +178,7 @@ public class GameDataManager : MonoBehaviour {
             case PrefsType.chestToOpen:
             case PrefsType.exp:
             case PrefsType.missionChangeIntervalBrickIndex:
+            case PrefsType.UserFT_LevelsFinished:
 
             return PlayerPrefsGetInt(type.ToString(), defVal);
             default:
