@@ -139,12 +139,13 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
 	{
 		// An inactive object cannot run a coroutine, so the call does nothing then and IsPlaying
 		// stays false.
-		if (base.gameObject.activeSelf)
+		if (base.gameObject.activeInHierarchy)
 		{
 			IsPlaying = true;
 			InitAnimations();
-			// Coroutines from earlier calls are not stopped, so calling Play twice drives the
-			// transform from two players at once.
+			// Coroutines from earlier calls are stopped first, so only one player drives the
+			// transform at a time.
+			StopAllCoroutines();
 			StartCoroutine(AnimationPlayer(startTime));
 		}
 	}
@@ -256,11 +257,13 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
 					// after a reversed Play.
 					Rewind();
 					isOver = false;
+					OnAnimationCycleFinished();
 					break;
 				case AnimationWrapMode.PingPong:
 					startTimeCurrent = GameTime;
 					speed = -speed;
 					isOver = false;
+					OnAnimationCycleFinished();
 					break;
 				}
 			}
@@ -354,11 +357,11 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
 		{
 			if (movementData.positionToType == AnimationDataPMGUI.PositionType.ScreenEdgeInside || movementData.positionToType == AnimationDataPMGUI.PositionType.ScreenEdgeOutside)
 			{
-				if (movementData.compensateLocalPosition)
+				if (movementData.compensateLocalPosition && base.transform.parent != null)
 				{
 					// When both ends are screen edges, the end edge is measured from the computed
 					// start; the start is local to the parent, so it is taken back to world space
-					// first. This needs a parent.
+					// first. Without a parent the start is already in world space.
 					vector = base.transform.parent.TransformPoint(positionFrom);
 				}
 				else
