@@ -155,9 +155,10 @@ public class GridPMGUI : MonoBehaviour
             // centre.
             boundsObject.transform.position = gridSlots [coors[0], coors [1]] + boundsObject.GetComponent<BoundsObjectPMGUI>().TransformOffset;
 
+            return true;
         }
-        // Returns true even when the grid is full and the element was not added.
-        return true;
+        // Returns false when the grid is full and the element was not added.
+        return false;
     }
     /// <summary>
     /// Indexer
