@@ -87,7 +87,12 @@ public class GuiAnim : MonoBehaviour {
 	}
 
     public void HideImmediately() {
-        transform.Translate(hidePos);
+        if (useLocalPos) {
+            transform.localPosition = hidePos;
+        }
+        else {
+            transform.position = hidePos;
+        }
     }
 
     /// <summary>
@@ -110,7 +115,10 @@ public class GuiAnim : MonoBehaviour {
                 hidePos += del;
             }
         }
-        transform.Translate(del);
+        if (useLocalPos)
+            transform.localPosition += del;
+        else
+            transform.position += del;
     }
 
     public void EditHideDeltaPosition( Vector3 del)
