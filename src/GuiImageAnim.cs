@@ -72,6 +72,7 @@ public class GuiImageAnim : MonoBehaviour {
 
     public void ShowWithoutAnim()
     {
+        if (!awaked) Awake();
         if (button)
             button.interactable = true;
 
