@@ -90,7 +90,8 @@ public class GuiRectAnim : MonoBehaviour
                 gameObject.SetActive(false);
         }
         // Stays idle until Show or Hide switches it on.
-        enabled = false;
+        if (!showShowAnimAtAwake)
+            enabled = false;
         if (DEBUG)
             Debug.LogError("END Start");
     }
@@ -136,7 +137,7 @@ public class GuiRectAnim : MonoBehaviour
         if (myButton && !dontChangeButton)
             myButton.interactable = false;
         Hide();
-        transform.Translate(hidePos);
+        trans.localPosition = hidePosLocal;
         if (disableObjectOnHide)
             gameObject.SetActive(false);
         if (relatedImageAnims != null)
@@ -166,7 +167,7 @@ public class GuiRectAnim : MonoBehaviour
             showPosLocal += del;
             hidePosLocal += del;
         }
-        transform.Translate(del);
+        transform.localPosition += del;
     }
 
     /// <summary>
@@ -226,6 +227,8 @@ public class GuiRectAnim : MonoBehaviour
     }
     public void ShowWithoutAnim()
     {
+        if (!awaked)
+            Awake();
         if (DEBUG)
             Debug.LogError("GuiAnim: ShowWithoutAnim() >>>> name = " + name);
         if (myButton && !dontChangeButton)
