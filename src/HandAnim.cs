@@ -92,7 +92,7 @@ public class HandAnim : MonoBehaviour
             {
                 if (hideFilling)
                 {
-                    myImages[i].gameObject.SetActive(false);
+                    myImages[i].color = Color.clear;
                 }
                 else
                 {
