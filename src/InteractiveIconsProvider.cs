@@ -125,6 +125,12 @@ public class InteractiveIconsProvider : MonoBehaviour, IProvider, IAdsProvider, 
 			startPoint = Screen.width / 2 - ((sizeIcon + margin) * countIcons) / 2 + margin / 2 + sizeIcon / 2;
 		}
 
+		if(icons != null) {
+			for(int i = 0; i != icons.Length; i++) {
+				PluginManager.UnregisterInteractiveIconPlace((int)icons[i].x, (int)icons[i].y, 0);
+			}
+		}
+
 		icons = new Vector2[countIcons];
 
 		for(int i = 0; i != countIcons; i++)  {
