@@ -98,6 +98,11 @@ public class LanguageManager : MonoBehaviour
 		currentLanguage = Translator.usedLanguage;
 	}
 
+	void OnDestroy()
+	{
+		Translator.LanguageChanged -= HandleLanguageChanged;
+	}
+
 	private void HandleLanguageChanged(string newLangName)
 	{
 		currentLanguage = newLangName;
