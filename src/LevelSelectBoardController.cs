@@ -1074,10 +1074,10 @@ public class LevelSelectBoardController : MonoBehaviour
 			return;
 		}
 
-		// The marker is found by converting the ID to a list position, but the saved state is
-		// cleared for GameManager's current level ID, not for the levelID parameter.
+		// The marker is found by converting the ID to a list position, and the saved state is
+		// cleared for the same levelID parameter.
 		textTemporaryUnlocked[LevelManager.Instance.GetLevelIndexFromLevelID(levelID)].SetActive(false);
-		GameDataManager.Instance.ClearTemporaryUnlocked(GameManager.Instance.currentLevelID);
+		GameDataManager.Instance.ClearTemporaryUnlocked(levelID);
 	}
 
     public static bool ignoreStartGameButton = false;
