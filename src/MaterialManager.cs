@@ -137,8 +137,10 @@ public class MaterialManager : MonoBehaviour {
         if (renderer.material == null || (!renderer.material.HasProperty("_Color") && !renderer.material.HasProperty("_MainTex"))) return null;
 
         SkinnedMeshRenderer smr = renderer as SkinnedMeshRenderer;
-        // A non-skinned renderer must have a MeshFilter here.
-        Mesh sharedMesh = smr ? smr.sharedMesh : renderer.GetComponent<MeshFilter>().sharedMesh;
+        // A non-skinned renderer without a MeshFilter has no mesh to colourize.
+        MeshFilter mf = smr ? null : renderer.GetComponent<MeshFilter>();
+        Mesh sharedMesh = smr ? smr.sharedMesh : (mf ? mf.sharedMesh : null);
+        if (sharedMesh == null) return null;
 
         if (!sharedMesh.isReadable)
         {
