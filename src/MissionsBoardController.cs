@@ -409,6 +409,11 @@ public class MissionsBoardController : MonoBehaviour
         levelTxt.text = Translator.GetValidatedString("LEVEL") + " <color=#ffff00ff>" + MissionsManager.Instance.PlayerLevel + "</color>";
     }
 
+    void OnDestroy()
+    {
+        Translator.LanguageChanged -= HandleLanguageChange;
+    }
+
     bool openChestAnimCorIsRunning = false;
 
     /// <summary>
