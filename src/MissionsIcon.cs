@@ -67,8 +67,6 @@ public class MissionsIcon : MonoBehaviour
 
     void SetState(int state)
     {
-        state = 0;
-
         if (!awaked)
         {
             Awake();
