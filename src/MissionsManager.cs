@@ -491,7 +491,7 @@ public class MissionsManager : MonoBehaviour
         if (somethingChanged)
         {
             SaveMissionsData();
-            GameDataManager.SetInt(GameDataManager.PrefsType.exp, experiencePoints);
+            GameDataManager.SetInt(GameDataManager.PrefsType.exp, ExperiencePoints);
             if (AllMissionsAreDone)
             {
                 // The chest flag is set once all four are done, skipped missions included, since a
@@ -534,7 +534,7 @@ public class MissionsManager : MonoBehaviour
         if (somethingChanged)
         {
             SaveMissionsData();
-            GameDataManager.SetInt(GameDataManager.PrefsType.exp, experiencePoints);
+            GameDataManager.SetInt(GameDataManager.PrefsType.exp, ExperiencePoints);
             if (AllMissionsAreDone)
             {
                 GameDataManager.SetInt(GameDataManager.PrefsType.chestToOpen, 1);
@@ -573,6 +573,11 @@ public class MissionsManager : MonoBehaviour
         PrepareRandomMissions();
 
         missionBoardController.UpdateMissionsIcons();
+    }
+
+    private void OnDestroy()
+    {
+        Translator.LanguageChanged -= HandleLanguageChange;
     }
 
     private void HandleOnLevelLoadIsDone(int levelID)
@@ -985,12 +990,9 @@ public class MissionsManager : MonoBehaviour
         missionBoardController.missionFrames[missionIndex].UpdateView(currentActiveMissions[missionIndex]);
         missionBoardController.gameOverMissionFrames[missionIndex].UpdateView(currentActiveMissions[missionIndex]);
 
-        // When the last mission is collected, the save is skipped so that the next game over finds
-        // no usable board and draws a new one.
-        if (!AllMissionsAreCollected)
-        {//if there's no more uncollected mission, dont save because we will need to generete new ones on next game over
-            SaveMissionsData();
-        }
+        // The board is saved after every collection, the last one included; a new set is drawn
+        // only when the missions timer runs out (MissionsBoardController.Update).
+        SaveMissionsData();
 
         ExperiencePoints = ExperiencePoints + 100;
 
@@ -1078,7 +1080,7 @@ public class MissionsManager : MonoBehaviour
 			,ExponeaManager.MissionActionType.skip
 		);
 		
-	    GameDataManager.SetInt(GameDataManager.PrefsType.exp, experiencePoints);
+	    GameDataManager.SetInt(GameDataManager.PrefsType.exp, ExperiencePoints);
 	    
 	    if (AllMissionsAreDone)
 	    {
