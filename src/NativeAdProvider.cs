@@ -179,6 +179,20 @@ public class NativeAdProvider : MonoBehaviour, IProvider, IAdsProvider, ICachedI
 
             nativeAd = new NativeAd(placementId);
             nativeAd.LoadingComplete += ImagesLoadingComplete;
+            nativeAd.NativeAdDidFailWithError = delegate (string error)
+            {
+                loadingInProgress = false;
+                if (!mediationMode)
+                {
+                    if (InterstitialCachedFailEvent != null)
+                        InterstitialCachedFailEvent("NA");
+                }
+                else
+                {
+                    NativeAdMediationBinding.AdLoadFail();
+                }
+                mediationMode = false;
+            };
             // Clicks and impressions are tied to the variant's button, so this must follow
             // Initialize.
             nativeAd.RegisterGameObjectForImpression(gameObject, new Button[] { variantManager.button });
@@ -259,7 +273,8 @@ public class NativeAdProvider : MonoBehaviour, IProvider, IAdsProvider, ICachedI
 
             #region Show calls from fb network
 
-            // Failure, impression and click handlers are attached only at show time.
+            // Impression and click handlers are attached only at show time; the failure handler is
+            // rebound here.
             nativeAd.NativeAdDidFailWithError = delegate (string error)
             {
                 loadingInProgress = false;
