@@ -41,7 +41,7 @@ namespace PM
                 return AndroidSave.GetInt(key, defaultValue);
             #endif
 
-            return 0;
+            return defaultValue;
         }
 
         private static string _GetStringNative(string key, string defaultValue) {
@@ -49,7 +49,7 @@ namespace PM
                 return AndroidSave.GetString(key, defaultValue);
             #endif
 
-            return string.Empty;
+            return defaultValue;
         }
 
         private static float _GetFloatNative(string key, float defaultValue) {
@@ -57,7 +57,7 @@ namespace PM
                 return AndroidSave.GetFloat(key, defaultValue);
             #endif
 
-            return 0f;
+            return defaultValue;
         }
 
 
