@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,6 +45,8 @@ namespace PM.MoreGames
 
         private List<AppIcon> appIconsCreated;
         private HashSet<string> appIconsReadyToActivate;
+        private readonly HashSet<AppIcon> appIconsDroppedAsInstalled = new HashSet<AppIcon>();
+        private bool hasBannersToShow;
 
         private IEnumerator processMGList;
         private IEnumerator showMoreGames;
@@ -307,8 +310,14 @@ namespace PM.MoreGames
             if (PMLogger.DEBUG)
                 PMLogger.Log("App icon FAILED to load: " + appIcon.appName + ". DESTROY object. Total failed: " + iconsFailedToLoad, this);
 
+            var index = appIconsCreated.IndexOf(appIcon);
             appIconsCreated.Remove(appIcon);
             Destroy(appIcon.gameObject);
+
+            if (index >= 0 && appIconsReadyToActivate.Count > 0 && (index == 0 || appIconsCreated[index - 1].IsActive()))
+            {
+                TryActivateWaitingIcons(index - 1);
+            }
         }
 
         void OnMoreGamesOpened()
@@ -449,7 +458,7 @@ namespace PM.MoreGames
         /// </summary>
         void RemoveAppIcons()
         {
-            if (appIconsCreated == null || appIconsCreated.Count == 0)
+            if (appIconsCreated == null)
             {
                 return;
             }
@@ -459,6 +468,7 @@ namespace PM.MoreGames
                 Destroy(appIcon.gameObject);
             }
             appIconsCreated.Clear();
+            appIconsDroppedAsInstalled.Clear();
             loadedIcons = 0;
             appIconsCreated = null;
         }
@@ -483,6 +493,7 @@ namespace PM.MoreGames
                     .ToList();
             }
 
+            hasBannersToShow = filteredBanner.Count > 0;
             banner.StartBannerSequence(filteredBanner, AMMoreGamecCanvas.transform.GetComponent<RectTransform>());
             return true;
         }
@@ -497,7 +508,7 @@ namespace PM.MoreGames
             var rawDimnessValue = PluginManager.GetRemoteParameter("PM_MG_DIMNESS");
             if (!string.IsNullOrEmpty(rawDimnessValue))
             {
-                float.TryParse(rawDimnessValue, out dimnessValue);
+                float.TryParse(rawDimnessValue, NumberStyles.Float, CultureInfo.InvariantCulture, out dimnessValue);
             }
             dimnessValue = Mathf.Clamp01(dimnessValue);
             Dimmer.CrossFadeAlpha(dimnessValue, iconLoadDelay, true);
@@ -522,7 +533,8 @@ namespace PM.MoreGames
 
         /// <summary>
         /// Waits every frame until at least one icon has loaded or the banner is set up, then
-        /// opens. It reports failure only if both lists are null.
+        /// opens. It reports failure if both lists are null, or if no banner is to be shown and no
+        /// icon can still load.
         /// </summary>
         private IEnumerator ShowMoreGamesWindow()
         {
@@ -532,6 +544,10 @@ namespace PM.MoreGames
                 {
                     OnMoreGamesOpened();
                     yield break;
+                }
+                if (!hasBannersToShow && (appIconsCreated == null || iconsFailedToLoad >= appsToLoad))
+                {
+                    break;
                 }
                 yield return null;
             }
@@ -782,7 +798,7 @@ namespace PM.MoreGames
         /// </summary>
         private void OnInstalledAppsUpdated()
         {
-            if (!AMMoreGamecCanvas.enabled)
+            if (!AMMoreGamecCanvas.enabled || appIconsCreated == null)
             {
                 return;
             }
@@ -790,6 +806,10 @@ namespace PM.MoreGames
             List<AppIcon> installedAppIcon = new List<AppIcon>();
             foreach (var appIcon in appIconsCreated)
             {
+                if (appIconsDroppedAsInstalled.Contains(appIcon))
+                {
+                    continue;
+                }
                 if (appIcon.IsAppInstalled() && !showInstalledApps)
                 {
                     installedAppIcon.Add(appIcon);
@@ -808,6 +828,7 @@ namespace PM.MoreGames
             foreach (AppIcon appIcon in installedAppIcon)
             {
                 appIcon.AppWasInstalled(false);
+                appIconsDroppedAsInstalled.Add(appIcon);
                 appsToLoad--;
             }
             UpdateAppWindowHeight();
