@@ -413,7 +413,7 @@ public class PMConfigEditorGUI : MonoBehaviour {
 		if (PMLogger.DEBUG)
 			PMLogger.Log("ShowCampaign: " + campaignUrl + ", xmlUrl: " + xmlUrl, this);
 			
-		if (campaignUrl.StartsWith("http://")) {
+		if (campaignUrl.StartsWith("http://") || campaignUrl.StartsWith("https://")) {
 			xmlDownloader.DownloadXml(campaignUrl);
 		}
 		else {
@@ -431,7 +431,7 @@ public class PMConfigEditorGUI : MonoBehaviour {
 				xmlUrl = xmlUrl.Substring(0, xmlUrl.LastIndexOf("/"));
 			}
 			
-			xmlDownloader.DownloadXml(Path.Combine(xmlUrl, campaignUrl));
+			xmlDownloader.DownloadXml(xmlUrl + "/" + campaignUrl);
 		}
 
 	}
@@ -642,12 +642,22 @@ public class PMConfigEditorGUI : MonoBehaviour {
 			}
 			return false;
 		}
-		root.RemoveAll();
-		
+		List<XmlElement> elems = new List<XmlElement>();
 		foreach (KeyValuePair<string, string> keyValue in configDict) {
-			XmlElement elem = doc.CreateElement(keyValue.Key);
+			XmlElement elem;
+			try {
+				elem = doc.CreateElement(keyValue.Key);
+			} catch (XmlException) {
+				if (PMLogger.DEBUG) PMLogger.Log("The key " + keyValue.Key + " is not a valid XML name.", this);
+				return false;
+			}
 			elem.SetAttribute("type", "Standard");
 			elem.InnerText = keyValue.Value;
+			elems.Add(elem);
+		}
+		
+		root.RemoveAll();
+		foreach (XmlElement elem in elems) {
 			root.AppendChild(elem);
 		}
 		
@@ -692,14 +702,24 @@ public class PMConfigEditorGUI : MonoBehaviour {
 			return;
 		}
 
+		List<XmlElement> elems = new List<XmlElement>();
+		foreach (KeyValuePair<string, string> keyValue in configDict) {
+			XmlElement elem;
+			try {
+				elem = doc.CreateElement(keyValue.Key);
+			} catch (XmlException) {
+				if (PMLogger.DEBUG) PMLogger.Log("The key " + keyValue.Key + " is not a valid XML name.", this);
+				return;
+			}
+			elem.SetAttribute("type", "Standard");
+			elem.InnerText = keyValue.Value;
+			elems.Add(elem);
+		}
+		
 		while (root.ChildNodes.Count > 0) {
 			root.RemoveChild(root.ChildNodes[0]);
 		}
-		
-		foreach (KeyValuePair<string, string> keyValue in configDict) {
-			XmlElement elem = doc.CreateElement(keyValue.Key);
-			elem.SetAttribute("type", "Standard");
-			elem.InnerText = keyValue.Value;
+		foreach (XmlElement elem in elems) {
 			root.AppendChild(elem);
 		}
 		
@@ -714,8 +734,9 @@ public class PMConfigEditorGUI : MonoBehaviour {
 
 		configDict.Clear ();
 
-		doc = configDownloader.LoadConfigFromFile(fileName);
-		if (doc != null) {
+		XmlDocument loadedDoc = configDownloader.LoadConfigFromFile(fileName);
+		if (loadedDoc != null) {
+			doc = loadedDoc;
 		
 			root = doc.DocumentElement;
 			
