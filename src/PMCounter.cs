@@ -65,6 +65,13 @@ public abstract class PMCounter : MonoBehaviour
         }
     }
 
+    private void OnDisable()
+    {
+        // Unity stops running coroutines on disable, so a pending recalculation is released here
+        // and Update starts it again once the object is active.
+        recalculatingScreen = false;
+    }
+
     protected virtual void Initialize()
     {
         // Touch area must exist before any recalculation, because SetAreaToMonitor dereferences
