@@ -365,16 +365,6 @@ public class PMCrossPromoCampaign
                     creative.Id = (i + 1).ToString();
                     creatives.Add(creative);
                 }
-                if (creative != null)
-                {
-                    creative.Id = (i + 1).ToString();
-                    creatives.Add(creative);
-                }
-                if (creative != null)
-                {
-                    creative.Id = (i + 1).ToString();
-                    creatives.Add(creative);
-                }
             }
         }
         // Only fullscreen and rect creatives are returned. Banners and screen ads go into the
