@@ -22,14 +22,15 @@ public class PMRTFTool : MonoBehaviour
 		for (int i = 0; i < entries.Count; i++)
 		{
 			Console.ConsoleMessage consoleMessage = entries[i];
-			// Braces are escaped so message text cannot open or close RTF groups.
-			string arg = consoleMessage.message.Replace("{", "\\{").Replace("}", "\\}");
+			// Backslashes and braces are escaped so message text cannot start control words or open or
+			// close RTF groups.
+			string arg = consoleMessage.message.Replace("\\", "\\\\").Replace("{", "\\{").Replace("}", "\\}");
 			switch (consoleMessage.type)
 			{
 			case LogType.Error:
 			case LogType.Exception:
 				stringBuilder.AppendLine("\\b \\cf3 [" + i + "] " + arg + "\\b0 \\");
-				stringBuilder.AppendLine(consoleMessage.stackTrace + "\\");
+				stringBuilder.AppendLine(consoleMessage.stackTrace.Replace("\\", "\\\\").Replace("{", "\\{").Replace("}", "\\}") + "\\");
 				break;
 			case LogType.Assert:
 			case LogType.Log:
