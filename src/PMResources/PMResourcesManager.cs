@@ -152,6 +152,8 @@ public class PMResourcesManager : MonoBehaviour {
 	}
 
 	void clearStandardResources(){
+		if(resources == null)
+			resources = new Dictionary<string, Texture2D>();
 		foreach(KeyValuePair<string, Texture2D> kvp in resources){
 			if(!resourcesFromAssets.Contains(kvp.Value)){
 				GameObject.Destroy(kvp.Value);
@@ -162,6 +164,8 @@ public class PMResourcesManager : MonoBehaviour {
 		resources.Clear();
 	}
 	void clearBubbleResources(){
+		if(bubbleIcons == null)
+			bubbleIcons = new Dictionary<string, Texture2D>();
 		foreach(KeyValuePair<string, Texture2D> kvp in bubbleIcons){
 			if(!resourcesFromAssets.Contains(kvp.Value)){
 				GameObject.Destroy(kvp.Value);
@@ -246,10 +250,12 @@ public class PMResourcesManager : MonoBehaviour {
 		{
 			switch (type) {
 			case  PMResourceType.bubbles:
-				bubbleIcons.Add(tag, www.texture);
+				if(!bubbleIcons.ContainsKey(tag))
+					bubbleIcons.Add(tag, www.texture);
 				break;
 			case PMResourceType.resources:
-				resources.Add(tag, www.texture);
+				if(!resources.ContainsKey(tag))
+					resources.Add(tag, www.texture);
 				break;
 			}
 			OnResourcesLoaded(type, tag);
@@ -257,5 +263,6 @@ public class PMResourcesManager : MonoBehaviour {
 			Debug.LogWarning ("WARNING PMResourcesManager : problem with connections");
 			OnFailToLoadUrlResource(type, tag);
 		}
+		www.Dispose();
 	}
 }
