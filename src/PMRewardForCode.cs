@@ -94,12 +94,12 @@ public class PMRewardForCode : MonoBehaviour {
 			prvkey  = PluginManager.GetRemoteParameter("PM_REWARD_PRIVKEY");
 		}
 
-		url = url+"/send?code="+code+"&t="+timecode+"&r="+MD5(prvkey+"_"+code+"_"+timecode);
+		url = url+"/send?code="+Uri.EscapeDataString(code)+"&t="+timecode+"&r="+MD5(prvkey+"_"+code+"_"+timecode);
 		if (PM.Utils.PMLogger.DEBUG) {
 			PM.Utils.PMLogger.Log ("PMRewardForCode : GetRewardFromServer : "+url);
 		}
 
-		WWW www = new WWW(url);
+		using (WWW www = new WWW(url)) {
 
 		bool showFailPopup = true;
 		if (PluginManager.GetRemoteParameter ("PM_REWARD_SHOW_FAIL") == "FALSE") {
@@ -152,6 +152,7 @@ public class PMRewardForCode : MonoBehaviour {
 			}
 		}else{
 			GetRewardFail(showFailPopup);
+		}
 		}
 	}
 	void GetRewardFail(string failCode, bool showFailPopup){
