@@ -64,8 +64,8 @@ public static class PMSerializer
 
     private static List<PMProvider> DeserializePMProviderList(string input)
     {
-        // Splitting on '\n' leaves '\r' from AppendLine on Windows; Trim handles the header and a
-        // final empty line is skipped by the length check.
+        // Splitting on '\n' leaves '\r' from AppendLine on Windows; Trim handles the header, TrimEnd
+        // each data line, and a final empty line is skipped by the length check.
         string[] lines = input.Split('\n');
         List<PMProvider> providers = new List<PMProvider>();
         if (typeof(List<PMProvider>).ToString().Trim() != lines[0].Trim())
@@ -79,7 +79,7 @@ public static class PMSerializer
 
         for (int i = 1; i != lines.Length; i++)
         {
-            string[] data = lines[i].Split(',');
+            string[] data = lines[i].TrimEnd('\r').Split(',');
             // Lines with fewer than six fields, such as the empty trailing line, are skipped.
             if (data.Length >= 6)
             {
