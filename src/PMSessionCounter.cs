@@ -56,6 +56,7 @@ public class PMSessionCounter : MonoBehaviour
     {
         startSessionTime = DateTime.Now;
         sessionActive = true;
+        PlayerPrefs.SetFloat("PM_SESSION_LAST_PAUSE", 0.0f);
 
         if (PlayerPrefs.HasKey("PM_SESSION_NUMBER"))
         {
@@ -140,7 +141,7 @@ public class PMSessionCounter : MonoBehaviour
         else
         {
             // Short pauses are folded into the current session; startSessionTime stays the same.
-            if ((DateTime.Now - startPauseTime).TotalSeconds > endSessionAfterTime)
+            if (startPauseTime != default(DateTime) && (DateTime.Now - startPauseTime).TotalSeconds > endSessionAfterTime)
             {
                 EndOfSessionAfterPause();
                 StartNewSession();
