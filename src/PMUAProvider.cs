@@ -117,7 +117,7 @@ public class PMUAProvider : MonoBehaviour, IProvider, IVideoAds, IVideoTracking
 		// Only a finish for the configured placement that arrives while this provider is showing a
 		// video is reported. Any other finish message is logged and ignored, and the showing flag
 		// stays unchanged.
-		if(isWhileShowingVideo && message.StartsWith(videoPlacement))
+		if(isWhileShowingVideo && message.StartsWith(videoPlacement + "_^_"))
 		{
 			// The message has the form placement_^_state. For "videoUnit_^_2", info[1] is "2",
 			// which maps to Completed.
