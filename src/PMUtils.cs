@@ -252,7 +252,7 @@ public class PMUtils
             AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
             AndroidJavaObject context = jo.Call<AndroidJavaObject>("getApplicationContext");
-            AndroidJavaObject filesDir = context.Call<AndroidJavaObject>("getExternalFilesDir");
+            AndroidJavaObject filesDir = context.Call<AndroidJavaObject>("getCacheDir");
             temporaryCachePath = filesDir.Call<string>("getPath");
 
             return temporaryCachePath;
