@@ -71,6 +71,8 @@ public class PMXmlDownloader : MonoBehaviour
             }
         }
 
+        www.Dispose();
+
         // Reached on every path, so the next DownloadXml call is accepted.
         downloading = false;
     }
