@@ -195,7 +195,7 @@ public class PathMarker : MonoBehaviour
 
 	IEnumerator ShowCor()
 	{
-		yield return 0.5f;
+		yield return new WaitForSeconds(0.5f);
 
 		float factor = 0;
 		float speed = 3;
@@ -230,7 +230,7 @@ public class PathMarker : MonoBehaviour
 	public void HideWithAnim()
 	{
 		// An inactive object cannot start coroutines.
-		if (gameObject.activeSelf)
+		if (gameObject.activeInHierarchy)
 		{
 			StopCoroutine("ShowCor");
 			StopCoroutine("HideCor");
