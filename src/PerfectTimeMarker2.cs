@@ -44,6 +44,7 @@ public class PerfectTimeMarker2 : MonoBehaviour
     bool[] isVertexOpaque;
     Color[] colors;
     Color lastSetColor;
+    Color fadeStartColor;
     Mesh mesh;
 
     public bool isPerfect;
@@ -266,6 +267,7 @@ public class PerfectTimeMarker2 : MonoBehaviour
 
         // Fades toward the same colour with zero alpha. Once the lerp drives alpha below 0.01,
         // SetMeshColor hides the mesh.
+        fadeStartColor = disableColor;
         disableColor.a = 0;
 
         PerfectTimeManager.Instance.ShowTapTxt(currentType);
@@ -293,10 +295,10 @@ public class PerfectTimeMarker2 : MonoBehaviour
         }
         else if (factor < 1.0f)
         {
-            // At 0.133 per second the fade takes about 7.5 s, after which the component disables
+            // The fade takes about a second at any frame rate, after which the component disables
             // itself.
-            factor += Time.deltaTime * 0.133f;
-            SetMeshColor(Color.Lerp(lastSetColor, disableColor, factor));
+            factor += Time.deltaTime;
+            SetMeshColor(Color.Lerp(fadeStartColor, disableColor, factor));
         }
         else
         {
@@ -352,7 +354,7 @@ public class PerfectTimeMarker2 : MonoBehaviour
             return;
         }
 
-        if (!lightMesh.enabled)
+        if (!lightMesh.enabled && !GameManager.Instance.darkModeEnabled)
         {
             lightMesh.enabled = true;
         }
