@@ -237,6 +237,8 @@ public class PlayerMovingTowards : MonoBehaviour
         projectorTrans.gameObject.SetActive(false);
         gameOver = false;
 
+        StopAllCoroutines();
+        waiting = false;
         currentPlayerBrick = null;
 
         enabled = false;
@@ -276,7 +278,7 @@ public class PlayerMovingTowards : MonoBehaviour
     {
         // Returns the previous ball and hat to the pool before fetching new ones, so switching
         // skins never leaves two models attached.
-        if(ball != null)
+        if(ball != null && playerBallsContainer != null)
             playerBallsContainer.ResetBall(ball);
 
         if(hat != null)
