@@ -175,7 +175,7 @@ public class PluginsBinding : MonoBehaviour
         if (adsRemoved)
             PluginManager.BlockAllAds();
 
-        if (!int.TryParse(PluginManager.GetRemoteParameter("_GAME_END_GAME_AD_INTERVAL"), out endGameAdInterval))
+        if (!int.TryParse(PluginManager.GetRemoteParameter("_GAME_END_GAME_AD_INTERVAL"), out endGameAdInterval) || endGameAdInterval == 0)
         {
             endGameAdInterval = 1;
         }
