@@ -24,7 +24,8 @@ public class SceneAnimationElement : SceneElementBase
 
     void ApplyColorChanges() 
     {
-		mat.color = GameColorManager.Instance.currentLevelColorsDescription.levelSceneElementMainColor;
+		if (mat != null)
+			mat.color = GameColorManager.Instance.currentLevelColorsDescription.levelSceneElementMainColor;
     }
 
     /// <summary>
@@ -106,7 +107,7 @@ public class SceneAnimationElement : SceneElementBase
     }
     void Update()
     {
-        if (factor < 1f)
+        if (changeColor && factor < 1f)
         {
             // Easing toward 1.01 rather than 1 lets factor actually pass 1 and end the fade;
             // easing toward exactly 1 would only approach it.
