@@ -160,9 +160,8 @@ public class SceneElementFbx : SceneElementBase
             alowToDisableAtInvisible = true;
         }
 
-		// Stops listening on the activation step itself when there is no disable step, so a
-		// positive delta would never be reached.
-		if (activateOnStepNo == stepNo && disableGameobjectOnStep < 0)
+		// Stops listening once the animation step is reached when there is no disable step.
+		if (activateOnStepNo + delta == stepNo && disableGameobjectOnStep < 0)
         {
             Unhandle();
         }
