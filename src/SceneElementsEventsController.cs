@@ -8,7 +8,10 @@ public class SceneElementsEventsController : MonoBehaviour
 
     void Awake()
     {
-        InitializeLists();
+        if (sceneElementTab == null)
+        {
+            InitializeLists();
+        }
     }
 
 
