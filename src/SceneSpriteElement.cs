@@ -44,7 +44,7 @@ public class SceneSpriteElement : SceneElementBase {
 			spriteTriggers[1] = UnityEngine.Random.Range(0.20f, 0.66f);
 		}
 
-		currentSpriteIndex = -1;
+		currentSpriteIndex = -2;
 
 		if (GameTimer.Instance == null)
 		{
