@@ -129,8 +129,16 @@ public class Scroller : MonoBehaviour
             }
         }
 
-        start.x = end_step;
-        end.x = end_step;
+        if (scrollerType == Type.horizontal)
+        {
+            start.y = end_step;
+            end.y = end_step;
+        }
+        else
+        {
+            start.x = end_step;
+            end.x = end_step;
+        }
         Debug.DrawLine(scrollerCamera.ScreenToWorldPoint(start), scrollerCamera.ScreenToWorldPoint(end), Color.blue);
     }
 
@@ -187,7 +195,7 @@ public class Scroller : MonoBehaviour
             {
                 // Child i is placed at the mirror of slot i, so every slot brings its own child to
                 // the parent origin; this needs at least as many slots as children.
-                trans.GetChild(i).localPosition = new Vector3(-pozycje[i], 0, 0);
+                trans.GetChild(i).localPosition = scrollerType == Type.vertical ? new Vector3(0, -pozycje[i], 0) : new Vector3(-pozycje[i], 0, 0);
             }
         }
 
@@ -216,9 +224,9 @@ public class Scroller : MonoBehaviour
                 {
                     Transform t = (Instantiate(scrollbarDotBgToInit) as GameObject).transform;
                     t.parent = parent;
-                    // Dot i is placed by its fraction of the way from minPosition: with slots 0,
-                    // -7, -14 dot 1 lands halfway; a minPosition of zero divides by zero.
-                    t.localPosition = Vector3.Lerp(scrollbarIndicatorMaxRightPos, scrollbarIndicatorMaxLeftPos, (minPosition - pozycje[i]) / minPosition);
+                    // Dot i is placed by its fraction of the way from minPosition to maxPosition:
+                    // with slots 0, -7, -14 dot 1 lands halfway.
+                    t.localPosition = Vector3.Lerp(scrollbarIndicatorMaxRightPos, scrollbarIndicatorMaxLeftPos, Mathf.InverseLerp(minPosition, maxPosition, pozycje[i]));
                 }
             }
         }
@@ -264,6 +272,7 @@ public class Scroller : MonoBehaviour
                     positionHelper.y += targetDelta;
                     break;
             }
+            targetDelta = 0;
         }
 
         // Eases the real position toward positionHelper each frame and stops within 0.01 so the
@@ -276,7 +285,7 @@ public class Scroller : MonoBehaviour
     }
 
     /// <summary>
-    /// Records the drag start index, time and world x, which EndScroll uses to tell a quick flick
+    /// Records the drag start index, time and world position along the scroll axis, which EndScroll uses to tell a quick flick
     /// from a slow drag.
     /// </summary>
     void StartScroll()
@@ -291,7 +300,7 @@ public class Scroller : MonoBehaviour
 
             startScrollIndex = GetSelectedIndex();
             timeElapsed = Time.time;
-            distance = scrollerCamera.ScreenToWorldPoint(Input.mousePosition).x;
+            distance = scrollerType == Type.vertical ? scrollerCamera.ScreenToWorldPoint(Input.mousePosition).y : scrollerCamera.ScreenToWorldPoint(Input.mousePosition).x;
             moved = false;
             startScrollPosition = oldmousePosition;
             startScrolltime = Time.time;
@@ -320,11 +329,11 @@ public class Scroller : MonoBehaviour
 
             // A drag that did not leave its starting item counts as a flick above 10 world units
             // per second, stepping one item against the swipe direction.
-            if (startScrollIndex == GetSelectedIndex())
+            if (startScrollIndex == GetTargetIndex())
             {
 
                 timeElapsed = Time.time - timeElapsed;
-                distance = scrollerCamera.ScreenToWorldPoint(Input.mousePosition).x - distance;
+                distance = (scrollerType == Type.vertical ? scrollerCamera.ScreenToWorldPoint(Input.mousePosition).y : scrollerCamera.ScreenToWorldPoint(Input.mousePosition).x) - distance;
                 // Time.time is rounded per frame, so a press and release in one frame gives zero
                 // elapsed time and an infinite speed.
                 float s = distance / timeElapsed;
@@ -462,7 +471,7 @@ public class Scroller : MonoBehaviour
         if (updateScrollbarIndicator)
         {
             // Reads only the x position, so the indicator follows horizontal scrollers only.
-            scrollbarIndicator.localPosition = Vector3.Lerp(scrollbarIndicatorMaxRightPos, scrollbarIndicatorMaxLeftPos, (minPosition - trans.localPosition.x) / minPosition);
+            scrollbarIndicator.localPosition = Vector3.Lerp(scrollbarIndicatorMaxRightPos, scrollbarIndicatorMaxLeftPos, Mathf.InverseLerp(minPosition, maxPosition, trans.localPosition.x));
         }
     }
 
@@ -495,11 +504,10 @@ public class Scroller : MonoBehaviour
 
         for (int i = 0; i < itemsCount; i++)
         {
-            // Compares magnitudes, which matches slot distance only while position and slots share
-            // one sign.
-            if (delta > Mathf.Abs(Mathf.Abs(sPos) - Mathf.Abs(pozycje[i])))
+            // Compares the signed distance between the position and each slot.
+            if (delta > Mathf.Abs(sPos - pozycje[i]))
             {
-                delta = Mathf.Abs(Mathf.Abs(sPos) - Mathf.Abs(pozycje[i]));
+                delta = Mathf.Abs(sPos - pozycje[i]);
                 idk = i;
             }
         }
@@ -530,9 +538,9 @@ public class Scroller : MonoBehaviour
 
         for (int i = 0; i < itemsCount; i++)
         {
-            if (delta > Mathf.Abs(Mathf.Abs(sPos) - Mathf.Abs(pozycje[i])))
+            if (delta > Mathf.Abs(sPos - pozycje[i]))
             {
-                delta = Mathf.Abs(Mathf.Abs(sPos) - Mathf.Abs(pozycje[i]));
+                delta = Mathf.Abs(sPos - pozycje[i]);
                 idk = i;
             }
         }
@@ -567,9 +575,9 @@ public class Scroller : MonoBehaviour
 
         for (int i = 0; i < itemsCount; i++)
         {
-            if (delta > Mathf.Abs(Mathf.Abs(sPos) - Mathf.Abs(pozycje[i])))
+            if (delta > Mathf.Abs(sPos - pozycje[i]))
             {
-                delta = Mathf.Abs(Mathf.Abs(sPos) - Mathf.Abs(pozycje[i]));
+                delta = Mathf.Abs(sPos - pozycje[i]);
                 idk = i;
             }
         }
@@ -588,9 +596,9 @@ public class Scroller : MonoBehaviour
             float delta = float.MaxValue;
             for (int i = 0; i < itemsCount; i++)
             {
-                if (delta > Mathf.Abs(Mathf.Abs(a) - Mathf.Abs(pozycje[i])))
+                if (delta > Mathf.Abs(a - pozycje[i]))
                 {
-                    delta = Mathf.Abs(Mathf.Abs(a) - Mathf.Abs(pozycje[i]));
+                    delta = Mathf.Abs(a - pozycje[i]);
                     idk = i;
                 }
             }
