@@ -43,9 +43,9 @@ public class Serialization
         XmlSerializer deserializer = new XmlSerializer(typeof(T));
         // Resources.Load returns null for a missing asset, and ta.ToString() then throws.
         TextAsset ta = Resources.Load(path, typeof(TextAsset)) as TextAsset;
-        // ASCII encoding turns every non-ASCII character into '?' before parsing, so settings text
-        // must be plain ASCII.
-        Byte[] bytes = System.Text.Encoding.ASCII.GetBytes(ta.ToString());
+        // The raw file bytes are parsed as stored, so the reader detects the encoding and any
+        // byte-order mark.
+        Byte[] bytes = ta.bytes;
         MemoryStream memstream = new MemoryStream(bytes);
         object obj = deserializer.Deserialize(memstream);
         // Not closed in a finally block, so a parse error leaves the stream to the garbage
