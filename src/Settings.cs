@@ -215,6 +215,11 @@ public class Settings : MonoBehaviour
         UpdateTxts();
     }
 
+    void OnDestroy()
+    {
+        Translator.LanguageChanged -= HandleLanguageChanged;
+    }
+
     public void HandleShow()
     {
         settingsBg.Show();
