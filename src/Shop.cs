@@ -638,7 +638,7 @@ public class Shop : MonoBehaviour
     {
         yield return StartCoroutine(HideForSwitchCor());
         SoundManager.Instance.Play(SoundManager.Sound.switchShopState);
-        if (!IsObjectUnlocked(GetBallIDFromIndex(scrollers[1].GetTargetIndex())))
+        if (!IsObjectUnlocked(State.hats, scrollers[1].GetTargetIndex()))
             scrollers[1].SetSliderPosImmediately(equippedHatID);
         SetShopState(State.balls);
         StartCoroutine(ShowCor());
@@ -650,7 +650,7 @@ public class Shop : MonoBehaviour
     {
         yield return StartCoroutine(HideForSwitchCor());
         SoundManager.Instance.Play(SoundManager.Sound.switchShopState);
-        if (!IsObjectUnlocked(GetBallIDFromIndex(scrollers[0].GetTargetIndex())))
+        if (!IsObjectUnlocked(State.balls, scrollers[0].GetTargetIndex()))
             scrollers[0].SetSliderPosImmediately(equippedBallID);
         SetShopState(State.hats);
         StartCoroutine(ShowCor());
@@ -828,7 +828,8 @@ public class Shop : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts every price within the current diamonds, including the free ball, then subtracts
+    /// Counts every item that is owned or priced within the current diamonds, including the free
+    /// ball, then subtracts
     /// owned items and the free one. With 700 diamonds and nothing bought, prices 0, 300 and 600
     /// qualify, giving 3 - 0 - 1 = 2.
     /// </summary>
@@ -838,7 +839,7 @@ public class Shop : MonoBehaviour
         var currentDiamondsCount = MissionsManager.Instance.missionBoardController.Diamonds;
         for (int i = 0; i < ballPrices.Length; i++)
         {
-            if (ballPrices[i] <= currentDiamondsCount)
+            if (ballPrices[GetBallIndexFromID(i)] <= currentDiamondsCount || IsObjectUnlocked(State.balls, i))
                 availableCount++;
         }
         return (availableCount - GetUnlockedBallsCount() - 1);
@@ -850,7 +851,7 @@ public class Shop : MonoBehaviour
         var currentDiamondsCount = MissionsManager.Instance.missionBoardController.Diamonds;
         for (int i = 0; i < hatPrices.Length; i++)
         {
-            if (hatPrices[i] <= currentDiamondsCount)
+            if (hatPrices[GetHatIndexFromID(i)] <= currentDiamondsCount || IsObjectUnlocked(State.hats, i))
                 availableCount++;
         }
         return (availableCount - GetUnlockedHatsCount() - 1);
