@@ -51,7 +51,7 @@ public class ShopTutorialController : MonoBehaviour
     /// </summary>
     public void Show()
     {
-        if (CanShowBallsTutorial)
+        if (CanShowBallsTutorial && BoardManager.Instance.shop.GetAvailableBallsCount() > 1)
         {
             CanShowBallsTutorial = false;
             ballsObj.SetActive(true);
