@@ -188,6 +188,7 @@ public class SlideListPMGUI : MonoBehaviour{
         // Restarts the timer so the first velocity sample counts from the touch. Also records the
         // page that a flick steps away from.
         previousRealTime = Time.realtimeSinceStartup;
+        fingerVelocity = 0;
         isMoving = true;
         startingFocusedElement = CalculateCurrentElement();
         OnBeginMove();
@@ -419,8 +420,8 @@ public class SlideListPMGUI : MonoBehaviour{
                     ListElementPMGUI first = elements[0];
                     ListElementPMGUI last = elements[elements.Count - 1];
                     // Movement is enabled only when this length exceeds the visible size: centres
-                    // 100 apart with sizes 40 each give 180, more than a width of 175.
-                    float elementsLength = Mathf.Abs(first.transform.localPosition[intAlignment] - last.transform.localPosition[intAlignment]) + first.Size[intAlignment] + last.Size[intAlignment];
+                    // 100 apart with sizes 40 each give 140, less than a width of 175.
+                    float elementsLength = Mathf.Abs(first.transform.localPosition[intAlignment] - last.transform.localPosition[intAlignment]) + first.Size[intAlignment] / 2 + last.Size[intAlignment] / 2;
                     hasEnoughElementsForMovement = elementsLength > VisibleArea[intAlignment];
                 }
                 else
@@ -551,6 +552,9 @@ public class SlideListPMGUI : MonoBehaviour{
         currentPosition[intAlignment] = 0;
         desiredPosition[intAlignment] = 0;
         elements.Clear();
+        sliderPositionMin = 0;
+        sliderPositionMax = 0;
+        SetMovementBlock();
 
         MoveElements();
         OnListCleared();
@@ -623,10 +627,10 @@ public class SlideListPMGUI : MonoBehaviour{
         int element2Alignment = (intAlignment + 1) % 2;
 
         Vector3 blocker1Size = new Vector3();
-        blocker1Size[intAlignment] = blockerXY1;
+        blocker1Size[intAlignment] = alignment == AlignmentPMGUI.Vertical ? blockerXY1 : blockerXY2;
         blocker1Size[element2Alignment] = VisibleArea[element2Alignment];
         Vector3 blocker2Size = new Vector3();
-        blocker2Size[intAlignment] = blockerXY2;
+        blocker2Size[intAlignment] = alignment == AlignmentPMGUI.Vertical ? blockerXY2 : blockerXY1;
         blocker2Size[element2Alignment] = VisibleArea[element2Alignment];
         blockingColliders[0].size = blocker1Size;
         blockingColliders[1].size = blocker2Size;
