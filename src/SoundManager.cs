@@ -143,7 +143,7 @@ public class SoundManager : MonoBehaviour
         for (int i = 0; i < sfxSources.Length; ++i)
         {
             // Clips are matched by reference. Only the first source playing this clip is stopped.
-            if (sfxSources[i].clip == sfxClips[((int)sound)])
+            if (sfxSources[i].clip == sfxClips[((int)sound)] && sfxSources[i].isPlaying)
             {
                 sfxSources[i].Stop();
                 return;
@@ -153,6 +153,7 @@ public class SoundManager : MonoBehaviour
 
 	public void StopMusic()
     {
+		StopCoroutine ("CrossfadeMusicCor");
 		currentPlayedMusicIndex = -1;
 		for (int i = 0; i < musicSources.Length; ++i)
         {
@@ -379,6 +380,7 @@ public class SoundManager : MonoBehaviour
         else
         {
 			// check all music sources, and stop what is playing
+			StopCoroutine ("CrossfadeMusicCor");
 			currentPlayedMusicIndex = -1;
 			
 			for (int i = 0; i < musicSources.Length; ++i)
