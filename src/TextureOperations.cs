@@ -73,7 +73,7 @@ public class TextureOperations : MonoBehaviour
 
     public MeshFilter CreateMeshFilterOfType (GraphicsComponent type)
     {
-        MeshFilter mesh = new MeshFilter();
+        MeshFilter mesh = new GameObject().AddComponent<MeshFilter>();
 
         Mesh meshTmp = CreateMeshOfType(type);
 
