@@ -50,7 +50,7 @@ public static class UtilPMGUI
 		DateTime d2 = new DateTime(1970,1,1);
 		// ToLocalTime treats the unspecified epoch as UTC, so subtracting it from local Now gives
 		// elapsed milliseconds independent of time zone.
-		return (int)(d1 - d2.ToLocalTime()).TotalMilliseconds;
+		return (int)((long)(d1 - d2.ToLocalTime()).TotalMilliseconds % int.MaxValue);
 	}
 
     /**
@@ -270,13 +270,13 @@ public static class UtilPMGUI
 	{
 		List<T> rsl = new List<T>();
 		// GetComponentsInChildren already covers all descendants, and the recursion adds them
-		// again. A component on a grandchild of t ends up in the list three times.
+		// again. Repeated entries are removed before returning.
 		rsl.AddRange(t.GetComponentsInChildren<T>());
 		foreach (Transform child in t)
 		{
 			rsl.AddRange(GetComponentsInChildrenRecursively<T>(child));
 		}
-		return rsl;
+		return rsl.Distinct().ToList();
 	}
     #region Meshes
 
