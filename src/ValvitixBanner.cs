@@ -104,6 +104,7 @@ public class ValvitixBanner : MonoBehaviour {
 
 	void Awake(){
 		DiscoverDeviceType();
+		SetScreenSize();
 		DontDestroyOnLoad(gameObject);
 		// This starts with everything hidden, whatever state the scene objects were saved in.
 		CloseButtonClicked();
