@@ -94,6 +94,7 @@ public class XmlLoader : MonoBehaviour
 			if (!xmlFile.isDone || xmlFile.error != null)
 			{
 				Debug.LogWarning("!!! XmlLoader: ERROR XML -> " + xmlFile.error + ". " + xmlFile.url);
+				xmlFile.Dispose();
 				string path = XmlLoader.GetXmlDirectoryPath();
 				path = url.Replace("http:/", path);
 				FileInfo fileInfo = new FileInfo(path);
@@ -116,6 +117,7 @@ public class XmlLoader : MonoBehaviour
 					if (File.Exists(fileInfo2.DirectoryName))
 					{
 						Debug.LogError("IOException: Cannot create: " + fileInfo2.DirectoryName + " - file with this name exists! Can not create directory with same name as file!");
+						xmlFile.Dispose();
 						this.OnXmlLoadFailEvent(url);
 						yield break;
 					}
@@ -131,6 +133,7 @@ public class XmlLoader : MonoBehaviour
 					Debug.Log("ERROR: XmlLoader: LoadXmlFromServer: File.WriteAllText -> method stopped " + ex.Message);
 				}
 				this.ReadXmlFromFile(xmlFile.text, xmlFile.url);
+				xmlFile.Dispose();
 			}
 		}
 		yield break;
@@ -153,6 +156,7 @@ public class XmlLoader : MonoBehaviour
 		{
 			this.ReadXmlFromFile(xmlFile.text, xmlFile.url);
 		}
+		xmlFile.Dispose();
 		yield break;
 	}
 
