@@ -114,6 +114,7 @@ public class EditorPopupWithIcon : MonoBehaviour, IPopupWithIcon
             Debug.LogWarning("WARNING problem with connections to get itunes info about app " + appId);
         }
 
+        www.Dispose();
         // Runs on both paths so the waiting loop in DownloadAllIcons can move on to the next app.
         iconSemafor--;
     }
@@ -151,6 +152,7 @@ public class EditorPopupWithIcon : MonoBehaviour, IPopupWithIcon
             // frame on.
             tex = www.texture;
         }
+        www.Dispose();
     }
 
     #region GUI stuff

@@ -85,7 +85,7 @@ public class MacOSTwitterProvider : MonoBehaviour, IProvider
 			PMLogger.Log("Twitter START DOWNLOAD graphics " + url);
 		}
 		yield return www;
-		
+		www.Dispose();
 	}
 	
 	private string GetResourcesDirectoryPath ()

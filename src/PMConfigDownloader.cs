@@ -36,12 +36,14 @@ public class PMConfigDownloader : MonoBehaviour
                 xmlDoc = ParseXml(www.text);
             } catch (Exception ex) {
                 OnConfigDownloadFailed(url, "Exception: " + ex.Message);
+                www.Dispose();
                 yield break;
             }
             if (ConfigDownloadedEvent != null) {
                 ConfigDownloadedEvent(url, xmlDoc);
             }
         }
+        www.Dispose();
     }
 
     /// <summary>
