@@ -278,4 +278,11 @@ public class HardModeManager : MonoBehaviour
 
         sceneryParent.SetActive(false);
     }
+
+    void OnDestroy()
+    {
+        if (changedLevelMaterials == null) return;
+        for (int i = 0; i < changedLevelMaterials.Count; i++)
+            Destroy(changedLevelMaterials[i]);
+    }
 }
