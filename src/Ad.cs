@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using UnityEngine;
 using PM.Utils;
@@ -298,7 +299,7 @@ public class Ad
         if (symbolIndex != -1)
         {
             int end = GetParamEnd(symbolIndex);
-            if (!float.TryParse(adParams.Substring(symbolIndex + 1, end - symbolIndex - 1), out result))
+            if (!float.TryParse(adParams.Substring(symbolIndex + 1, end - symbolIndex - 1), NumberStyles.Float, CultureInfo.InvariantCulture, out result))
                 result = 0f;
         }
 

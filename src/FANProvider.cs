@@ -11,6 +11,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using PM.Utils;
 using AudienceNetwork;
@@ -47,12 +48,12 @@ public class FANProvider : MonoBehaviour, IProvider, IAdsProvider, IBannerProvid
 
         // A missing or unparsable remote value makes TryParse fail, so the delay falls back to 30
         // seconds; a value of "45" gives a 45-second cooldown after a failed interstitial load.
-        if (!float.TryParse(PluginManager.GetRemoteParameter("PM_FAN_INTER_DELAY"), out InterstitialDelay))
+        if (!float.TryParse(PluginManager.GetRemoteParameter("PM_FAN_INTER_DELAY"), NumberStyles.Float, CultureInfo.InvariantCulture, out InterstitialDelay))
         {
             InterstitialDelay = 30.0f;
         }
 
-        if (!float.TryParse(PluginManager.GetRemoteParameter("PM_FAN_BANNER_DELAY"), out bannerDelay))
+        if (!float.TryParse(PluginManager.GetRemoteParameter("PM_FAN_BANNER_DELAY"), NumberStyles.Float, CultureInfo.InvariantCulture, out bannerDelay))
         {
             bannerDelay = 30.0f;
         }

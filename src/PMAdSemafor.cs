@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,7 +38,7 @@ public class PMAdSemafor
 			adBanMaxTry = 2;
 
 		if (PluginManager.GetRemoteParameter ("PM_" + adType + "_BAN_TIME") != string.Empty &&
-			!float.TryParse (PluginManager.GetRemoteParameter ("PM_" + adType + "_BAN_TIME"), out adBanMaxTime))
+			!float.TryParse (PluginManager.GetRemoteParameter ("PM_" + adType + "_BAN_TIME"), NumberStyles.Float, CultureInfo.InvariantCulture, out adBanMaxTime))
 			adBanMaxTime = 15f;
 	}
 

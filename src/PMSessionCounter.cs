@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -43,7 +44,7 @@ public class PMSessionCounter : MonoBehaviour
     private void SetConfiguration() 
     { 
         float configSessionTime;
-        if (PluginManager.GetRemoteParameter("PM_SESSION_END_TIME") != string.Empty && float.TryParse(PluginManager.GetRemoteParameter("PM_SESSION_END_TIME"), out configSessionTime) && configSessionTime > 0)
+        if (PluginManager.GetRemoteParameter("PM_SESSION_END_TIME") != string.Empty && float.TryParse(PluginManager.GetRemoteParameter("PM_SESSION_END_TIME"), NumberStyles.Float, CultureInfo.InvariantCulture, out configSessionTime) && configSessionTime > 0)
         {
             endSessionAfterTime = configSessionTime;
         }

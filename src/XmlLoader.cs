@@ -2,6 +2,7 @@ using PM.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -41,7 +42,7 @@ public class XmlLoader : MonoBehaviour
 		float result;
 		// The "timeout" parameter is adopted only once. If it is missing or unparsable, 10 seconds
 		// stays and the lookup repeats on each call.
-		if (!this.timeoutFromPlist && PluginManager.GetLocalParameter("timeout") != string.Empty && float.TryParse(PluginManager.GetLocalParameter("timeout"), out result))
+		if (!this.timeoutFromPlist && PluginManager.GetLocalParameter("timeout") != string.Empty && float.TryParse(PluginManager.GetLocalParameter("timeout"), NumberStyles.Float, CultureInfo.InvariantCulture, out result))
 		{
 			this.timeoutFromPlist = true;
 			this.timeout = result;
