@@ -157,10 +157,12 @@ public class MenuTests
         game.Run("click Equip", "wait 1");
         Assert.Equal(1, GameDataManager.PlayerPrefsGetInt("equippedHatID"));
 
-        // Back on the level select the tutorial does not come again.
+        // Back on the level select the tutorial does not come again, and the shop badge counts the nine balls
+        // not yet owned that 1,300 diamonds buy.
         MissionsManager.Instance.missionBoardController.Diamonds = 1300;
-        game.Run("click Back", "wait 2.5");
+        seen = game.Run("click Back", "wait 2.5", "look");
         Assert.Equal(BoardManager.Board.levelSelect, BoardManager.Instance.currentBoard);
+        Assert.Contains("text Count: 9", seen);
     }
 
     // G14: a mission set is drawn and saved, play counts it, collect pays diamonds and XP, a video skips one.

@@ -186,6 +186,9 @@ public class ServicesTests
         game.Run("wait 2");
         var counter = UnityEngine.Object.FindObjectOfType<PMSessionCounter>();
         Assert.Equal(1, counter.GetActualSessionCount());
+        game.Run("resume", "wait 0.5");
+        Assert.Equal(1, counter.GetActualSessionCount());
+        Assert.True(counter.GetActualTimeInGame() >= 0);
         PluginManager.RefreshConfig(Config("PM_SESSION_END_TIME", "0.05"));
         game.Run("pause");
         System.Threading.Thread.Sleep(150);

@@ -81,8 +81,10 @@ public class StartupAndRedeemTests
             PMRewardForCode.GetRewardForCode();
             Assert.Contains("WRONG CODE, PLEASE TRY AGAIN", game.Run("type", "wait 0.5", "click OK"));
             PMRewardForCode.GetRewardForCode();
+            Assert.Contains("WRONG CODE, PLEASE TRY AGAIN", game.Run("type NO&SUCH=CODE", "wait 0.5", "click OK"));
+            PMRewardForCode.GetRewardForCode();
             Assert.Contains("SERVICE UNAVAILABLE, PLEASE TRY AGAIN LATER", game.Run("type SPRING50", "wait 0.5", "click OK"));
-            Assert.Equal(new[] { "WRONG_CODE", "WRONG_CODE", "CAMPAIGN_DISABLED" }, failed);
+            Assert.Equal(new[] { "WRONG_CODE", "WRONG_CODE", "WRONG_CODE", "CAMPAIGN_DISABLED" }, failed);
         }
         finally
         {
