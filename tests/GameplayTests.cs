@@ -149,6 +149,10 @@ public class GameplayTests
         Assert.Equal(1f, Time.timeScale);
         seen = game.Run("tap 540 900", "wait 1.05", "wait 1.38", "tap", "wait 1");
         Assert.DoesNotContain("status=Fail", seen);
+        // Menu from the pause while the ball waits on the 'w' brick past the jump (about 1.9 s to 2.9 s after its tap)
+        seen = game.Run("wait 0.88", "tap", "wait 1.88", "tap", "wait 2.4", "click Pause", "click Menu", "wait 1.5", "look");
+        Assert.DoesNotContain("NullReferenceException", seen);
+        Assert.Contains("boards: levelSelect", seen);
     }
 
     // Continue resumes two steps back; any other start, a restart or one from the menu, is from the first brick.
