@@ -5,7 +5,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// J1 of the ad mediation: the plugin manager picks the next network from a sequence string.
+// The ad mediation: the plugin manager picks the next network from a sequence string.
 public class AdSequenceTests
 {
     public AdSequenceTests()

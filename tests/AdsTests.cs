@@ -3,12 +3,12 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// P2 to P6: ads and cross promotion through the plugin manager, its ad sequences and the real providers.
+// Ads and cross promotion through the plugin manager, its ad sequences and the real providers.
 public class AdsTests
 {
     static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
 
-    // P14: the tags the providers report their cache results under, which the plugin manager bans and unbans.
+    // The tags the providers report their cache results under, which the plugin manager bans and unbans.
     static HashSet<string> CacheTags()
     {
         var tags = new HashSet<string>();
@@ -20,7 +20,7 @@ public class AdsTests
         return tags;
     }
 
-    // P2: each diamonds-for-a-video press asks PluginsBinding for a video; the manager takes the next network of
+    // Each diamonds-for-a-video press asks PluginsBinding for a video; the manager takes the next network of
     // the MENU sequence that has one, the provider shows it and its reward reaches the game. Wrappers (DFP over
     // AdMob, CP over Chartboost, BelteVia's second slot) report through their own tags.
     [Fact]
@@ -40,7 +40,7 @@ public class AdsTests
         Assert.True(UnityEngine.Object.FindObjectOfType<AdColonyProvider>().IsVideoAvailable());
     }
 
-    // P3: the game-over ad is asked for every _GAME_END_GAME_AD_INTERVAL (2) attempts, as GameManager asks at each
+    // The game-over ad is asked for every _GAME_END_GAME_AD_INTERVAL (2) attempts, as GameManager asks at each
     // game over; each time the next cached provider of the GAMEOVER_AD sequence shows its interstitial.
     [Fact]
     public void GameOverInterstitialsComeEverySecondAttemptFromTheSequence()
@@ -63,7 +63,7 @@ public class AdsTests
         Assert.Superset(new HashSet<string> { "AM", "FAN", "MM" }, tags);
     }
 
-    // P3: the ads that stay open until answered: the native ad (closed by its button, then by the back key), the
+    // The ads that stay open until answered: the native ad (closed by its button, then by the back key), the
     // link popup (its link opened) and the rate-this-app popup; each answer ends the ad, so the next one can show.
     [Fact]
     public void NativeLinkAndRateAdsStayUntilAnsweredThenTheSequenceGoesOn()
@@ -93,7 +93,7 @@ public class AdsTests
         Assert.Contains("[PM] shows interstitial of EA for", all);
     }
 
-    // P2, P3: the sequence flags: an entry's '&' alternative shows when its own network has no interstitial, a '%'
+    // The sequence flags: an entry's '&' alternative shows when its own network has no interstitial, a '%'
     // entry is used only at its chance (AL at 1 %), '$' shows the network's more games, '@' takes the entry's
     // location to a network that has locations.
     [Fact]
@@ -117,7 +117,7 @@ public class AdsTests
         Assert.Contains("[ads] chartboost shows moreapps Level", seen);
     }
 
-    // P4: the banner controller shows the banner sequence's next banner while the menus are up and hides it while a
+    // The banner controller shows the banner sequence's next banner while the menus are up and hides it while a
     // level is played; hidden and shown again, the banner comes from each provider in turn, the interactive icons
     // (II, with their cross-promotion picks) last.
     [Fact]
@@ -138,7 +138,7 @@ public class AdsTests
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<PMInteractiveIconController>().app);
     }
 
-    // P5: a variant with no more-games network opens the house More Games window with the config's games: icons
+    // A variant with no more-games network opens the house More Games window with the config's games: icons
     // loaded from the server in priority order, this game itself (installed) left out, the banner shown; an icon
     // opens its store page; the window closes by its button and, opened again (pictures and display counts kept by
     // PMResourcesManager and PMActivityTracker), by the back key, which then reaches the game no more.
@@ -167,7 +167,7 @@ public class AdsTests
         Assert.False(window.gameObject.activeSelf);
     }
 
-    // P6: the campaign that the config's PM_CP_ADS_CAMPAIGN points at picks the next app (this game, installed, never),
+    // The campaign that the config's PM_CP_ADS_CAMPAIGN points at picks the next app (this game, installed, never),
     // the app with a video, a banner and a screen ad; the device's cross-promo video callbacks raise their events;
     // the house banners show their numbered graphics and the close button closes the full-screen one; an interactive
     // icon's tap opens its app.

@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// P18: the debug tools. The tester's remote config (PM_TESTER_GUI_ON, PM_SHOW_FPS, a campaign) comes from a small
+// The debug tools. The tester's remote config (PM_TESTER_GUI_ON, PM_SHOW_FPS, a campaign) comes from a small
 // server of this test on 127.0.0.1, saved as the config to load on every start, as the config editor saves one.
 public class DebugToolsTests : IDisposable
 {

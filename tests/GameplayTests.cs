@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// G4 to G11: a level started from the level select and played with taps, as the player plays it.
+// A level started from the level select and played with taps, as the player plays it.
 // Ocean's taps (seconds after the start): turn 1.5, turn 3.5, jump 5.5, teleport 10.0, turn 12.5; the finish ~14.5.
 public class GameplayTests
 {
@@ -15,7 +15,7 @@ public class GameplayTests
     static int Count(string text, string what) => Regex.Matches(text, Regex.Escape(what)).Count;
 
     [Fact]
-    public void G4_ATapOnTheLevelSelectLoadsTheLevelAndStartsTheBeatWithTheBallOnTheFirstBrick()
+    public void ATapOnTheLevelSelectLoadsTheLevelAndStartsTheBeatWithTheBallOnTheFirstBrick()
     {
         var game = new PlayerSession();
         string seen = game.Run(StartOcean);
@@ -31,7 +31,7 @@ public class GameplayTests
 
     // The first start of a level other than the first after a win opens the tutorial board; the run waits for it.
     [Fact]
-    public void G4_TheTutorialBoardHoldsTheStartUntilItIsClosed()
+    public void TheTutorialBoardHoldsTheStartUntilItIsClosed()
     {
         var game = new PlayerSession();
         game.Run(Seq(StartOcean, OceanTaps, new[] { "wait 8", "click Next", "wait 2" }));
@@ -44,7 +44,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void G5_TheBallTurnsJumpsWaitsAndTeleportsOnItsTapsAndTheCameraFollows()
+    public void TheBallTurnsJumpsWaitsAndTeleportsOnItsTapsAndTheCameraFollows()
     {
         var game = new PlayerSession();
         game.Run(StartOcean);
@@ -59,7 +59,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void G6_PerfectTapsFillTheComboTheBarAndTheCrownsAndAreCounted()
+    public void PerfectTapsFillTheComboTheBarAndTheCrownsAndAreCounted()
     {
         var game = new PlayerSession();
         string seen = game.Run(Seq(StartOcean, OceanTaps, new[] { "wait 3", "look" }));
@@ -74,7 +74,7 @@ public class GameplayTests
     [Theory]
     [InlineData("wait 1.32", "good_taps=1 good_turns=1")]
     [InlineData("wait 1.25", "bad_taps=1 bad_turns=1")]
-    public void G6_TapTimingIsRatedByItsDistanceFromTheBeat(string before, string counted)
+    public void TapTimingIsRatedByItsDistanceFromTheBeat(string before, string counted)
     {
         var game = new PlayerSession();
         string seen = game.Run(Seq(StartOcean, new[] { before, "tap", "wait 4" }));
@@ -84,7 +84,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void G7_AMissedTurnEndsTheRunShowsTheResultsAndTheInterstitialOnTheSecondAttempt()
+    public void AMissedTurnEndsTheRunShowsTheResultsAndTheInterstitialOnTheSecondAttempt()
     {
         var game = new PlayerSession();
         string seen = game.Run(Seq(StartOcean, new[] { "wait 3", "look" }));
@@ -105,7 +105,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void G8_ReachingTheFinishSavesTheBestAndShowsTheCrownsTheirDiamondsAndTheNextLevel()
+    public void ReachingTheFinishSavesTheBestAndShowsTheCrownsTheirDiamondsAndTheNextLevel()
     {
         var game = new PlayerSession();
         string seen = game.Run(Seq(StartOcean, OceanTaps, new[] { "wait 8", "look" }));
@@ -129,7 +129,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void G9_PauseByButtonKeyAndAppThenResumeRestartAndMenuLeaveTheGameRunning()
+    public void PauseByButtonKeyAndAppThenResumeRestartAndMenuLeaveTheGameRunning()
     {
         var game = new PlayerSession();
         game.Run(StartOcean);
@@ -157,7 +157,7 @@ public class GameplayTests
 
     // Continue resumes two steps back; any other start, a restart or one from the menu, is from the first brick.
     [Fact]
-    public void G9_AfterAContinueTheNextStartIsFromTheFirstBrick()
+    public void AfterAContinueTheNextStartIsFromTheFirstBrick()
     {
         var game = new PlayerSession();
         game.Run(Seq(StartOcean, new[] { "wait 3", "click Continue", "wait 1.1" }));
@@ -170,7 +170,7 @@ public class GameplayTests
 
     // Ocean's tower rises on step 4, the fog closes in on step 8, the palette brick lies at depth 22.
     [Fact]
-    public void G10_SceneElementsFogBackgroundParticlesAndAPaletteBrickFollowTheSteps()
+    public void SceneElementsFogBackgroundParticlesAndAPaletteBrickFollowTheSteps()
     {
         var game = new PlayerSession();
         game.Run(StartOcean);
@@ -205,7 +205,7 @@ public class GameplayTests
 
     // The extreme switch shows on a level finished at 100 %; the debug dark mode switches from the level select.
     [Fact]
-    public void G10_HardModeHidesThePathPastTheFirstTurnAndDarkModeHidesTheBricks()
+    public void HardModeHidesThePathPastTheFirstTurnAndDarkModeHidesTheBricks()
     {
         var game = new PlayerSession();
         game.Run(Seq(StartOcean, OceanTaps, new[] { "wait 8", "click Menu", "wait 1.5", "click DarkModeSwitch" }));
@@ -231,7 +231,7 @@ public class GameplayTests
     }
 
     [Fact]
-    public void G11_PathDiamondsAndCrownAndComboDiamondsArePaidOncePerLevel()
+    public void PathDiamondsAndCrownAndComboDiamondsArePaidOncePerLevel()
     {
         var game = new PlayerSession();
         string seen = game.Run(Seq(StartOcean, OceanTaps, new[] { "wait 8" }));

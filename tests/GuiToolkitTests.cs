@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// P17: the PM GUI toolkit. No game screen uses it, so each test builds what its caller would: an orthographic
+// The PM GUI toolkit. No game screen uses it, so each test builds what its caller would: an orthographic
 // GUI camera (10 px a unit) with the PMGUI drag source, and the toolkit's objects in front of it.
 public class GuiToolkitTests
 {
@@ -183,7 +183,7 @@ public class GuiToolkitTests
         Assert.Contains("FPS 60.0", seen);
     }
 
-    // P18 leftovers. DebugExpectInput, as a debug object of the gameplay scene would hold it, flashes its indicator
+    // Leftovers of the debug tools. DebugExpectInput, as a debug object of the gameplay scene would hold it, flashes its indicator
     // for a tenth of a second on each beat the level expects a tap.
     [Fact]
     public void TheExpectInputIndicatorFlashesOnTheBeatsThatWantATap()

@@ -1,6 +1,6 @@
 using Xunit;
 
-// G1 and P1: the main scene starts, the plugin manager gets ready and the level select board shows.
+// The main scene starts, the plugin manager gets ready and the level select board shows.
 public class LaunchTests
 {
     [Fact]

@@ -3,12 +3,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The menus and the meta game (G1-G3, G12-G19), driven by the player's commands.
+// The menus and the meta game, driven by the player's commands.
 public class MenuTests
 {
     static GameObject Find(string path) => GameObject.Find(path);
 
-    // G1: each launch counts a session (the day's first launch also sends the retention day and restarts the count).
+    // Each launch counts a session (the day's first launch also sends the retention day and restarts the count).
     [Fact]
     public void EachLaunchWithTheSameDataCountsASession()
     {
@@ -27,7 +27,7 @@ public class MenuTests
         Assert.Equal(2, GameDataManager.GetInt(GameDataManager.PrefsType.SessionNumber));
     }
 
-    // G2: each menu board opens from its button and closes by its Back button or the back key.
+    // Each menu board opens from its button and closes by its Back button or the back key.
     [Fact]
     public void BoardsOpenFromTheirButtonsAndCloseByBackAndTheBackKey()
     {
@@ -54,7 +54,7 @@ public class MenuTests
         Assert.Equal(BoardManager.Board.levelSelect, BoardManager.Instance.currentBoard);
     }
 
-    // G3: saved progress, crowns and combo show on the level select; swipes and buttons browse, locks show, the
+    // Saved progress, crowns and combo show on the level select; swipes and buttons browse, locks show, the
     // preview music follows the level.
     [Fact]
     public void TheLevelSelectShowsSavedProgressAndBrowsesLevels()
@@ -96,7 +96,7 @@ public class MenuTests
         return sources[0].clip != null ? sources[0].clip.name : null;
     }
 
-    // G13: a pack purchase reaches billing, which answers unpaid, and the game says so in a dialog that the back key
+    // A pack purchase reaches billing, which answers unpaid, and the game says so in a dialog that the back key
     // closes; a video pays 10 diamonds.
     [Fact]
     public void DiamondPacksFailUnpaidAndAVideoPaysDiamonds()
@@ -113,7 +113,7 @@ public class MenuTests
         Assert.Contains("text Diamonds: 10", seen);
     }
 
-    // G18: a locked level opens for one game after a video.
+    // A locked level opens for one game after a video.
     [Fact]
     public void ALockedLevelUnlocksForOneGameByVideo()
     {
@@ -124,7 +124,7 @@ public class MenuTests
         Assert.True(GameDataManager.Instance.IsLevelUnlockedTemporary(2));
     }
 
-    // G12: the tutorial shows once something is affordable, then the shop: browse by buttons and drag, buy with
+    // The tutorial shows once something is affordable, then the shop: browse by buttons and drag, buy with
     // diamonds (too few opens the diamond shop), the bought item is equipped, a hat can be taken off and put on.
     [Fact]
     public void TheShopSellsEquipsAndSendsThePoorToTheDiamondShop()
@@ -165,7 +165,7 @@ public class MenuTests
         Assert.Contains("text Count: 9", seen);
     }
 
-    // G14: a mission set is drawn and saved, play counts it, collect pays diamonds and XP, a video skips one.
+    // A mission set is drawn and saved, play counts it, collect pays diamonds and XP, a video skips one.
     [Fact]
     public void MissionsAreDrawnCountedCollectedAndSkipped()
     {
@@ -189,7 +189,7 @@ public class MenuTests
         Assert.Contains("text Progress: Skipped", seen);
     }
 
-    // G14: the MISSIONS button's badge on the results board shows the uncollected mission, the level and the countdown.
+    // The MISSIONS button's badge on the results board shows the uncollected mission, the level and the countdown.
     [Fact]
     public void TheMissionsBadgeShowsUncollectedLevelAndCountdown()
     {
@@ -201,7 +201,7 @@ public class MenuTests
         Assert.Matches(@"text Time: \d\d:\d\d", seen);
     }
 
-    // G16 and G19: the switches are saved and shown after a relaunch; Play Games logs in and out; the leaderboard
+    // The switches are saved and shown after a relaunch; Play Games logs in and out; the leaderboard
     // and the achievements show; the settings board reached by BACK from HINTS asks the four-finger question.
     [Fact]
     public void SettingsAreSavedAndPlayGamesServesTheMenu()
@@ -232,7 +232,7 @@ public class MenuTests
         PlayerPrefs.Save();
     }
 
-    // G14 and G19: once the saved deadline has passed, a relaunch draws a new set; played missions and a skipped one
+    // Once the saved deadline has passed, a relaunch draws a new set; played missions and a skipped one
     // open the chest, whose XP with the collected missions' raises the player level, reported to the leaderboard.
     [Fact]
     public void TheTimerBringsANewSetWhoseChestRaisesThePlayerLevel()
@@ -262,7 +262,7 @@ public class MenuTests
         Assert.Contains("[playgames] ReportScore CgkIstandin_leaderboard_level 2", seen);
     }
 
-    // G16: a language chosen on the languages board is saved, its marker lights (LanguageChanged) and the shown
+    // A language chosen on the languages board is saved, its marker lights (LanguageChanged) and the shown
     // texts change to it.
     [Fact]
     public void AChosenLanguageIsSavedAndAnnounced()
@@ -278,7 +278,7 @@ public class MenuTests
         Assert.Equal("Polish", PlayerPrefs.GetString("usedLanguage"));
     }
 
-    // G17: with three other levels done, winning Ocean asks for a rating once; Yes opens the store page.
+    // With three other levels done, winning Ocean asks for a rating once; Yes opens the store page.
     [Fact]
     public void TheRatePromptShowsOnceWhenDueAndYesOpensTheStore()
     {
@@ -301,7 +301,7 @@ public class MenuTests
         Assert.Equal(BoardManager.Board.gameOver, BoardManager.Instance.currentBoard);
     }
 
-    // G19: a win reports its level and crown achievements, the last level done all levels, a level-up past 10 its own.
+    // A win reports its level and crown achievements, the last level done all levels, a level-up past 10 its own.
     [Fact]
     public void WinsAllLevelsAndLevelUpsUnlockAchievements()
     {

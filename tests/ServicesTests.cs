@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// P10-P17: analytics, popups, notifications, sessions, remote resources, video playlists, the PM GUI toolkit.
+// Analytics, popups, notifications, sessions, remote resources, video playlists, the PM GUI toolkit.
 public class ServicesTests
 {
     static Dictionary<string, string> Config(params string[] keyValues)
@@ -14,7 +14,7 @@ public class ServicesTests
         return config;
     }
 
-    // P10: a start, a menu button and a level started then left reach Exponea, GameAnalytics, Flurry and AppsFlyer.
+    // A start, a menu button and a level started then left reach Exponea, GameAnalytics, Flurry and AppsFlyer.
     [Fact]
     public void PlayingReportsLevelMenuAndLaunchEventsToEveryAnalyticsSdk()
     {
@@ -40,7 +40,7 @@ public class ServicesTests
         game.Quit();
     }
 
-    // P10: AppsFlyer's return-day and milestone events go out once per user, over restarts.
+    // AppsFlyer's return-day and milestone events go out once per user, over restarts.
     [Fact]
     public void AppsFlyerReturnAndMilestoneEventsAreSentOncePerUser()
     {
@@ -64,7 +64,7 @@ public class ServicesTests
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(all, "PM_AF_af_level_10achieved"));
     }
 
-    // P11: popups, one- and two-field prompts and the mail composers reach the user; answers come back on their events.
+    // Popups, one- and two-field prompts and the mail composers reach the user; answers come back on their events.
     [Fact]
     public void PopupsPromptsAndMailReachTheUserAndTheAnswersComeBack()
     {
@@ -117,7 +117,7 @@ public class ServicesTests
         }
     }
 
-    // P11: the update notice shows once; "Update Now" opens the store page and both buttons finish it.
+    // The update notice shows once; "Update Now" opens the store page and both buttons finish it.
     [Fact]
     public void TheUpdatePopupShowsOnceAndUpdateNowOpensTheStore()
     {
@@ -141,7 +141,7 @@ public class ServicesTests
         game.Quit();
     }
 
-    // P11: the Android utilities answer the device questions from the device side.
+    // The Android utilities answer the device questions from the device side.
     [Fact]
     public void TheAndroidUtilitiesAnswerFromTheDevice()
     {
@@ -156,7 +156,7 @@ public class ServicesTests
         game.Quit();
     }
 
-    // P12: the missions reminder is scheduled with its text and time, replaced and cleared; the notification board registers push.
+    // The missions reminder is scheduled with its text and time, replaced and cleared; the notification board registers push.
     [Fact]
     public void NotificationsAreScheduledClearedAndPushIsRegisteredFromTheBoard()
     {
@@ -178,7 +178,7 @@ public class ServicesTests
         game.Quit();
     }
 
-    // P14: sessions are counted over restarts and long pauses, and time in game adds up.
+    // Sessions are counted over restarts and long pauses, and time in game adds up.
     [Fact]
     public void SessionsAreCountedOverRestartsAndLongPauses()
     {
@@ -203,7 +203,7 @@ public class ServicesTests
         again.Quit();
     }
 
-    // P14: impressions and requests are counted apart per app and kind; a failing ad is banned after its tries, for its time.
+    // Impressions and requests are counted apart per app and kind; a failing ad is banned after its tries, for its time.
     [Fact]
     public void ImpressionsAreCountedAndFailingAdsAreBannedWithinTheirLimits()
     {
@@ -228,7 +228,7 @@ public class ServicesTests
         game.Quit();
     }
 
-    // P15: textures load from a file:// URL or from Resources with their events; an XML downloads into its key/value pairs.
+    // Textures load from a file:// URL or from Resources with their events; an XML downloads into its key/value pairs.
     [Fact]
     public void RemoteTexturesAndXmlLoadFromThisMachineWithTheirEvents()
     {
@@ -282,7 +282,7 @@ public class ServicesTests
         game.Quit();
     }
 
-    // P16: the plugin manager starts the video player provider and so the Valinta player; its playlist loads, plays
+    // The plugin manager starts the video player provider and so the Valinta player; its playlist loads, plays
     // after its ad, skips and stops.
     [Fact]
     public void TheVideoPlayerLoadsAndPlaysItsPlaylist()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
-// P1 start-up from the remote config served by the stand-in server (and its cached copy), and P13 redeeming a
+// Start-up from the remote config served by the stand-in server (and its cached copy), and redeeming a
 // code at the reward server. Nothing in the game opens the redeem prompt, so the tests call it as a caller would.
 public class StartupAndRedeemTests
 {

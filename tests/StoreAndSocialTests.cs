@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// P7 purchases, P8 Play Games and P9 Facebook, through the plugin manager and the real providers.
+// Purchases, Play Games and Facebook, through the plugin manager and the real providers.
 public class StoreAndSocialTests
 {
     public StoreAndSocialTests()
@@ -21,7 +21,7 @@ public class StoreAndSocialTests
 
     static int Diamonds() => MissionsManager.Instance.missionBoardController.Diamonds;
 
-    // P7: the prices come from the store; a pack, lives and unlimited lives reach the Amazon billing,
+    // The prices come from the store; a pack, lives and unlimited lives reach the Amazon billing,
     // which answers unpaid: the game shows "Purchase Failed" and grants nothing.
     [Fact]
     public void PurchasesShowTheStorePricesAndFailUnpaidGrantingNothing()
@@ -46,7 +46,7 @@ public class StoreAndSocialTests
         Assert.Equal(0, Diamonds());
     }
 
-    // P7, P10: with the billing set to paid (here only), the pack is granted once and its purchase reaches AppsFlyer
+    // With the billing set to paid (here only), the pack is granted once and its purchase reaches AppsFlyer
     // and Facebook with the store's price.
     [Fact]
     public void APaidPurchaseGrantsThePackOnce()
@@ -69,7 +69,7 @@ public class StoreAndSocialTests
         }
     }
 
-    // P7: restore shows "restoring..." on its button, then the result the store answers.
+    // Restore shows "restoring..." on its button, then the result the store answers.
     [Fact]
     public void RestoreReportsItsResultOnTheRestoreButton()
     {
@@ -83,7 +83,7 @@ public class StoreAndSocialTests
         Assert.Equal("restore purchases", label.text);
     }
 
-    // P8: Settings' Play Games button signs in and out, its label and the GPGS pref follow.
+    // Settings' Play Games button signs in and out, its label and the GPGS pref follow.
     [Fact]
     public void SettingsSignsInAndOutOfPlayGames()
     {
@@ -99,7 +99,7 @@ public class StoreAndSocialTests
         Assert.Equal(0, PlayerPrefs.GetInt("GPGS_ENABLED", -1));
     }
 
-    // P8: the leaderboard and achievement buttons sign a signed-out player in first, then show the screens
+    // The leaderboard and achievement buttons sign a signed-out player in first, then show the screens
     // with the scores and achievements the game reported.
     [Fact]
     public void LeaderboardAndAchievementsShowWhatTheGameReported()
@@ -116,7 +116,7 @@ public class StoreAndSocialTests
         Assert.Matches(@"\[playgames\] shows achievements CgkIstandin_achi_\d\d=100%", seen);
     }
 
-    // P8: a report while signed out is refused and kept nowhere.
+    // A report while signed out is refused and kept nowhere.
     [Fact]
     public void ReportsWhileSignedOutAreNotKept()
     {
@@ -128,7 +128,7 @@ public class StoreAndSocialTests
         Assert.DoesNotContain("best 40", seen);
     }
 
-    // P8: saved games (cloud save on in the config): save, list, pick, load, delete through the provider.
+    // Saved games (cloud save on in the config): save, list, pick, load, delete through the provider.
     [Fact]
     public void SavedGamesSaveListLoadAndDelete()
     {
@@ -158,7 +158,7 @@ public class StoreAndSocialTests
         Assert.Equal(new[] { "saved", "count 1", "selected slot1", "loaded level 3", "deleted", "count 0" }, events);
     }
 
-    // P8: CloudSave keeps its values in its Android store across launches; a reset removes only its own.
+    // CloudSave keeps its values in its Android store across launches; a reset removes only its own.
     [Fact]
     public void CloudSaveKeepsItsValuesAcrossLaunches()
     {
@@ -179,7 +179,7 @@ public class StoreAndSocialTests
         Assert.Equal(1, PlayerPrefs.GetInt("other", 0));
     }
 
-    // P9: the Facebook provider the plugin manager started: init, login, graph, shares (one with a picture
+    // The Facebook provider the plugin manager started: init, login, graph, shares (one with a picture
     // uploaded to the share server), invites in batches of 50, app requests, events, like page, logout.
     [Fact]
     public void FacebookLogsInSharesInvitesAndRequests()
