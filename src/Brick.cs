@@ -469,9 +469,9 @@ public class Brick : MonoBehaviour
         Vector3 posn = transform.position;
         // Snaps each axis to the nearest multiple of snapStep. The search only covers i in [-1000,
         // 1000), which is ±2500 units; a coordinate outside that range is left unchanged.
-        for (int i = -1 * 1000; i < ((int)1000); ++i)
+        for (int i = -1 * 1000; i < 1000; ++i)
         {
-            float index = ((float)i) * snapStep;
+            float index = i * snapStep;
             if (ix && index > posn.x)
             {
                 // index is the first grid value above the coordinate, and (i-1)*snapStep is the

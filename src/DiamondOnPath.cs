@@ -41,7 +41,7 @@ public class DiamondOnPath : MonoBehaviour
 	public void ShowOnPath(){
 		// Percent of the path length, truncated to a whole tile depth; e.g. length 200 at 30 gives
 		// depth 60.
-		int depth = (int)(LevelManager.Instance.currentLevelInfo.pathLength * ((float)myPercentOfPath * 0.01f));
+		int depth = (int)(LevelManager.Instance.currentLevelInfo.pathLength * (myPercentOfPath * 0.01f));
 		currentBrick = SceneLookManager.Instance.GetBrickWithDepth(depth);
 		// A gem is only placed on a solid tile, so a non-solid one hands over to its next target
 		// tile.

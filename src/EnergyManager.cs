@@ -402,7 +402,7 @@ public class EnergyManager : MonoBehaviour {
 					// reached. Example with a 600 s interval and 1300 s past due: ceil(1300/600) =
 					// 3 lives, and the due time moves forward by 1800 s, landing 500 s ahead of
 					// now.
-					int energyToAdd = Mathf.CeilToInt ((float)elapsedSecondsOverNextIncrease / (float)ParametersFromConfig.GAME_ENERGY_INCREASE_INTERVAL_IN_SEC);
+					int energyToAdd = Mathf.CeilToInt ((float)elapsedSecondsOverNextIncrease / ParametersFromConfig.GAME_ENERGY_INCREASE_INTERVAL_IN_SEC);
 					// The due time advances by whole intervals rather than being reset from now,
 					// so the part of an interval already waited is kept for the next life.
 					timeOfNextEnergyIncrease += energyToAdd * ParametersFromConfig.GAME_ENERGY_INCREASE_INTERVAL_IN_SEC;

@@ -118,7 +118,7 @@ public class GalmeLorLibrary : MonoBehaviour {
 	        	}
 				
 	            // 4:3 gives 2.25*1.333-3 = 0 and 16:9 gives 2.25*1.778-3 = 1.
-	            screenProportiesNormalizedFactor = 2.25f * ((float)w / (float)h) - 3;
+	            screenProportiesNormalizedFactor = 2.25f * ((float)w / h) - 3;
 	        }
 	        return screenProportiesNormalizedFactor;
 	    }

@@ -89,7 +89,7 @@ public class GameOverBoard : MonoBehaviour
 			this.gameoverProgressTxt.color = GameColorManager.Instance.defaultTextGUIColor;
 		}
 		this.gameoverProgressTxt.text = num + "%";
-		this.gameoverProgressImage.fillAmount = (float)num / 100f;
+		this.gameoverProgressImage.fillAmount = num / 100f;
 		int intPerLevelPrefs = GameplayProgressController.Instance.previousBestProgress;
 		// Below 1 percent, no best-score line is shown.
 		if (num < 1)
@@ -267,7 +267,7 @@ public class GameOverBoard : MonoBehaviour
 			{
 				playParticle = false;
 				ParticlesManager.Instance.ShowParticles(Color.yellow, targetTrans.position, 50 + crownIndex * 25);
-				SoundManager.Instance.Play(SoundManager.Sound.crown, 1f, 1f + (float)crownIndex * 0.15f, false);
+				SoundManager.Instance.Play(SoundManager.Sound.crown, 1f, 1f + crownIndex * 0.15f, false);
 			}
 			yield return null;
 		}

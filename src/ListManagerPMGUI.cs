@@ -54,7 +54,7 @@ public class ListManagerPMGUI : MonoBehaviour
 	
 	protected virtual Vector2 MatchListSizeToScreen(Vector2 listSize)
 	{
-		var aspect = (float)Screen.width / (float)Screen.height;
+		var aspect = (float)Screen.width / Screen.height;
 		// With orthographic size 5 and a 16:9 screen, the visible width is 5 × 1.778 × 2 ≈ 17.78;
 		// a margin of 1 on each side leaves 15.78.
 		listSize.x = DragObserverPMGUI.Instance.Cam.orthographicSize * aspect * 2 - widthMargin * 2;

@@ -1487,7 +1487,7 @@ public class MissionsManager : MonoBehaviour
             {
                 // For example, a counter of 30 with a target of 60 gives 50. Other trigger types
                 // always report 0.
-                return (int) (((float)counter/(float)triggerValue) * 100);
+                return (int) (((float)counter/triggerValue) * 100);
             }
 
             return 0;

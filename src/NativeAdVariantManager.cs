@@ -49,11 +49,11 @@ public class NativeAdVariantManager : MonoBehaviour
     public void Initialize()
     {
         isVisible = false;
-        Debug.Log((float)Screen.width / (float)Screen.height);
+        Debug.Log((float)Screen.width / Screen.height);
         // Ratio is width over height: 768x1024 gives exactly 0.75 (iPadTall), 1024x768 gives 1.333
         // (iPadWide), 1920x1080 gives 1.778, 1080x1920 gives 0.5625, 640x960 gives 0.667 and
         // 960x640 gives 1.5.
-        if ((float)Screen.width / (float)Screen.height == 0.75f)
+        if ((float)Screen.width / Screen.height == 0.75f)
         {
             Debug.Log("3:4");
             activeVariant = iPadTall.gameObject;
@@ -64,7 +64,7 @@ public class NativeAdVariantManager : MonoBehaviour
             socialContext = iPadTall.socialContext;
             callToAction = iPadTall.callToAction;
         }
-        else if ((float)Screen.width / (float)Screen.height < 1.4f && (float)Screen.width / (float)Screen.height > 1.2f)
+        else if ((float)Screen.width / Screen.height < 1.4f && (float)Screen.width / Screen.height > 1.2f)
         {
             Debug.Log("4:3");
             activeVariant = iPadWide.gameObject;
@@ -75,7 +75,7 @@ public class NativeAdVariantManager : MonoBehaviour
             socialContext = iPadWide.socialContext;
             callToAction = iPadWide.callToAction;
         }
-        else if ((float)Screen.width / (float)Screen.height < 1.8f && (float)Screen.width / (float)Screen.height > 1.7f)
+        else if ((float)Screen.width / Screen.height < 1.8f && (float)Screen.width / Screen.height > 1.7f)
         {
             Debug.Log("16:9");
             activeVariant = iPhone5Wide.gameObject;
@@ -86,7 +86,7 @@ public class NativeAdVariantManager : MonoBehaviour
             socialContext = iPhone5Wide.socialContext;
             callToAction = iPhone5Wide.callToAction;
         }
-        else if ((float)Screen.width / (float)Screen.height < 0.6f && (float)Screen.width / (float)Screen.height > 0.5f)
+        else if ((float)Screen.width / Screen.height < 0.6f && (float)Screen.width / Screen.height > 0.5f)
         {
             Debug.Log("9:16");
             activeVariant = iPhone5Tall.gameObject;
@@ -97,7 +97,7 @@ public class NativeAdVariantManager : MonoBehaviour
             socialContext = iPhone5Tall.socialContext;
             callToAction = iPhone5Tall.callToAction;
         }
-        else if ((float)Screen.width / (float)Screen.height < 0.7f && (float)Screen.width / (float)Screen.height > 0.6f)
+        else if ((float)Screen.width / Screen.height < 0.7f && (float)Screen.width / Screen.height > 0.6f)
         {
             Debug.Log("2:3");
             activeVariant = iPhoneTall.gameObject;
@@ -108,7 +108,7 @@ public class NativeAdVariantManager : MonoBehaviour
             socialContext = iPhoneTall.socialContext;
             callToAction = iPhoneTall.callToAction;
         }
-        else if ((float)Screen.width / (float)Screen.height < 1.51f && (float)Screen.width / (float)Screen.height > 1.49f)
+        else if ((float)Screen.width / Screen.height < 1.51f && (float)Screen.width / Screen.height > 1.49f)
         {
             Debug.Log("3:2");
             activeVariant = iPhoneWide.gameObject;

@@ -310,7 +310,7 @@ public class PMCrossPromoCampaign
     {
         float chance = 0;
         // Screen ratio as height over width. Example: 1080x1920 portrait gives about 1.78.
-        float ratio = (float)Screen.height / (float)Screen.width;
+        float ratio = (float)Screen.height / Screen.width;
         List<PMCrossPromoCreative> creatives = new List<PMCrossPromoCreative>();
         app.banners = new List<PMCrossPromoCreative>();
         app.screenAds = new List<PMCrossPromoScreenAd>();
@@ -354,7 +354,7 @@ public class PMCrossPromoCampaign
                 if (creative != null)
                 {
                     creative.Id = (i + 1).ToString();
-                    app.screenAds.Add(creative as PMCrossPromoScreenAd);
+                    app.screenAds.Add(creative);
                 }
             }
             else

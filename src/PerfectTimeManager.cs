@@ -305,7 +305,7 @@ public class PerfectTimeManager : MonoBehaviour
         // The progress is the share of expected taps that were perfect. For example, 18 perfect
         // taps out of 20 gives 0.9. If expectedInputTapCount is 0, the float division gives
         // infinity.
-        SetProgress((float)currentPerfectInputCount / (float)GameTimer.Instance.expectedInputTapCount);
+        SetProgress((float)currentPerfectInputCount / GameTimer.Instance.expectedInputTapCount);
 
     }
 

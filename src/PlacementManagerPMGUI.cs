@@ -67,7 +67,7 @@ public class PlacementManagerPMGUI {
 		float maxOrthographicSize = Cam.orthographicSize;
 		// Half-width of the view in world units, matching orthographicSize, which is the
 		// half-height.
-		float maxOrthographicSize_W = maxOrthographicSize * ((float)Screen.width / (float)Screen.height);
+		float maxOrthographicSize_W = maxOrthographicSize * ((float)Screen.width / Screen.height);
 
 		// An axis whose direction is zero keeps the origin value, so Top and Bottom leave x
 		// unchanged.

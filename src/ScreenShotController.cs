@@ -223,7 +223,7 @@ public class ScreenShotController : MonoBehaviour {
 		for (int i = 0; i < result.height; ++i) {
 			for (int j = 0; j < result.width; ++j) {        
 				// Samples at the left and bottom edge of each target pixel, not its centre.
-				Color newColor = source.GetPixelBilinear((float)j / (float)result.width, (float)i / (float)result.height);
+				Color newColor = source.GetPixelBilinear((float)j / result.width, (float)i / result.height);
 				result.SetPixel(j, i, newColor);
 			}
 		}

@@ -222,7 +222,7 @@ public class Scroller : MonoBehaviour
                 scrollbarDotBgToInit.transform.localPosition = scrollbarIndicatorMaxLeftPos;
                 for (int i = 1; i < pozycje.Length; i++)
                 {
-                    Transform t = (Instantiate(scrollbarDotBgToInit) as GameObject).transform;
+                    Transform t = Instantiate(scrollbarDotBgToInit).transform;
                     t.parent = parent;
                     // Dot i is placed by its fraction of the way from minPosition to maxPosition:
                     // with slots 0, -7, -14 dot 1 lands halfway.

@@ -617,7 +617,7 @@ public class SlideListPMGUI : MonoBehaviour{
         {
             // orthographicSize is half the view height, and the aspect ratio turns it into half
             // the width for horizontal lists.
-            camWidthHeight = camWidthHeight * ((float)Screen.width / (float)Screen.height);
+            camWidthHeight = camWidthHeight * ((float)Screen.width / Screen.height);
         }
         // Each blocker spans from a visible edge to the view's edge: half-width 240, list at 0 and
         // width 175 give 240 - 87.5 = 152.5.

@@ -523,7 +523,7 @@ public static class UtilPMGUI
 		if(camera.orthographic)
 		{
 			float height = camera.orthographicSize;
-			float aspect = (float)Screen.width/(float)Screen.height;
+			float aspect = (float)Screen.width/Screen.height;
 			return (height*2)*aspect;
 		}
 		else
