@@ -80,23 +80,17 @@ public class AndroidUtilitiesManager : MonoBehaviour
 
     public String GetBundleIdentifier()
     {
-        String identifier = String.Empty;
-
         return _plugin.Call<String>("GetBundleIdentifier");
 
     }
 
     public String GetAppVersion()
     {
-        String version = String.Empty;
-
         return _plugin.Call<String>("GetAppVersion");
     }
 
     public String GetDeviceLanguage()
     {
-        String deviceLanguage = String.Empty;
-
         return _plugin.Call<String>("GetDeviceLanguage");
     }
 

@@ -350,7 +350,7 @@ public class PMCrossPromoCampaign
                 var creative = ParseScreenAd(app, (PMCrossPromoCreativeType)type, chance, images, domainName, position, screenAdHeightPercentage, allignment);
                 creative = ParseScreenAd(app, (PMCrossPromoCreativeType)type, chance, images, domainName, position, screenAdHeightPercentage, allignment);
 
-                creative = ParseScreenAd(app, (PMCrossPromoCreativeType)type, chance, images, domainName, position, screenAdHeightPercentage, allignment); ;
+                creative = ParseScreenAd(app, (PMCrossPromoCreativeType)type, chance, images, domainName, position, screenAdHeightPercentage, allignment);
                 if (creative != null)
                 {
                     creative.Id = (i + 1).ToString();

@@ -330,7 +330,7 @@ public class PMTesterGUI : MonoBehaviour
         orientation = Screen.orientation;
         stylesPrepared = false;
         CalculateScreenCorners();
-        configEditorGUI.RecalculateScreenSizeNow(); ;
+        configEditorGUI.RecalculateScreenSizeNow();
         providersGUI.RefreshGUINow();
 
         if (PMLogger.DEBUG) PMLogger.Log("RecalculateScreen to: " + Screen.width + " x " + Screen.height, this);

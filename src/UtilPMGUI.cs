@@ -133,8 +133,7 @@ public static class UtilPMGUI
 		
     public static Vector3 TranslatePointerPosition(Camera camera, Vector3 pointer)
     {
-        Vector3 result = Vector3.zero;
-        result = camera.ScreenToWorldPoint(pointer);
+        Vector3 result = camera.ScreenToWorldPoint(pointer);
         // ScreenToWorldPoint uses pointer.z as the distance from the camera. The result is then
         // placed one unit past the camera along world z.
         result.z = camera.transform.position.z + 1.0f;
@@ -544,8 +543,7 @@ public static class UtilPMGUI
 	public static Bounds CalculateObjectBounds(MeshRenderer[] renderers)
 	{
 		Bounds resultBounds = new Bounds();
-		Bounds test = new Bounds();
-		test = resultBounds;
+		Bounds test;
 		int i = 0;
 
 		// The result is seeded from the first non-null renderer whose bounds differ from an empty
