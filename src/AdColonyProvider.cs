@@ -119,7 +119,7 @@ public class AdColonyProvider : MonoBehaviour, IProvider, IVideoAds, ITouchesDis
     /// <summary>
     /// This only logs. The points passed to the game come from VideoFinished.
     /// </summary>
-    public void OnAdRewardGranted(string param1, bool param2, string param3, int param4)
+    public void OnAdRewardGranted(string zoneId, bool success, string currencyName, int currencyAmount)
     {
         if (PM.Utils.PMLogger.DEBUG)
             PM.Utils.PMLogger.Log("AdColonyProvider :: OnAdRewardGranted");

@@ -268,11 +268,11 @@ public class AmazonAdsProvider : MonoBehaviour, IProvider, IAdsProvider, IBanner
 		}
 	}
 
-	protected void OnClickOnBanner(string arg0)
+	protected void OnClickOnBanner(string providerTag)
 	{
 		if (ClickOnBannerEvent != null)
 		{
-			ClickOnBannerEvent(arg0);
+			ClickOnBannerEvent(providerTag);
 		}
 	}
 

@@ -315,11 +315,11 @@ public class AndroidAdMobProvider : MonoBehaviour, IProvider, IAdsProvider, IBan
             isVideoCached = true;
         };
 
-        // Only sets hasReward. The amount the plugin reports in param2 is logged but never passed
+        // Only sets hasReward. The amount the plugin reports in rewardAmount is logged but never passed
         // on.
-        AdMobAndroidManager.rewardBasedAdRewardedUserEvent += (string param1, float param2) => {
+        AdMobAndroidManager.rewardBasedAdRewardedUserEvent += (string rewardType, float rewardAmount) => {
             if (PMLogger.DEBUG) {
-                PMLogger.Log("AndroidAdMobProvider :: rewardBasedAdRewardedUserEvent :: " + param1 + ", " + param2);
+                PMLogger.Log("AndroidAdMobProvider :: rewardBasedAdRewardedUserEvent :: " + rewardType + ", " + rewardAmount);
             }
             hasReward = true;
         };

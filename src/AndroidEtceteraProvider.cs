@@ -59,10 +59,10 @@ public class AndroidEtceteraProvider : MonoBehaviour
 			PromptWithOneFieldFinishedEvent(text);
 	}
 
-	public void OnPomptFinished(string text1, string test2)
+	public void OnPomptFinished(string text1, string text2)
 	{
 		if (PromptWithTwoFieldFinishedEvent != null)
-			PromptWithTwoFieldFinishedEvent(text1, test2);
+			PromptWithTwoFieldFinishedEvent(text1, text2);
 	}
 
 	public void OnPomptCancelled()

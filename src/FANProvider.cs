@@ -133,9 +133,9 @@ public class FANProvider : MonoBehaviour, IProvider, IAdsProvider, IBannerProvid
 	#endregion
 
 	#region IBannerProvider implementation
-	private void OnClickOnBanner(string arg0)
+	private void OnClickOnBanner(string providerTag)
 	{
-		if(ClickOnBannerEvent != null) ClickOnBannerEvent(arg0);
+		if(ClickOnBannerEvent != null) ClickOnBannerEvent(providerTag);
 	}
 	
 	private void OnBannerHide()

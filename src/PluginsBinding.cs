@@ -154,7 +154,7 @@ public class PluginsBinding : MonoBehaviour
         Invoke("InitializeInapps", 3.0f);
     }
 
-    private void HandleLevelLoadingStart(int i1)
+    private void HandleLevelLoadingStart(int levelID)
     {
         if (PluginManager.IsPluginManagerReady)
         {

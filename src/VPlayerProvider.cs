@@ -15,10 +15,10 @@ public class VPlayerProvider : MonoBehaviour, IProvider {
         PM.VPlayer.Initialize();
         GameObject vplayer = new GameObject("VPlayer");
         vplayer.transform.parent = parent; 
-        var component1 = vplayer.AddComponent<EvnoRa.ValintaPlayer>();
+        var valintaPlayer = vplayer.AddComponent<EvnoRa.ValintaPlayer>();
         // ids needs at least one element; only the first is used, as the application id.
-        component1.ValintaApplicationID = ids[0];
+        valintaPlayer.ValintaApplicationID = ids[0];
         // Called after the id is assigned, so initialization sees it.
-        component1.InitComponents();
+        valintaPlayer.InitComponents();
     }
 }
