@@ -419,11 +419,11 @@ public class ValvitixBanner : MonoBehaviour {
 		
 		// The first matching dimension wins, in either orientation. Unmatched resolutions and the
 		// Editor keep the serialized actDeviceType.
-		if ( (sW == 480) || (sH == 480) ) {
+		if ( (sW == IPHONE_WIDTH) || (sH == IPHONE_WIDTH) ) {
 			actDeviceType  = DeviceType.IPHONE3GS;
 		} else if ( (sW == 960) || (sH == 960) ) {
 			actDeviceType  = DeviceType.IPHONE4;
-		} else if ( (sW == 1024) || (sH == 1024) ) {
+		} else if ( (sW == IPAD_WIDTH) || (sH == IPAD_WIDTH) ) {
 			actDeviceType  = DeviceType.IPAD2;
 		} else if ( (sW == 2048) || (sH == 2048) ) {
 			actDeviceType  = DeviceType.IPAD3;
