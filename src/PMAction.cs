@@ -1,4 +1,4 @@
-// The plugin manager's general-purpose callback delegates (missing from the first commit).
+// The plugin manager's general-purpose callback delegates.
 public delegate void PMAction();
 public delegate void PMAction<T>(T arg);
 public delegate void PMAction<T1, T2>(T1 arg1, T2 arg2);
