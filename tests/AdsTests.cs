@@ -61,6 +61,8 @@ public class AdsTests
         foreach (string tag in new[] { "AM", "AS", "DFP", "AL", "LB", "CB", "FAN", "AZ", "MM" })
             Assert.Contains("[PM] shows interstitial of " + tag + " for PM_INTER_SEQ_GAMEOVER_AD", all);
         Assert.Superset(new HashSet<string> { "AM", "FAN", "MM" }, tags);
+        // Leaving the app and coming back after the ads (MM's among them) raises no error.
+        Assert.DoesNotContain("NullReferenceException", game.Run("pause", "resume", "wait 0.5"));
     }
 
     // The ads that stay open until answered: the native ad (closed by its button, then by the back key), the

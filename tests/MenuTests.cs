@@ -301,7 +301,7 @@ public class MenuTests
         Assert.Equal(BoardManager.Board.gameOver, BoardManager.Instance.currentBoard);
     }
 
-    // A win reports its level and crown achievements, the last level done all levels, a level-up past 10 its own.
+    // A win reports its level and crown achievements, the last level done all levels, a level-up to 10 its own.
     [Fact]
     public void WinsAllLevelsAndLevelUpsUnlockAchievements()
     {
@@ -312,16 +312,16 @@ public class MenuTests
         {
             foreach (string level in new[] { "_island", "_castle", "_desert", "_lava", "_winter", "_cave" })
                 GameDataManager.Instance.SetIntPerLevelPrefs(GameDataManager.PrefsType.progress, level, 100);
-            GameDataManager.SetInt(GameDataManager.PrefsType.playerLevel, 10);
-            GameDataManager.SetInt(GameDataManager.PrefsType.exp, 3900);
+            GameDataManager.SetInt(GameDataManager.PrefsType.playerLevel, 9);
+            GameDataManager.SetInt(GameDataManager.PrefsType.exp, 3500);
         });
         var game = new PlayerSession(setup.DataFolder);
         string seen = game.Run("wait 2", "click Leaderboard", "wait 0.5");
         seen += game.Run(OceanWin);
         Assert.Contains("[playgames] achievement CgkIstandin_achi_01 unlocked", seen);
-        // The win made the Ocean combo mission; its 100 XP fills level 10.
+        // The win made the Ocean combo mission; its 100 XP fills level 9.
         seen = game.Run("click No", "wait 1", "click Missions", "wait 1", "click Collect", "wait 3");
-        Assert.Equal(11, MissionsManager.Instance.PlayerLevel);
+        Assert.Equal(10, MissionsManager.Instance.PlayerLevel);
         Assert.Contains("[playgames] achievement CgkIstandin_achi_10 unlocked", seen);
         seen = game.Run("key Escape", "wait 1.2", "click Menu", "wait 1.5", "click Achievements", "wait 0.5");
         Assert.Matches(@"shows achievements.*(?=.*CgkIstandin_achi_02=100%)(?=.*CgkIstandin_achi_12=100%)", seen);
