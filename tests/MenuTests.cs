@@ -187,6 +187,17 @@ public class MenuTests
         string seen = game.Run("click Skip", "wait 3", "look");
         Assert.Contains("[ads] admob shows video", seen);
         Assert.Contains("text Progress: Skipped", seen);
+        // Collecting the last two saves the board: after a relaunch the same set is shown and nothing pays again.
+        foreach (var m in MissionsManager.Instance.currentActiveMissions) m.isDone = true;
+        MissionsManager.Instance.SaveMissionsData();
+        game.Run("click Collect", "wait 1", "click Collect", "wait 1");
+        int diamonds = MissionsManager.Instance.missionBoardController.Diamonds;
+        string set = string.Join("|", MissionsManager.Instance.currentActiveMissions.Select(m => m.GetDescription()));
+        game.Quit();
+        game = new PlayerSession(game.DataFolder);
+        game.Run("wait 3", "click Missions", "wait 1", "click Collect", "wait 1");
+        Assert.Equal(set, string.Join("|", MissionsManager.Instance.currentActiveMissions.Select(m => m.GetDescription())));
+        Assert.Equal(diamonds, MissionsManager.Instance.missionBoardController.Diamonds);
     }
 
     // The MISSIONS button's badge on the results board shows the uncollected mission, the level and the countdown.
