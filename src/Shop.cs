@@ -829,9 +829,8 @@ public class Shop : MonoBehaviour
 
     /// <summary>
     /// Counts every item that is owned or priced within the current diamonds, including the free
-    /// ball, then subtracts
-    /// owned items and the free one. With 700 diamonds and nothing bought, prices 0, 300 and 600
-    /// qualify, giving 3 - 0 - 1 = 2.
+    /// ball, then subtracts owned items and the free one. With 700 diamonds and nothing bought,
+    /// prices 0, 300 and 600 qualify, giving 3 - 0 - 1 = 2.
     /// </summary>
     public int GetAvailableBallsCount()
     {
