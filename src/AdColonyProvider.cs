@@ -139,9 +139,10 @@ public class AdColonyProvider : MonoBehaviour, IProvider, IVideoAds, ITouchesDis
     {
         if (PM.Utils.PMLogger.DEBUG)
             PM.Utils.PMLogger.Log("AdColonyProvider :: VideoFinished");
-        OnVideoWatchedWithSuccess(1);
-        // The shown ad is released so the next CacheVideo call requests a new one.
+        // The shown ad is released before the report, so a CacheVideo call from a listener
+        // requests a new one.
         cachedVideo = null;
+        OnVideoWatchedWithSuccess(1);
     }
 
     #region Reporting

@@ -698,7 +698,7 @@ public class PluginManager : PlatformPluginManager
         if (failed) videoSemafor.BanAd(videoTag);
         videoTag = null;
         // The shown video is used up: one that must be cached first is asked for the next, a frame later, once the
-        // provider has finished its report (AdColony lets go of the shown video only after it).
+        // provider has finished its report.
         IVideoAds video = (IVideoAds)provider;
         if (video.Availability == PMVideoAvailability.after_cache) Instance.StartCoroutine(CacheNextVideo(video, videoVariant));
         PMActivityTracker.StopTrackPluginActivity(activityId);
