@@ -261,17 +261,17 @@ public class AerServProvider : MonoBehaviour, IProvider, IBannerProvider, IVideo
                 }
                 if (type == AerServType.video)
                 {
-                    // Listeners run before the flags below change, so IsVideoAvailable() and
-                    // IsCached still return false inside their handlers.
-                    OnVideoCachedSuccessfulEvent("AS");
+                    // The flags change before listeners run, so IsVideoAvailable() and IsCached
+                    // already return true inside their handlers.
                     isVideoCached = true;
                     whileVideoCaching = false;
+                    OnVideoCachedSuccessfulEvent("AS");
                 }
                 else if (type == AerServType.interstitial)
                 {
-                    OnInterstitialCachedSuccessfulEvent("AS");
                     hasCachedInterstitial = true;
                     whileCachingInterstitial = false;
+                    OnInterstitialCachedSuccessfulEvent("AS");
                 }
                 break;
 

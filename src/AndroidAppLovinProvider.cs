@@ -226,11 +226,11 @@ public class AndroidAppLovinProvider : MonoBehaviour, IProvider, IAdsProvider, I
 	{
         if (PMLogger.DEBUG) PMLogger.Log("PM_AppLovin InterestitalDidLoad = " + text);
 
-        // Listeners run before the flags change, so inside the handler IsInterstitialCached()
-        // still returns false.
-        OnInterstitialCachedSuccessfulEvent("AL");
+        // The flags change before listeners run, so inside the handler IsInterstitialCached()
+        // already returns true and ShowAd shows the ad.
         whileCachingInterstitial = false;
         hasCachedInterstitial = true;
+        OnInterstitialCachedSuccessfulEvent("AL");
 	}
 	
 	public void InterstitialFailedToLoad( string text)
