@@ -331,13 +331,14 @@ public class NativeAdProvider : MonoBehaviour, IProvider, IAdsProvider, ICachedI
         if (PMLogger.DEBUG)
             PMLogger.Log("NAP LOAD FAIL");
 
-        if (AdFailEvent != null)
-            AdFailEvent();
-
         if (!mediationMode)
         {
             if (AdFailEvent != null)
                 AdFailEvent();
+        }
+        else
+        {
+            NativeAdMediationBinding.AdLoadFail();
         }
 
         // Mediation mode lasts one load-and-show cycle, so SetMediationMode must precede each
