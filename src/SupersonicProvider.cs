@@ -3,10 +3,10 @@
  * builds a host object for IronSourceEvents, sets the device id as the user id, subscribes the
  * handlers and only then starts the agent with ids[0]. ShowVideoForCoin checks availability,
  * reports the request and shows the video. The SDK callbacks then drive the public events: an
- * opened ad raises VideoDisplayEvent, a closed ad raises VideoWatchedWithSuccessEvent with 1, and
- * a show failure or an unavailable video raises FailWhileWathchingVideoEvent at the end of the
- * frame. Every raiser checks for subscribers first, so raising an event with none attached does
- * nothing.
+ * opened ad raises VideoDisplayEvent, a closed ad raises VideoWatchedWithSuccessEvent with 1 once
+ * the reward callback has come (else VideoWatchingCaneceledEvent), and a show failure or an
+ * unavailable video raises FailWhileWathchingVideoEvent at the end of the frame. Every raiser
+ * checks for subscribers first, so raising an event with none attached does nothing.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -23,6 +23,7 @@ public class SupersonicProvider : MonoBehaviour, IProvider, IVideoAds, IVideoTra
     private bool isVideoEnable = true;
 
     private bool isVideoInited;
+    private bool isVideoRewarded;
 
     private int touchesSamfor;
 
@@ -81,10 +82,13 @@ public class SupersonicProvider : MonoBehaviour, IProvider, IVideoAds, IVideoTra
             PMLogger.Log("SupersonicProvider :: RewardedVideoAdClosedEvent");
         }
 
-        // Closing the ad counts as a successful watch worth 1 point whether or not
-        // RewardedVideoAdRewardedEvent fired; the reward callback only logs.
+        // Closing the ad counts as a successful watch worth 1 point only once
+        // RewardedVideoAdRewardedEvent has fired; a close before it is a cancel.
         OnTouchesEnable();
-        OnVideoWatchedWithSuccess(1);
+        if (isVideoRewarded)
+            OnVideoWatchedWithSuccess(1);
+        else
+            OnVideoWatchingCaneceled();
     }
 
     private void VideoAvailabilityChangedEvent(bool available)
@@ -118,6 +122,8 @@ public class SupersonicProvider : MonoBehaviour, IProvider, IVideoAds, IVideoTra
             // The placement is only read when DEBUG logging is on.
             PMLogger.Log("SupersonicProvider :: RewardedVideoAdRewardedEvent :: " + placement.getRewardName());
         }
+
+        isVideoRewarded = true;
     }
 
     private void VideoFailEvent(IronSourceError error)
@@ -254,6 +260,7 @@ public class SupersonicProvider : MonoBehaviour, IProvider, IVideoAds, IVideoTra
         {
             OnTouchesDisable();
             OnGetVideoRequestEvent("SS", variant);
+            isVideoRewarded = false;
             IronSource.Agent.showRewardedVideo();
             if (PMLogger.DEBUG)
             {
