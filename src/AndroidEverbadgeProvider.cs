@@ -71,9 +71,8 @@ public class AndroidEverbadgeProvider : MonoBehaviour, IProvider, IAdsProvider
 		Application.OpenURL("http://android.gamesandapps.com/" + everbadgeId + "?source=" + PluginManager.GetLocalParameter("app_name"));
 		OnFalseBackFromBackground();
 		if (PMLogger.DEBUG) PMLogger.Log("EVERBADGE");
-		// The short delay raises the end event after the store page has begun to open; it fires
-		// EndOfAdEvent, not EndOfMoreGamesEvent.
-		Invoke("OnEndOfAd", 0.2f);
+		// The short delay raises EndOfMoreGamesEvent after the store page has begun to open.
+		Invoke("OnEndOfMoreGames", 0.2f);
 		return true;
 	}	
 }
