@@ -71,6 +71,12 @@ public class AndroidEtceteraProvider : MonoBehaviour
 			PromptCancelledEvent();
 	}
 
+	public void OnPopupCancelled()
+	{
+		if (PopupCancelledEvent != null)
+			PopupCancelledEvent();
+	}
+
 	public void MailComposerFinnished(string text)
 	{
 		if (PMLogger.DEBUG) PMLogger.Log("MailComposerFinnished with text=" + text);
@@ -88,8 +94,7 @@ public class AndroidEtceteraProvider : MonoBehaviour
 		EtceteraAndroidManager.promptFinishedWithTextEvent += OnPomptFinished;
 		EtceteraAndroidManager.twoFieldPromptFinishedWithTextEvent += OnPomptFinished;
 		EtceteraAndroidManager.promptCancelledEvent += OnPomptCancelled;
-		// A cancelled alert is reported as a cancelled prompt, not as PopupCancelledEvent.
-		EtceteraAndroidManager.alertCancelledEvent += OnPomptCancelled;
+		EtceteraAndroidManager.alertCancelledEvent += OnPopupCancelled;
 		EtceteraAndroid.initTTS();
 
 		EtceteraAndroid.setAlertDialogTheme(3);
