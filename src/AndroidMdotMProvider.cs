@@ -342,8 +342,8 @@ public class AndroidMdotMProvider : MonoBehaviour, IProvider , IAdsProvider , IB
 	}
 	
 	/// <summary>
-	/// Only the pause side is checked. While isAdShow stays true, every pause raises
-	/// FalseBackFromBackgroundEvent, since only a load failure clears the flag.
+	/// A pause while isAdShow is true raises FalseBackFromBackgroundEvent. The plugin reports no
+	/// close, so the return from the ad clears the flag.
 	/// </summary>
 	void OnApplicationPause(bool pause) {
 		if(pause){
@@ -351,6 +351,8 @@ public class AndroidMdotMProvider : MonoBehaviour, IProvider , IAdsProvider , IB
 			if(isAdShow && FalseBackFromBackgroundEvent != null){
 				FalseBackFromBackgroundEvent();
 			}
+		}else{
+			isAdShow = false;
 		}
 	}
 }
