@@ -879,7 +879,7 @@ public class Console : MonoBehaviour
 
     /// <summary>
     /// Stops at the first null slot, which RebuildGUILogLabels places after the last label. The
-    /// collapse check compares labels from their sixth character onward.
+    /// collapse check compares labels from their sixth character onward (a shorter label as empty).
     /// </summary>
     void DisplayLogLines()
     {
@@ -892,7 +892,7 @@ public class Console : MonoBehaviour
             }
             else
             {
-                if (!collapse || i <= 0 || labelText[i].text.Substring(5) != labelText[i - 1].text.Substring(5))
+                if (!collapse || i <= 0 || labelText[i].text.PadRight(5).Substring(5) != labelText[i - 1].text.PadRight(5).Substring(5))
                 {
                     if (i == lastFound)
                     {
@@ -970,7 +970,8 @@ public class Console : MonoBehaviour
     /// <summary>
     /// Examples: a weak device asking for 400 gets 200; a good device asking for 500 gets 400, and
     /// one asking for 50 gets 100. A weak device asking for 150 keeps 150. Arrays are replaced only
-    /// when the length differs, and the flag makes the next debug Update rebuild the labels.
+    /// when the length differs, which also drops the search hit, and the flag makes the next debug
+    /// Update rebuild the labels.
     /// </summary>
     private void AdjustNumberOfMessagesToDisplay()
     {
@@ -1008,6 +1009,7 @@ public class Console : MonoBehaviour
         {
             labelText = new GUIContent[messagesToDisplay];
             linePositionInScroll = new float[messagesToDisplay];
+            lastFound = -1;
         }
 
         newMessageReceived = true;
