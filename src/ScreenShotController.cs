@@ -84,8 +84,10 @@ public class ScreenShotController : MonoBehaviour {
 		screenshotSize.y = qualitySize;
 
 		// Stopping by name only works because the coroutine was started by the same string name. A
-		// capture already running is dropped, and its completion callback never fires.
+		// capture already running is dropped, and its completion callback never fires; its render
+		// texture is released and the camera and canvas restored.
 		StopCoroutine(TakeScreenShotCouritineName);
+		DisposeRenderTexture();
 
 		screenshotPath = path;
 		screenshotFacebookPath = pathFacebook;
