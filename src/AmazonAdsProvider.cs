@@ -193,8 +193,8 @@ public class AmazonAdsProvider : MonoBehaviour, IProvider, IAdsProvider, IBanner
 		}
 		OnFalseBackFromBackground();
 
-		// While a banner is up, a second ShowBanner removes it and reports not shown.
-		// _isBannerShowed stays true.
+		// While a banner is up, a second ShowBanner removes it, clears _isBannerShowed and reports
+		// not shown.
 		if (!_isBannerShowed)
 		{
 			// Set before the SDK confirms a load. HandleOnAdBannerLoadedEvent sets it again on
@@ -226,6 +226,7 @@ public class AmazonAdsProvider : MonoBehaviour, IProvider, IAdsProvider, IBanner
 		else
 		{
 			AmazonAds.removeAds();
+			_isBannerShowed = false;
 			
 			StartCoroutine("WaitBeforeBannerIsNotShown");
 
