@@ -29,6 +29,11 @@ public class AdsTests
         var game = new PlayerSession();
         game.Run("wait 4", "click DiamondShop", "wait 1");
         HashSet<string> tags = CacheTags();
+        // A listener of the reward that asks AdColony for its next video gets a request sent.
+        var adColony = UnityEngine.Object.FindObjectOfType<AdColonyProvider>();
+        int requests = 0, requestsFromReward = 0;
+        adColony.GetVideoRequestEvent += (tag, variant) => requests++;
+        adColony.VideoWatchedWithSuccessEvent += points => { int before = requests; adColony.CacheVideo("MENU"); requestsFromReward += requests - before; };
         string seen = game.Run(Enumerable.Range(0, 14).SelectMany(i => new[] { "click DiamondsForVideo", "wait 2.5" }).Append("look").ToArray());
         string[] order = { "AM", "AL", "AC", "AS", "DFP", "FL", "LB", "VU", "CB", "CP", "FAN", "SS", "BV", "BV2" };
         string shown = string.Join(" ", Regex.Matches(seen, @"shows video of (\w+) for PM_VIDEO_SEQ_MENU").Select(m => m.Groups[1].Value));
@@ -37,7 +42,8 @@ public class AdsTests
         Assert.Contains("[ads] beltevia shows video standin_video_2", seen);
         Assert.Contains("text Diamonds: 140", seen);
         Assert.Contains("FAN", tags);
-        Assert.True(UnityEngine.Object.FindObjectOfType<AdColonyProvider>().IsVideoAvailable());
+        Assert.Equal(1, requestsFromReward);
+        Assert.True(adColony.IsVideoAvailable());
     }
 
     // The game-over ad is asked for every _GAME_END_GAME_AD_INTERVAL (2) attempts, as GameManager asks at each
@@ -48,6 +54,12 @@ public class AdsTests
         var game = new PlayerSession();
         game.Run("wait 4");
         HashSet<string> tags = CacheTags();
+        // Inside a cached report the provider already holds the ad, so a listener could show it there.
+        var appLovin = UnityEngine.Object.FindObjectOfType<AndroidAppLovinProvider>();
+        var aerServ = UnityEngine.Object.FindObjectOfType<AerServProvider>();
+        var cachedInReport = new List<bool>();
+        appLovin.InterstitialCachedSuccessfulEvent += tag => cachedInReport.Add(appLovin.IsInterstitialCached());
+        aerServ.InterstitialCachedSuccessfulEvent += tag => cachedInReport.Add(aerServ.IsCached);
         string seen = "";
         for (int i = 0; i < 28; i++)
         {
@@ -61,8 +73,14 @@ public class AdsTests
         foreach (string tag in new[] { "AM", "AS", "DFP", "AL", "LB", "CB", "FAN", "AZ", "MM" })
             Assert.Contains("[PM] shows interstitial of " + tag + " for PM_INTER_SEQ_GAMEOVER_AD", all);
         Assert.Superset(new HashSet<string> { "AM", "FAN", "MM" }, tags);
-        // Leaving the app and coming back after the ads (MM's among them) raises no error.
-        Assert.DoesNotContain("NullReferenceException", game.Run("pause", "resume", "wait 0.5"));
+        Assert.NotEmpty(cachedInReport);
+        Assert.DoesNotContain(false, cachedInReport);
+        // Leaving the app and coming back after the ads (MM's among them) raises no error; only the first pause
+        // after MM's ad is the ad's own.
+        int falseBacks = 0;
+        UnityEngine.Object.FindObjectOfType<AndroidMdotMProvider>().FalseBackFromBackgroundEvent += () => falseBacks++;
+        Assert.DoesNotContain("NullReferenceException", game.Run("pause", "resume", "wait 0.5", "pause", "resume"));
+        Assert.Equal(1, falseBacks);
     }
 
     // The ads that stay open until answered: the native ad (closed by its button, then by the back key), the
@@ -106,6 +124,8 @@ public class AdsTests
         PluginManager.RefreshConfig(new Dictionary<string, string> { { "PM_INTER_SEQ_FLAGS", "VU&AM;AL%1;EB$" }, { "PM_INTER_SEQ_CB", "CB@Level" } });
         PluginManager.CacheAdWithVariant("FLAGS");
         game.Run("wait 1");
+        int moreGamesEnded = 0;
+        UnityEngine.Object.FindObjectOfType<AndroidEverbadgeProvider>().EndOfMoreGamesEvent += () => moreGamesEnded++;
         for (int i = 0; i < 2; i++)
         {
             PluginManager.ShowCachedAdWithVariant("FLAGS");
@@ -116,6 +136,7 @@ public class AdsTests
         Assert.Contains("[PM] shows interstitial of AM for PM_INTER_SEQ_FLAGS", game.Output);
         Assert.DoesNotContain("of AL for PM_INTER_SEQ_FLAGS", game.Output);
         Assert.Contains("[device] open URL http://android.gamesandapps.com/standin-everbadge", game.Output);
+        Assert.Equal(1, moreGamesEnded);
         Assert.Contains("[ads] chartboost shows moreapps Level", seen);
     }
 
@@ -137,6 +158,10 @@ public class AdsTests
             game.Run("wait 1");
         }
         Assert.Contains("[PM] shows banner of II", game.Output);
+        // A second show takes the Amazon banner down; the next one shows it again.
+        var amazon = UnityEngine.Object.FindObjectOfType<AmazonAdsProvider>();
+        amazon.HideBanner();
+        Assert.Equal(new[] { true, false, true }, new[] { amazon.ShowBanner(BannerPosition.bottom_center), amazon.ShowBanner(BannerPosition.bottom_center), amazon.ShowBanner(BannerPosition.bottom_center) });
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<PMInteractiveIconController>().app);
     }
 

@@ -203,6 +203,18 @@ public class DebugToolsTests : IDisposable
         string seen = game.Run("wait 0.2", "look");
         Assert.Contains("] console line 299", seen);
         Assert.Contains("gui: Log 400", seen);
+        // A hit among the last lines, then fewer lines shown: Find Prev searches the lines now shown.
+        Swipe(game, corners);
+        seen = game.Run("type console line 299", "click Find Next", "click Log 400", "wait 0.2", "click Find Prev", "look");
+        Assert.Contains("gui: Log 100", seen);
+        Assert.Contains("<b><color=yellow>console line 299</color></b>", seen);
+        // Collapsed, a short line beside a longer one shows both.
+        game.Run("click Clear");
+        Debug.Log("a");
+        Debug.Log("");
+        seen = game.Run("wait 0.2", "click Collapse", "look");
+        Assert.Contains("gui: [0] a", seen);
+        Assert.DoesNotContain("Exception", seen);
     }
 
     [Fact]

@@ -77,17 +77,21 @@ public class ServicesTests
         PluginManager.PopupButtonClickEvent += clicked;
         PluginManager.PromptWithOneFieldFinishedEvent += typed;
         PluginManager.PromptCancelledEvent += cancelled;
+        var etcetera = UnityEngine.Object.FindObjectOfType<AndroidEtceteraProvider>();
+        AdAction popupCancelled = () => answers.Add("popup cancelled");
+        etcetera.PopupCancelledEvent += popupCancelled;
         try
         {
             PluginManager.ShowPopup("Hello", "Keep going?", "Yes", "No");
             game.Run("click No");
+            PluginManager.ShowPopup("Hello", "Keep going?", "Yes", "No");
+            game.Run("key Escape");
 
             PluginManager.ShowPrompt("Redeem", "Your code", "code", false);
             game.Run("type ABC123");
             PluginManager.ShowPrompt("Redeem", "Your code", "code", false);
             game.Run("click NO");
 
-            var etcetera = UnityEngine.Object.FindObjectOfType<AndroidEtceteraProvider>();
             AdActionDoubleString twoTyped = (a, b) => answers.Add("two " + a + "|" + b);
             etcetera.PromptWithTwoFieldFinishedEvent += twoTyped;
             etcetera.ShowPrompt("Sign up", "Name and mail", new[] { "name", "mail" }, false);
@@ -106,7 +110,7 @@ public class ServicesTests
             Assert.Contains("attachment /tmp/log.txt", seen);
 
             // Etcetera's events are static, so providers of earlier sessions in this process answer too: compare distinct answers.
-            Assert.Equal(new[] { "click No", "typed ABC123", "cancelled", "two Ann|ann@example.org" }, System.Linq.Enumerable.Distinct(answers));
+            Assert.Equal(new[] { "click No", "popup cancelled", "typed ABC123", "cancelled", "two Ann|ann@example.org" }, System.Linq.Enumerable.Distinct(answers));
         }
         finally
         {
